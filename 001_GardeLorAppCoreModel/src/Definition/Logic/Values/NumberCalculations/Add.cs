@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using GardeLor.App.Core.Shared.IoC;
+
+namespace GardeLor.App.Core.Model.Definition.Logic.Values.NumberCalculations;
+
+[Service(typeof (INumberCalculation), (object) NumberCalculation.OperationEnum.Add, ServiceBehaviour.RequestNew)]
+public class Add : INumberCalculation
+{
+  /// <summary>
+  /// Any null input makes the whole result null; an empty array sums to 0.
+  /// </summary>
+  public double? Calculate(double?[] values)
+  {
+    return !((IEnumerable<double?>) values).Any<double?>((Func<double?, bool>) (v => !v.HasValue)) ? ((IEnumerable<double?>) values).Sum() : new double?();
+  }
+}

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using System.Linq;
+using GardeLor.App.Core.Shared.IoC;
+
+namespace GardeLor.App.Core.Model.Definition.Logic.Values.NumberCalculations;
+
+[Service(typeof (INumberCalculation), (object) NumberCalculation.OperationEnum.Avg, ServiceBehaviour.RequestNew)]
+public class Avg : INumberCalculation
+{
+  /// <summary>
+  /// Nulls are skipped; all-null or empty input gives null.
+  /// </summary>
+  public double? Calculate(double?[] values) => ((IEnumerable<double?>) values).Average();
+}

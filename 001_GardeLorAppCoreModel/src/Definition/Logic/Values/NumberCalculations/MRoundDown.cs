@@ -1,0 +1,14 @@
+using System;
+using GardeLor.App.Core.Shared.IoC;
+
+namespace GardeLor.App.Core.Model.Definition.Logic.Values.NumberCalculations;
+
+[Service(typeof (INumberCalculation), (object) NumberCalculation.OperationEnum.MRoundDown, ServiceBehaviour.RequestNew)]
+public class MRoundDown : AbstractRound
+{
+  public override double? Calculate(double?[] values)
+  {
+    // Floors toward negative infinity; -7 with multiple 5 gives -10.
+    return AbstractRound.MRoundWithPrecision(values, new Func<double, double>(Math.Floor));
+  }
+}

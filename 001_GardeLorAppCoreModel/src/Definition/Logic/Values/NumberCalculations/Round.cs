@@ -1,0 +1,14 @@
+using System;
+using GardeLor.App.Core.Shared.IoC;
+
+namespace GardeLor.App.Core.Model.Definition.Logic.Values.NumberCalculations;
+
+[Service(typeof (INumberCalculation), (object) NumberCalculation.OperationEnum.Round, ServiceBehaviour.RequestNew)]
+public class Round : AbstractRound
+{
+  public override double? Calculate(double?[] values)
+  {
+    // Midpoints go away from zero, so 2.5 with 0 places gives 3.
+    return AbstractRound.RoundWithPrecision(values, (Func<double, double>) (a => Math.Round(a, MidpointRounding.AwayFromZero)));
+  }
+}

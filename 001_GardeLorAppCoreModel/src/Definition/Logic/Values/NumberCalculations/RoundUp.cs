@@ -1,0 +1,14 @@
+using System;
+using GardeLor.App.Core.Shared.IoC;
+
+namespace GardeLor.App.Core.Model.Definition.Logic.Values.NumberCalculations;
+
+[Service(typeof (INumberCalculation), (object) NumberCalculation.OperationEnum.RoundUp, ServiceBehaviour.RequestNew)]
+public class RoundUp : AbstractRound
+{
+  public override double? Calculate(double?[] values)
+  {
+    // Ceils at the given places; 1.21 with 1 gives 1.3.
+    return AbstractRound.RoundWithPrecision(values, new Func<double, double>(Math.Ceiling));
+  }
+}

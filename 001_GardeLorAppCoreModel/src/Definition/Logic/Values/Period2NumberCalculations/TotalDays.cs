@@ -1,0 +1,15 @@
+using GardeLor.App.Core.Shared.IoC;
+
+namespace GardeLor.App.Core.Model.Definition.Logic.Values.Period2NumberCalculations;
+
+[Service(typeof (IPeriod2NumberCalculation), (object) Period2NumberCalculation.OperationEnum.TotalDays, ServiceBehaviour.RequestNew)]
+public class TotalDays : TotalCalculationBase
+{
+  public override double? Calculate(IValueWatcher<NodaTime.Period> watcher)
+  {
+    if (watcher.Value == null)
+      return new double?();
+    // A null input period yields null, not zero days.
+    return new double?(TotalCalculationBase.ToDurationWithDefaultYearAndMonth(watcher.Value).TotalDays);
+  }
+}

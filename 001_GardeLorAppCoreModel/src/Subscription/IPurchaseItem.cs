@@ -1,0 +1,11 @@
+using JetBrains.Annotations;
+
+namespace GardeLor.App.Core.Model.Subscription
+{
+    [PublicAPI]
+    public interface IPurchaseItem
+    {
+        [NotNull]
+        string Source { get; }
+    }
+}

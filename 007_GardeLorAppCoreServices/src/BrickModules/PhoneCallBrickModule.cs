@@ -1,0 +1,30 @@
+using System;
+using GardeLor.App.Core.Model.BrickModules;
+using GardeLor.App.Core.Model.Definition;
+using GardeLor.App.Core.Services.Validators;
+using GardeLor.App.Core.Shared.IoC;
+
+namespace GardeLor.App.Core.Services.BrickModules
+{
+    /// <summary>
+    /// Field module for phone-call bricks; it holds no data field and adds only argument checks to
+    /// the base.
+    /// </summary>
+    [Service(typeof(IBrickModule), "PhoneCall", ServiceBehaviour.Latest)]
+    public class PhoneCallBrickModule : AbstractBrickModule<PhoneCallBrick>
+    {
+        public PhoneCallBrickModule(PhoneCallBrick brick, IContainerModule parent)
+            : base(brick, parent)
+        {
+            if (brick is null)
+            {
+                throw new ArgumentNullException(nameof(brick));
+            }
+
+            if (parent is null)
+            {
+                throw new ArgumentNullException(nameof(parent));
+            }
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using GardeLor.App.Core.Services.Attributes;
+using GardeLor.App.Core.Shared.Localization;
+
+namespace GardeLor.App.Core.Services.ModuleValidationErrors
+{
+    /// <summary>
+    /// Marked with NonCriticHint, like the other required-value errors here.
+    /// </summary>
+    [NonCriticHint]
+    public class TimeStampRequiredError : IModuleValidationError
+    {
+        public string ErrorText()
+        {
+            return AppResources.TimeStampRequiredError_ErrorText;
+        }
+    }
+}

@@ -1,0 +1,75 @@
+using Acr.UserDialogs;
+using GardeLor.App.Core.Model;
+using GardeLor.App.Core.Model.Data.DataRecord;
+using GardeLor.App.Core.Model.Exceptions;
+using GardeLor.App.Core.Model.Jobs;
+using GardeLor.App.Core.Platform.Contract;
+using GardeLor.App.Core.Repo.Transfer.Services;
+using GardeLor.App.Core.Services.Queue.Scheduler;
+using GardeLor.App.Core.Services.Queue.SmapLifeCycle;
+using GardeLor.App.Core.Shared.Exception;
+using GardeLor.App.Core.Shared.IoC;
+using GardeLor.App.Core.Shared.Logging;
+using System.IO;
+using System.Threading.Tasks;
+
+namespace GardeLor.App.Core.Services.Queue.JobRunner
+{
+    /// <summary>
+    /// Registered per session as the runner for UploadDataRecordJob.
+    /// </summary>
+    [Service(typeof(IJobRunner), ServiceScope:ServiceScope.Session, Job:typeof(UploadDataRecordJob))]
+    public class UploadDataRecordRunner : AbstractJobRunner<UploadDataRecordJob>
+    {
+        private readonly IDataRecordUploader dataRecordUploader;
+
+        public UploadDataRecordRunner(
+            Job job,
+            IUserDialogs userDialogs,
+            IRuntimeSyncService runtimeSyncService,
+            IRuntimeInitializer runtimeInitializer,
+            Repo.Transfer.Services.ITransferManager transferManager,
+            Scheduler.Queue queue,
+            ISmapInfoService smapInfoService,
+            IDataRecordService dataRecordService,
+            IRecordAttachmentFileService recordAttachmentFileService,
+            ISmapPackageLoader smapPackageLoader,
+            ILogService logService,
+            ISmapLifecycleManager smapLifecycleManager,
+            IDataRecordUploader dataRecordUploader)
+            : base(job, userDialogs, runtimeSyncService, queue, smapInfoService, smapLifecycleManager, smapPackageLoader, logService)
+        {
+            this.dataRecordUploader = dataRecordUploader;
+        }
+
+        /// <summary>
+        /// Maps upload exceptions to job results. Any exception not caught here propagates
+        /// unchanged.
+        /// </summary>
+        protected override async Task<JobResultEnum> DoAsync()
+        {
+            // Stays null if UploadAsync throws, because the assignment never completes.
+            DataRecord dataRecord = null;
+
+            try
+            {
+                dataRecord = await dataRecordUploader.UploadAsync(job.Token, job.DataRecordId).ConfigureAwait(false);
+                return JobResultEnum.Succeeded;
+            }
+            catch (BaseSmapException ex) when (ex is SmapServerException || ex is SmapConnectionException)
+            {
+                // Server and connection failures are treated as transient and retried.
+                return JobResultEnum.Retry;
+            }
+            catch (FileNotFoundException) when (dataRecord?.HasSendDate == false)
+            {
+                 return JobResultEnum.Retry;
+            }
+            catch (DataRecordUploadCanceledException)
+            {
+                // User cancellation is reported as Canceled, not as a failure or a retry.
+                return JobResultEnum.Canceled;
+            }
+        }
+    }
+}

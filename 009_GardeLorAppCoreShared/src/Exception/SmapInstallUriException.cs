@@ -1,0 +1,15 @@
+using System;
+
+namespace GardeLor.App.Core.Shared.Exception
+{
+	public class SmapInstallUriException : BaseSmapException
+	{
+		public SmapInstallUriException(string message, System.Exception innerException = null)
+			: base(message, innerException) {
+			if (message == null)
+			{
+				global::RuntimeNullables.ThrowHelpers.ThrowArgumentNull("message");
+			}
+		}
+	}
+}

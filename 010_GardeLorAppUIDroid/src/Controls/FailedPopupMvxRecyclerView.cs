@@ -1,0 +1,23 @@
+using System;
+using Android.Content;
+using Android.Runtime;
+using Android.Util;
+using GardeLor.App.UI.Droid.Helper;
+
+namespace GardeLor.App.UI.Droid.Controls
+{
+    /// <summary>
+    /// Popup list fixed to FailedPopupMvxAdapter; the base constructor still applies menu and
+    /// divider attributes.
+    /// </summary>
+    public class FailedPopupMvxRecyclerView : PopupMvxRecyclerView
+    {
+        public FailedPopupMvxRecyclerView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
+
+        public FailedPopupMvxRecyclerView(Context context, IAttributeSet attrs) : this(context, attrs, 0) { }
+
+        public FailedPopupMvxRecyclerView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle, new FailedPopupMvxAdapter(context)) { }
+    }
+}

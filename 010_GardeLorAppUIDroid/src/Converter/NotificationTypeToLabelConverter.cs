@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+
+using MvvmCross;
+using MvvmCross.Converters;
+using MvvmCross.Platforms.Android;
+using GardeLor.App.Core.Runtime;
+
+namespace GardeLor.App.UI.Droid.Converter
+{
+    public class NotificationTypeToLabelConverter : MvxValueConverter<InlineNotificationViewModel.NotificationTypeEnum, string>
+    {
+        /// <summary>
+        /// The dictionary is rebuilt from string resources on every access, so labels follow the
+        /// current application context.
+        /// </summary>
+        static Dictionary<InlineNotificationViewModel.NotificationTypeEnum, string> NotificationTagsDict
+        {
+            get
+            {
+                var globals = Mvx.IoCProvider.Resolve<IMvxAndroidGlobals>();
+
+                return new Dictionary<InlineNotificationViewModel.NotificationTypeEnum, string>
+                {
+                    {
+                        InlineNotificationViewModel.NotificationTypeEnum.DeviceCamera,
+                        globals.ApplicationContext.GetString(2131689474)
+                    },
+                    {
+                        InlineNotificationViewModel.NotificationTypeEnum.DeviceLocation,
+                        globals.ApplicationContext.GetString(2131689477)
+                    },
+                    {
+                        InlineNotificationViewModel.NotificationTypeEnum.InternetUnreachable,
+                        globals.ApplicationContext.GetString(2131689476)
+                    },
+                    {
+                        InlineNotificationViewModel.NotificationTypeEnum.Warning,
+                        globals.ApplicationContext.GetString(2131689473)
+                    },
+                    {
+                        InlineNotificationViewModel.NotificationTypeEnum.Info,
+                        globals.ApplicationContext.GetString(2131689475)
+                    },
+                    {
+                        InlineNotificationViewModel.NotificationTypeEnum.OutofSync,
+                        globals.ApplicationContext.GetString(2131689479)
+                    },
+                    {
+                        InlineNotificationViewModel.NotificationTypeEnum.DynamicBrickData,
+                        globals.ApplicationContext.GetString(2131689478)
+                    }
+                };
+            }
+        }
+
+        protected override string Convert(InlineNotificationViewModel.NotificationTypeEnum value,
+            Type targetType,
+            object parameter,
+            CultureInfo culture)
+        {
+            // Types without a label throw instead of returning null.
+            if (!(NotificationTagsDict.ContainsKey(value)))
+                throw new ArgumentOutOfRangeException(nameof(value),
+                    value,
+                    "There is no label defined for notification type value");
+
+            return NotificationTagsDict[value];
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Globalization;
+using Android.Graphics;
+using MvvmCross.Converters;
+
+namespace GardeLor.App.UI.Droid.Converter
+{
+    public class PreviewConnectedToBackgroundResourceConverter : MvxValueConverter<bool, int>
+    {
+        /// <summary>
+        /// Selects the background drawable by connection state.
+        /// </summary>
+        protected override int Convert(bool isConnected, Type targetType, object parameter, CultureInfo culture)
+        {
+            return isConnected ? 2131165283 : 2131165282;
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using System;
+using System.Globalization;
+using MvvmCross.Converters;
+using GardeLor.App.Core.Model.Data;
+
+namespace GardeLor.App.UI.Droid.Converter
+{
+    public class RecordTypeToImageConverter : MvxValueConverter<DataRecord.RecordTypeEnum, int>
+    {
+        /// <summary>
+        /// Only the two shown record types have an image; any other value throws.
+        /// </summary>
+        protected override int Convert(DataRecord.RecordTypeEnum value, Type targetType, object parameter,
+            CultureInfo culture)
+        {
+            switch (value)
+            {
+                case DataRecord.RecordTypeEnum.CustomEntry:
+                    return 2131165396;
+                case DataRecord.RecordTypeEnum.DataRecord:
+                    return 2131165412;
+                default:
+                    throw new ArgumentOutOfRangeException(nameof(value), value, null);
+            }
+        }
+    }
+}
