@@ -141,7 +141,7 @@ namespace GardeLor.App.Core.Services
                 userDialogs.Alert(string.Format(AppResources.Dialog_Invalid_SecurityCode_Text, qrCodeScanOrLink),
                     string.Format(AppResources.Dialog_Invalid_SecurityCode_Title, qrCodeScanOrLink));
             }
-            catch (BaseSmapException e)
+            catch (BaseJalrefenException e)
             {
                 logService.Error(e);
                 userDialogs.Alert(AppResources.Dialog_Install_Common_Error_Text, AppResources.Dialog_Install_Common_Error_Title);

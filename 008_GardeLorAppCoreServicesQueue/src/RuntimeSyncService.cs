@@ -126,7 +126,7 @@ namespace GardeLor.App.Core.Services.Queue {
         // before those changes.
         await UpdateTaskCreationInformation(clientTokenDescriptorList, serverTokenList);
       }
-      catch (BaseSmapException exception) {
+      catch (BaseJalrefenException exception) {
         accountManagementService.HasConnectionError = true;
 
         // An outdated client gets an alert only; forms waiting to install are not marked with a

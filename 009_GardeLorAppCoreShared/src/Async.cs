@@ -90,7 +90,7 @@ namespace GardeLor.App.Core.Shared
                 {
                     await func().ConfigureAwait(false);
                 }
-                catch (Exception exception)
+                catch (System.Exception exception)
                 {
                     Mvx.IoCProvider.Resolve<ILogService>()?.Error(exception);
                     throw;
@@ -120,7 +120,7 @@ namespace GardeLor.App.Core.Shared
                 {
                     await task.ConfigureAwait(false);
                 }
-                catch (Exception exception)
+                catch (System.Exception exception)
                 {
                     Mvx.IoCProvider.Resolve<ILogService>()?.Error(exception);
                     throw;
@@ -167,7 +167,7 @@ namespace GardeLor.App.Core.Shared
                 Trace.WriteLine(string.Format("{0:HH:mm:ss.ffff} End Async {1}[{3}:{2}]", SystemClock.Instance.Now(), caller,
                     callerLine, filepath));
             }
-            catch (Exception exception)
+            catch (System.Exception exception)
             {
                 Trace.WriteLine(exception, "Exception bei Async Run beim ausführen ");
                 throw;

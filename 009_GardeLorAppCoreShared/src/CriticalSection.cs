@@ -71,7 +71,7 @@ namespace GardeLor.App.Core.Shared
                     current.Semaphore.Dispose();
                 }
             }
-            catch (Exception)
+            catch (System.Exception)
             {
                 throw;
             }

@@ -183,7 +183,7 @@ namespace GardeLor.App.Core.Runtime.Services
                 await ReplaceInstallableDemoSmapsAsync().ConfigureAwait(false);
                 AreDemoSmapsLoaded = true;
             }
-            catch (BaseSmapException exc) when 
+            catch (BaseJalrefenException exc) when 
                 (exc is SmapConnectionException or SmapServerException)
             {
                 if (exc is SmapServerException serverException)
@@ -214,7 +214,7 @@ namespace GardeLor.App.Core.Runtime.Services
                 await ReplaceInstallableSmapsAsync().ConfigureAwait(false);
                 AreUserSmapsLoaded = true;
             }
-            catch (BaseSmapException exc) when
+            catch (BaseJalrefenException exc) when
                 (exc is SmapConnectionException or SmapServerException)
             {
                 if (exc is SmapServerException serverException)

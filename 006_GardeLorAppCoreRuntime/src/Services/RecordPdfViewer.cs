@@ -100,7 +100,7 @@ namespace GardeLor.App.Core.Runtime.Services
                         pdf.Content,
                         pdf.FileName);
                 }
-                catch(BaseSmapException ex)
+                catch(BaseJalrefenException ex)
                 {
                     await this.ShowErrorMessageAsync(ex, cTS.Token).ConfigureAwait(true);
                 }
@@ -204,7 +204,7 @@ namespace GardeLor.App.Core.Runtime.Services
                     return this.userDialogs.AlertAsync(AppResources.Dialog_Report_RecordNotFound_Text, AppResources.Dialog_Report_RecordNotFound_Title);
                 case SmapVersionIsDeletedException _:
                     return this.userDialogs.AlertAsync(AppResources.Dialog_Report_SmapVersionDeleted_Text, AppResources.Dialog_Report_SmapVersionDeleted_Title);
-                // Any other BaseSmapException gets the generic download error.
+                // Any other BaseJalrefenException gets the generic download error.
                 default:
                     return this.userDialogs.AlertAsync(AppResources.Dialog_Report_DownloadError_Text, AppResources.Dialog_Report_DownloadError_Title);
             }

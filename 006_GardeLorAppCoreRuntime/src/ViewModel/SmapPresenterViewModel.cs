@@ -436,7 +436,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel
 			try
 			{
 				// A missing local entry throws InvalidOperationException. That is not a
-				// BaseSmapException, so neither catch below handles it.
+				// BaseJalrefenException, so neither catch below handles it.
 				ILocalRecordEntry recordEntry = await recordEntryService.GetLocalOnlyEntryAsync(SmapModule.Token.TokenId, smapDataController.DataRecordId);
 				if (recordEntry == null)
 				{
@@ -465,7 +465,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel
 
 				await userDialogs.AlertAsync(connectionLostAlertConfig);
 			}
-			catch (BaseSmapException e)
+			catch (BaseJalrefenException e)
 			{
 				logService.Error(e);
 				await userDialogs.AlertAsync(unspecifiedErrorAlertConfig);

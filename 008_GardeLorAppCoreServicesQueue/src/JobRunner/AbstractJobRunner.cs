@@ -65,7 +65,7 @@ namespace GardeLor.App.Core.Services.Queue.JobRunner
 
                 DebugLog("INFO", "Job finished");
             }
-            catch (BaseSmapException ex)
+            catch (BaseJalrefenException ex)
             {
                 // Expected connection, license, key, version, lookup and permission failures are
                 // not logged as errors.

@@ -62,7 +62,7 @@ namespace GardeLor.App.Core.Services.Queue.JobRunner
         }
 
         /// <summary>
-        /// Any BaseSmapException is rethrown after an optional error record, so the job result
+        /// Any BaseJalrefenException is rethrown after an optional error record, so the job result
         /// reflects the failure rather than a success.
         /// </summary>
         protected override async Task<JobResultEnum> DoAsync()
@@ -117,7 +117,7 @@ namespace GardeLor.App.Core.Services.Queue.JobRunner
 
                 return JobResultEnum.Succeeded;
             }
-            catch (GardeLor.App.Core.Shared.Exception.BaseSmapException ex)
+            catch (GardeLor.App.Core.Shared.Exception.BaseJalrefenException ex)
             {
                 // Only client-outdated and licence errors are recorded against the form app; every
                 // case rethrows the original exception unchanged.

@@ -91,14 +91,14 @@ namespace GardeLor.App.Core.Services.Queue.JobRunner
                 
                 return JobResultEnum.Succeeded;
             }
-            catch (BaseSmapException ex) when (ex is ClientOutDatedException)
+            catch (BaseJalrefenException ex) when (ex is ClientOutDatedException)
             {
                 await smapLifecycleManager.SetErrorAsync(job.TokenId, new ClientOutDatedSmapError()).ConfigureAwait(false);
                 // The error is recorded on the token, then rethrown so the caller still sees the
                 // failure.
                 throw;
             }
-            catch (BaseSmapException ex) when (ex is InvalidLicenseExceptionBase)
+            catch (BaseJalrefenException ex) when (ex is InvalidLicenseExceptionBase)
             {
                 await smapLifecycleManager.SetErrorAsync(job.TokenId, new LicenceSmapError()).ConfigureAwait(false);
                 throw;

@@ -56,7 +56,7 @@ namespace GardeLor.App.Core.Services.Queue.JobRunner
                 dataRecord = await dataRecordUploader.UploadAsync(job.Token, job.DataRecordId).ConfigureAwait(false);
                 return JobResultEnum.Succeeded;
             }
-            catch (BaseSmapException ex) when (ex is SmapServerException || ex is SmapConnectionException)
+            catch (BaseJalrefenException ex) when (ex is SmapServerException || ex is SmapConnectionException)
             {
                 // Server and connection failures are treated as transient and retried.
                 return JobResultEnum.Retry;

@@ -18,8 +18,14 @@ namespace GardeLor.App.Core.Shared.Exception
         public const int ErrorCode = 10324;
 
         /// <summary>
-        /// There is no setter or constructor, so this always reads Unknown.
+        /// The backend names the reason in the error's data; an unknown or missing name reads Unknown.
         /// </summary>
         public StateEnum State { get; }
+
+        public DataRecordOperationForbiddenException(CustomError error)
+            : base(error.Text)
+        {
+            State = System.Enum.TryParse(error.Data?.ToString(), out StateEnum state) ? state : StateEnum.Unknown;
+        }
     }
 }

@@ -32,6 +32,14 @@ namespace GardeLor.App.Core.Shared.Exception
             ValidationErrors = valError;
         }
 
+        /// <summary>
+        /// The backend's error data lists the validation results; without them the list is empty.
+        /// </summary>
+        public DataValidationException(CustomError error)
+            : this(error.Text, error.Data?.ToObject<List<ValidationResult>>() ?? new List<ValidationResult>())
+        {
+        }
+
         public class ValidationResult
         {
             /// <summary>

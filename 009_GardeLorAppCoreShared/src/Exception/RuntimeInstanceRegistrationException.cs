@@ -6,7 +6,7 @@ namespace GardeLor.App.Core.Shared.Exception
 	/// Thrown for server error code 10108; SmapExceptionService maps the code to this type, so
 	/// changing ErrorCode changes which replies produce it.
 	/// </summary>
-	public sealed class RuntimeInstanceRegistrationException : BaseSmapException
+	public sealed class RuntimeInstanceRegistrationException : BaseJalrefenException
 	{
 		public const int ErrorCode = 10108;
 		

@@ -6,7 +6,7 @@ namespace GardeLor.App.Core.Shared.Exception
 	/// Thrown for server error code 10306; the service's switch keys on ErrorCode, so the constant
 	/// and the server code must match.
 	/// </summary>
-	public sealed class RuntimeRegistrationNotFoundException : BaseSmapException
+	public sealed class RuntimeRegistrationNotFoundException : BaseJalrefenException
 	{
 		public const int ErrorCode = 10306;
 

@@ -6,7 +6,7 @@ namespace GardeLor.App.Core.Shared.Exception
 	/// Thrown for server error code 10320, the code the service matches through
 	/// ResourceNotFoundErrorCode.
 	/// </summary>
-	public class ServerDataRecordNotFoundException : BaseSmapException
+	public class ServerDataRecordNotFoundException : BaseJalrefenException
 	{
 		public const int ResourceNotFoundErrorCode = 10320;
 

@@ -6,7 +6,7 @@ namespace GardeLor.App.Core.Shared.Exception
 	/// Also returned for any failed reply with status 404, whatever its body contains, so it can
 	/// mean a missing route as well as a lost connection.
 	/// </summary>
-	public class SmapConnectionException : BaseSmapException
+	public class SmapConnectionException : BaseJalrefenException
 	{
 		public SmapConnectionException(string message, System.Exception innerException = null)
 			: base(message, innerException) {

@@ -2,7 +2,7 @@ using System;
 
 namespace GardeLor.App.Core.Shared.Exception
 {
-	public class SmapDataAlreadySentException : BaseSmapException
+	public class SmapDataAlreadySentException : BaseJalrefenException
 	{
 		/// <summary>
 		/// A null message is rejected; the inner exception may be null.

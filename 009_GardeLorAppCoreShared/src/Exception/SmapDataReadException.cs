@@ -5,7 +5,7 @@ namespace GardeLor.App.Core.Shared.Exception
 	/// <summary>
 	/// A null message is rejected; the inner exception is optional.
 	/// </summary>
-	public class SmapDataReadException : BaseSmapException
+	public class SmapDataReadException : BaseJalrefenException
 	{
 		public SmapDataReadException(string message, System.Exception innerException = null)
 			: base(message, innerException) {

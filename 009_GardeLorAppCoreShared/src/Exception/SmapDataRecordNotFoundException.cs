@@ -4,8 +4,18 @@ using System.Text;
 
 namespace GardeLor.App.Core.Shared.Exception
 {
-	public class SmapDataRecordNotFoundException : BaseSmapException
+	public class SmapDataRecordNotFoundException : BaseJalrefenException
 	{
+		public SmapDataRecordNotFoundException(string filePath, System.Exception innerException = null)
+			: base(GenerateMessage(filePath), innerException)
+		{
+		}
+
+		public SmapDataRecordNotFoundException(string filePath, IList<string> files, System.Exception innerException = null)
+			: base(GenerateMessage(filePath, files), innerException)
+		{
+		}
+
 		/// <summary>
 		/// Used when the containing folder is missing; the text ends with a line break.
 		/// </summary>

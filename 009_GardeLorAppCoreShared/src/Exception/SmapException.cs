@@ -6,7 +6,7 @@ namespace GardeLor.App.Core.Shared.Exception
 	/// Catch-all for server codes with no dedicated type; ErrorCode keeps the raw code so callers
 	/// can still branch on it.
 	/// </summary>
-	public class SmapException : BaseSmapException
+	public class SmapException : BaseJalrefenException
 	{
 		public int ErrorCode { get; }
 

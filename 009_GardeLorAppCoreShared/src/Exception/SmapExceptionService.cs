@@ -40,7 +40,7 @@ namespace GardeLor.App.Core.Shared.Exception
 			// Starts as null so the catch can log whatever was read, or nothing when reading the
 			// body failed.
 			string content = null;
-			BaseSmapException exception;
+			BaseJalrefenException exception;
 			
 			// Failures while reading or mapping the body, including JSON errors and guard failures
 			// in the exception constructors, become a generic server exception.
@@ -60,7 +60,7 @@ namespace GardeLor.App.Core.Shared.Exception
 			throw exception;
 		}
 
-		private BaseSmapException GetBaseExceptionFromResponseInternal(
+		private BaseJalrefenException GetBaseExceptionFromResponseInternal(
 			HttpResponseMessage response,
 			string content)
 		{
@@ -78,7 +78,7 @@ namespace GardeLor.App.Core.Shared.Exception
 					response.StatusCode);
 			}
 
-			BaseSmapException exception;
+			BaseJalrefenException exception;
 
 			switch (customError.Code)
 			{
@@ -173,7 +173,7 @@ namespace GardeLor.App.Core.Shared.Exception
 		/// A 404 gives a connection message and is not logged. Every other status is logged with
 		/// the raw body, where an empty string stands in for null content.
 		/// </summary>
-		private BaseSmapException CreateGenericSmapServerException(string message, string content, HttpStatusCode statusCode)
+		private BaseJalrefenException CreateGenericSmapServerException(string message, string content, HttpStatusCode statusCode)
 		{
 			if (statusCode == HttpStatusCode.NotFound)
 			{

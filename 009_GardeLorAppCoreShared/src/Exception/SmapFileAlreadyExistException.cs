@@ -2,7 +2,7 @@ using System;
 
 namespace GardeLor.App.Core.Shared.Exception
 {
-	public class SmapFileAlreadyExistException : BaseSmapException
+	public class SmapFileAlreadyExistException : BaseJalrefenException
 	{
 		public SmapFileAlreadyExistException(string message, System.Exception innerException = null)
 			: base(message, innerException) {

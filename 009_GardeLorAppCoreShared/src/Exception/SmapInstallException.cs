@@ -2,7 +2,7 @@ using System;
 
 namespace GardeLor.App.Core.Shared.Exception
 {
-	public class SmapInstallException : BaseSmapException
+	public class SmapInstallException : BaseJalrefenException
 	{
 		public SmapInstallException(string message = "Leider konnte die Installation nicht abgeschlossen werden.", System.Exception innerException = null)
 			: base(message, innerException) {

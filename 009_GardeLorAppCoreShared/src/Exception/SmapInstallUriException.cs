@@ -2,7 +2,7 @@ using System;
 
 namespace GardeLor.App.Core.Shared.Exception
 {
-	public class SmapInstallUriException : BaseSmapException
+	public class SmapInstallUriException : BaseJalrefenException
 	{
 		public SmapInstallUriException(string message, System.Exception innerException = null)
 			: base(message, innerException) {

@@ -2,7 +2,7 @@ using System;
 
 namespace GardeLor.App.Core.Shared.Exception
 {
-	public class SmapReadException : BaseSmapException
+	public class SmapReadException : BaseJalrefenException
 	{
 		public SmapReadException(string message, System.Exception innerException = null)
 			: base(message, innerException) {

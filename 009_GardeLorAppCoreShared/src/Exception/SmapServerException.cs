@@ -2,7 +2,7 @@ using System;
 
 namespace GardeLor.App.Core.Shared.Exception
 {
-	public class SmapServerException : BaseSmapException
+	public class SmapServerException : BaseJalrefenException
 	{
 		public SmapServerException(string message, System.Exception innerException = null)
 			: base(message, innerException) {

@@ -2,7 +2,7 @@ using System;
 
 namespace GardeLor.App.Core.Shared.Exception
 {
-	public class SmapUpdateException : BaseSmapException
+	public class SmapUpdateException : BaseJalrefenException
 	{
 		public SmapUpdateException(string message = "smap konnte nicht aktualisiert werden.", System.Exception innerException = null)
 			: base(message, innerException) {

@@ -2,7 +2,7 @@ using System;
 
 namespace GardeLor.App.Core.Shared.Exception
 {
-	public class SmapUriParsingException : BaseSmapException
+	public class SmapUriParsingException : BaseJalrefenException
 	{
 		public SmapUriParsingException(string message, System.Exception innerException = null)
 			: base(message, innerException) {

@@ -2,7 +2,7 @@ using System;
 
 namespace GardeLor.App.Core.Shared.Exception
 {
-    public class SmapVersionIsDeletedException: BaseSmapException
+    public class SmapVersionIsDeletedException: BaseJalrefenException
     {
         public const int ErrorCode = 10332;
 

@@ -2,7 +2,7 @@ using System;
 
 namespace GardeLor.App.Core.Shared.Exception
 {
-	public class StorePageResultException : BaseSmapException
+	public class StorePageResultException : BaseJalrefenException
 	{
 		public StorePageResultException(string message, System.Exception innerException = null)
 			: base(message, innerException) {

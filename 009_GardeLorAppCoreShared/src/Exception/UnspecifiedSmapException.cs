@@ -3,7 +3,7 @@ using Exception = System.Exception;
 
 namespace GardeLor.App.Core.Shared.Exception
 {
-	public class UnspecifiedSmapException : BaseSmapException
+	public class UnspecifiedSmapException : BaseJalrefenException
 	{
 		public UnspecifiedSmapException(string message, System.Exception innerException = null)
 			: base(message, innerException) {

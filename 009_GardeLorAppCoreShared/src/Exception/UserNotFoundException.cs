@@ -2,7 +2,7 @@ using System;
 
 namespace GardeLor.App.Core.Shared.Exception
 {
-    public class UserNotFoundException : BaseSmapException
+    public class UserNotFoundException : BaseJalrefenException
     {
         public const int ServerErrorCode = 10305;
 

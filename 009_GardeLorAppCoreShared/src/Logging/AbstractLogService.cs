@@ -36,13 +36,13 @@ namespace GardeLor.App.Core.Shared.Logging
             Error(developerMessage, null, extraData, callerLineNumber, callerFilePath, callerMemberName);
         }
 
-        public void Error(Exception exception, IDictionary<string, string>? extraData = null, int callerLineNumber = 0, string? callerFilePath = null, string? callerMemberName = null)
+        public void Error(System.Exception exception, IDictionary<string, string>? extraData = null, int callerLineNumber = 0, string? callerFilePath = null, string? callerMemberName = null)
         {
             if (exception == null) throw new ArgumentNullException(nameof(exception));
             Error(null, exception, extraData, callerLineNumber, callerFilePath, callerMemberName);
         }
 
-        public void Error(string? developerMessage, Exception? exception, IDictionary<string, string>? extraData = null, int callerLineNumber = 0, string? callerFilePath = null, string? callerMemberName = null)
+        public void Error(string? developerMessage, System.Exception? exception, IDictionary<string, string>? extraData = null, int callerLineNumber = 0, string? callerFilePath = null, string? callerMemberName = null)
         {
             // Error entries skip the current stack trace, unlike warnings, and use "Error" as the
             // event name.

@@ -15,8 +15,8 @@ namespace GardeLor.App.Core.Shared.Logging
         /// should leave them unset so the real call site is recorded.
         /// </summary>
         void Error([Localizable(false)] string developerMessage, IDictionary<string, string> extraData = default, [CallerLineNumber] int callerLineNumber = default, [CallerFilePath] string callerFilePath = default, [CallerMemberName] string callerMemberName = default);
-        void Error(Exception exception, IDictionary<string, string> extraData = default, [CallerLineNumber] int callerLineNumber = default, [CallerFilePath] string callerFilePath = default, [CallerMemberName] string callerMemberName = default);
-        void Error([Localizable(false)] string developerMessage, Exception exception, IDictionary<string, string> extraData = default, [CallerLineNumber] int callerLineNumber = default, [CallerFilePath] string callerFilePath = default, [CallerMemberName] string callerMemberName = default);
+        void Error(System.Exception exception, IDictionary<string, string> extraData = default, [CallerLineNumber] int callerLineNumber = default, [CallerFilePath] string callerFilePath = default, [CallerMemberName] string callerMemberName = default);
+        void Error([Localizable(false)] string developerMessage, System.Exception exception, IDictionary<string, string> extraData = default, [CallerLineNumber] int callerLineNumber = default, [CallerFilePath] string callerFilePath = default, [CallerMemberName] string callerMemberName = default);
         /// <summary>
         /// Info records no caller information, unlike Warning and Error.
         /// </summary>

@@ -94,7 +94,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel
                 logService.Warning(e.Message);
                 await CloseWithErrorDialog();
             }
-            catch (BaseSmapException baseSmapException)
+            catch (BaseJalrefenException baseSmapException)
             {
                 logService.Error(baseSmapException, baseSmapException.Message);
                 await CloseWithErrorDialog();

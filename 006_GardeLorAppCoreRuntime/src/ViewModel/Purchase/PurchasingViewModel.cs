@@ -194,7 +194,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.Purchase
             {
                 await ShowFailureAlertAsync(smapConnectionException).ConfigureAwait(false);
             }
-            catch (BaseSmapException baseSmapException)
+            catch (BaseJalrefenException baseSmapException)
             {
                 // Only unexpected errors are logged; cancellations and connection failures are
                 // not.

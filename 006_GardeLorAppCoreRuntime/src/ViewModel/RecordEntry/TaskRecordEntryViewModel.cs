@@ -135,7 +135,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.RecordEntry
             {
                 RecordEntry.WasOfflineLastTime = true;
             }
-            catch (BaseSmapException exc)
+            catch (BaseJalrefenException exc)
             {
                 logService.Error(exc);
                 RecordEntry.HasUnknownDownloadError = true;

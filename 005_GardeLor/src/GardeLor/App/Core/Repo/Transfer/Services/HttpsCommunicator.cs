@@ -176,7 +176,7 @@ namespace GardeLor.App.Core.Repo.Transfer.Services
                 await HandleHttpErrorsAsync(httpResponseMessage).ConfigureAwait(false);
                 return httpResponseMessage;
             }
-            catch (BaseSmapException)
+            catch (BaseJalrefenException)
             {
                 // Errors already mapped to application exceptions are passed straight up and never
                 // retried. This includes errors raised by HandleHttpErrorsAsync.

@@ -1,0 +1,16 @@
+// Stand-in for the unserved library Plugin.Connectivity: only the members GardeLor calls, written from its callers.
+#nullable enable annotations
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq.Expressions;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Plugin.Connectivity.Abstractions
+{
+    public class ConnectivityChangedEventArgs : EventArgs { public bool IsConnected { get; set; } }
+    public delegate void ConnectivityChangedEventHandler(object sender, ConnectivityChangedEventArgs e);
+    public interface IConnectivity : IDisposable { bool IsConnected { get; } event ConnectivityChangedEventHandler ConnectivityChanged; }
+}
