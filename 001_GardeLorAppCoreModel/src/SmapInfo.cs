@@ -41,7 +41,7 @@ namespace GardeLor.App.Core.Model
         [JsonIgnore]
         public int LocalTasksCount { get; set; }
         
-        public SmapAsset LogoAsset { get; set; }
+        public JalrefenAsset LogoAsset { get; set; }
         
         public TokenDescriptor ActiveToken { get; set; }
         

@@ -4,7 +4,7 @@ using System;
 
 namespace GardeLor.App.Core.Repo.Storage;
 
-[Service(typeof(ISettings), ServiceBehaviour.Singleton, ServiceScope.InstanceGlobal)]
+[Service(typeof(ISettings), ServiceBehaviour.Singleton, ServiceScope.Every)]
 public class Settings : ISettings
 {
     private readonly ILogService logService;

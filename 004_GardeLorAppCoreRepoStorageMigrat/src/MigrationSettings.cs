@@ -5,7 +5,7 @@ using GardeLor.App.Core.Shared.IoC;
 
 namespace GardeLor.App.Core.Repo.Storage.Migrations
 {
-    [Service(typeof(IMigrationSettings), ServiceBehaviour.Transient, ServiceScope.Application)]
+    [Service(typeof(IMigrationSettings), ServiceBehaviour.NewInstance, ServiceScope.Runtime)]
     public class MigrationSettings : IMigrationSettings
     {
         private const string RuntimeIdKey = "runtime_id";

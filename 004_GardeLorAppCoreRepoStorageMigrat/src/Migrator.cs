@@ -7,7 +7,7 @@ using GardeLor.App.Core.Shared.Logging;
 
 namespace GardeLor.App.Core.Repo.Storage.Migrations
 {
-    [Service(typeof(Migrator), ServiceBehaviour.Transient, ServiceScope.Application)]
+    [Service(typeof(Migrator), ServiceBehaviour.NewInstance, ServiceScope.Runtime)]
     public class Migrator
     {
         private readonly IMigrationSettings migrationSettings;

@@ -8,7 +8,7 @@ namespace GardeLor.App.Core.Services
     /// AlwaysNew scope gives each resolution its own instance, so no state is shared between
     /// callers.
     /// </summary>
-    [Service(typeof(BackupService), ServiceBehaviour.AlwaysNew, ServiceScope.Global)]
+    [Service(typeof(BackupService), ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class BackupService
     {
         private readonly BackupRepo repo;

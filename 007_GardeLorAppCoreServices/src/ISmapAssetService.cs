@@ -17,7 +17,7 @@ namespace GardeLor.App.Core.Services
         /// Only resolves the path of the asset; reading its content is done by the byte-array
         /// method.
         /// </summary>
-        string GetAssetPath(TokenDescriptor token, SmapAsset asset);
-        Task<byte[]> ReadAsByteArrayAsync(TokenDescriptor smapToken, SmapAsset asset);
+        string GetAssetPath(TokenDescriptor token, JalrefenAsset asset);
+        Task<byte[]> ReadAsByteArrayAsync(TokenDescriptor smapToken, JalrefenAsset asset);
     }
 }

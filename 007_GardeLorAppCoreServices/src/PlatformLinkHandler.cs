@@ -20,7 +20,7 @@ namespace GardeLor.App.Core.Services
     /// Registered as a single instance, so IsInstallationInProgress and its event are shared by
     /// every caller that handles a link or scanned code.
     /// </summary>
-    [Service(typeof(IPlatformLinkHandler), ServiceBehaviour.SingleInstance)]
+    [Service(typeof(IPlatformLinkHandler), ServiceBehaviour.Singleton)]
     public class PlatformLinkHandler : IPlatformLinkHandler
     {
         private readonly ITransferManager transferManager;

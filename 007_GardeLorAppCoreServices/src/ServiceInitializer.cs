@@ -9,7 +9,7 @@ using GardeLor.App.Core.Shared.IoC;
 
 namespace GardeLor.App.Core.Services
 {
-    [Service(typeof(ServiceInitializer), ServiceBehaviour.SingleInstance)]
+    [Service(typeof(ServiceInitializer), ServiceBehaviour.Singleton)]
     public class ServiceInitializer
     {
         /// <summary>

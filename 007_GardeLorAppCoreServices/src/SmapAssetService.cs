@@ -22,7 +22,7 @@ namespace GardeLor.App.Core.Services
     /// Registered as an application-wide singleton, so the complexObjects list below is shared by
     /// every caller of ReadComplexObjectsAsync.
     /// </summary>
-    [Service(typeof(ISmapAssetService), ServiceBehaviour.Singleton, ServiceScope.Application)]
+    [Service(typeof(ISmapAssetService), ServiceBehaviour.Singleton, ServiceScope.Runtime)]
     public class SmapAssetService : ISmapAssetService
     {
         private readonly SmapAssetRepo _smapAssetRepo;
@@ -60,7 +60,7 @@ namespace GardeLor.App.Core.Services
             return complexObjects;
         }
 
-        public string GetAssetPath(TokenDescriptor token, SmapAsset asset)
+        public string GetAssetPath(TokenDescriptor token, JalrefenAsset asset)
         {
             if (token is null)
                 throw new ArgumentNullException(nameof(token));
@@ -70,7 +70,7 @@ namespace GardeLor.App.Core.Services
             return _smapAssetRepo.GetSmapAssetFileFullPath(token, asset);
         }
 
-        public async Task<byte[]> ReadAsByteArrayAsync(TokenDescriptor smapToken, SmapAsset asset)
+        public async Task<byte[]> ReadAsByteArrayAsync(TokenDescriptor smapToken, JalrefenAsset asset)
         {
             if (smapToken is null)
                 throw new ArgumentNullException(nameof(smapToken));

@@ -16,7 +16,7 @@ namespace GardeLor.App.Core.Services
 	/// <summary>
 	/// 	The Service for interactions with the UploadCenter
 	/// </summary>
-	[Service(typeof(UploadCenterService), ServiceBehaviour.Singleton, ServiceScope.Application)]
+	[Service(typeof(UploadCenterService), ServiceBehaviour.Singleton, ServiceScope.Runtime)]
 	public class UploadCenterService
 	{
 		private readonly Queue.Scheduler.Queue queue;

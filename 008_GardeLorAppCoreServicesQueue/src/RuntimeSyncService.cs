@@ -20,7 +20,7 @@ namespace GardeLor.App.Core.Services.Queue {
   using GardeLor.App.Core.Shared.IoC;
   using GardeLor.App.Core.Shared.Localization;
 
-  [Service(typeof (IRuntimeSyncService), ServiceBehaviour.Auto, ServiceScope.InstancePerDependency)]
+  [Service(typeof (IRuntimeSyncService), ServiceBehaviour.NewInstance, ServiceScope.Every)]
   public class RuntimeSyncService : IRuntimeSyncService {
     /// <summary>
     /// Static, so syncs are serialised across every instance, even though each resolved instance

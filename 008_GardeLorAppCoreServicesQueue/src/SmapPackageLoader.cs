@@ -14,7 +14,7 @@ namespace GardeLor.App.Core.Services.Queue
     /// <summary>
     /// One instance per token scope, so the injected repos refer to that token's storage.
     /// </summary>
-    [Service(typeof(ISmapPackageLoader), ServiceBehaviour.MultiInstance, ServiceScope.PerTokenOnly)]
+    [Service(typeof(ISmapPackageLoader), ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class SmapPackageLoader : ISmapPackageLoader
     {
         private readonly ITransferManager transferManager;

@@ -11,7 +11,7 @@ using GardeLor.App.Core.Shared.Localization;
 
 namespace GardeLor.App.Core.Services.Queue
 {
-    [Service(typeof(ISystemMessageService), ServiceBehaviour.MultiInstance, ServiceScope.OncePerApplicationLifetime)]
+    [Service(typeof(ISystemMessageService), ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class SystemMessageService : ISystemMessageService
     {
         private readonly ISystemMessageRepo messageRepo;

@@ -11,9 +11,9 @@ using Autofac.Features.Indexed;
 namespace GardeLor.App.Core.Model.BrickModules
 {
     /// <summary>
-    /// InstancePerUse gives each consumer its own factory.
+    /// NewInstance gives each consumer its own factory.
     /// </summary>
-    [Service(typeof(ILogicFactory), ServiceBehaviour.InstancePerUse )]
+    [Service(typeof(ILogicFactory), ServiceBehaviour.NewInstance )]
     public class LogicFactory: ILogicFactory 
     {
         public delegate IValueWatcher ValueWatcherFactory();

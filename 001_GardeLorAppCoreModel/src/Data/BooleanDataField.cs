@@ -8,7 +8,7 @@ namespace GardeLor.App.Core.Model.Data
     /// The registered name "Boolean" must stay equal to GetTypeString so that the factory can
     /// resolve this type from JSON.
     /// </summary>
-    [Service(typeof(IDataField), "Boolean", ServiceBehaviour.Transient, ServiceScope.Data)]
+    [Service(typeof(IDataField), "Boolean", ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class BooleanDataField : AbstractDataField<FieldMetaData, FieldClientMetaData>, ISingleValueField<bool>
     {
         public BooleanDataField(string brickId) : base(brickId)

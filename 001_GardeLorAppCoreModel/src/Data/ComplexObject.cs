@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GardeLor.App.Core.Model.Definition.DataSetBrick;
+using static GardeLor.App.Core.Model.Definition.DataSetBrick;
 
 namespace GardeLor.App.Core.Model.Data
 {

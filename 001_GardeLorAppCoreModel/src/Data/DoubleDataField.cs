@@ -8,7 +8,7 @@ namespace GardeLor.App.Core.Model.Data
     /// Registered as "Number", which matches GetTypeString. Uses metadata that includes a faulty
     /// value. A null Value means there is no answer.
     /// </summary>
-    [Service(typeof(IDataField), "Number", ServiceBehaviour.Transient, ServiceScope.Data)]
+    [Service(typeof(IDataField), "Number", ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class DoubleDataField : AbstractDataField<FieldMetaDataWithFaultyValue, FieldClientMetaData>, ISingleValueField<double?>
     {
         public DoubleDataField(string brickId) : base(brickId)

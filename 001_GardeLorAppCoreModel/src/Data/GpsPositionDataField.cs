@@ -9,7 +9,7 @@ namespace GardeLor.App.Core.Model.Data
     /// Registered as "GpsPosition", which matches GetTypeString. It has no single-value interface;
     /// the position is split into latitude, longitude and timestamp.
     /// </summary>
-    [Service(typeof(IDataField), "GpsPosition", ServiceBehaviour.Transient, ServiceScope.Data)]
+    [Service(typeof(IDataField), "GpsPosition", ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class GpsPositionDataField : AbstractDataField<FieldMetaData, FieldClientMetaData>
     {
         public GpsPositionDataField(string brickId) : base(brickId)

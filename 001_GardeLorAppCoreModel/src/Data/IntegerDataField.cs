@@ -8,7 +8,7 @@ namespace GardeLor.App.Core.Model.Data
     /// Registered as "Integer", which matches GetTypeString. Whole numbers are held as 64-bit long,
     /// and null means there is no answer.
     /// </summary>
-    [Service(typeof(IDataField), "Integer", ServiceBehaviour.Transient, ServiceScope.Data)]
+    [Service(typeof(IDataField), "Integer", ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class IntegerDataField : AbstractDataField<FieldMetaDataWithFaultyValue, FieldClientMetaData>, ISingleValueField<long?>
     {
         public IntegerDataField(string brickId) : base(brickId)

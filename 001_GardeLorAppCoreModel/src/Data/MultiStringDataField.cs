@@ -7,7 +7,7 @@ namespace GardeLor.App.Core.Model.Data
     /// Registered under the key "MultiString", which must match GetTypeString so that the service
     /// key and the written type name agree.
     /// </summary>
-    [Service(typeof(IDataField), "MultiString", ServiceBehaviour.PerInstance, ServiceScope.Dependency)]
+    [Service(typeof(IDataField), "MultiString", ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class MultiStringDataField : AbstractDataField<FieldMetaData, FieldClientMetaData>
     {
         public MultiStringDataField(string brickId) : base(brickId)

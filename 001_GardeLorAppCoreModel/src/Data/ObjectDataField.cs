@@ -6,7 +6,7 @@ namespace GardeLor.App.Core.Model.Data
     /// <summary>
     /// Registered as "Object" with a new instance per resolve, so fields never share state.
     /// </summary>
-    [Service(typeof(IDataField), "Object", ServiceBehaviour.PerInstance, ServiceScope.Dependency)]
+    [Service(typeof(IDataField), "Object", ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class ObjectDataField : AbstractDataField<FieldMetaData, FieldClientMetaData>, ISingleValueField<ComplexObject>
     {
         public ObjectDataField(string brickId) : base(brickId)

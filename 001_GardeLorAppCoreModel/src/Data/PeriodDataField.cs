@@ -8,7 +8,7 @@ namespace GardeLor.App.Core.Model.Data
     /// Uses the metadata type with FaultyValue, so an input that could not be parsed can be kept
     /// next to Value.
     /// </summary>
-    [Service(typeof(IDataField), "Period", ServiceBehaviour.PerInstance, ServiceScope.Dependency)]
+    [Service(typeof(IDataField), "Period", ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class PeriodDataField : AbstractDataField<FieldMetaDataWithFaultyValue, FieldClientMetaData>, ISingleValueField<Period>
     {
         public PeriodDataField(string brickId) : base(brickId)

@@ -6,7 +6,7 @@ namespace GardeLor.App.Core.Model.Data
     /// <summary>
     /// The key "RepeatGroup" must stay equal to the string that GetTypeString returns.
     /// </summary>
-    [Service(typeof(IDataField), "RepeatGroup", ServiceBehaviour.PerInstance, ServiceScope.Dependency)]
+    [Service(typeof(IDataField), "RepeatGroup", ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class RepeatGroupDataField : AbstractDataField<FieldMetaData, FieldClientMetaData>
     {
         public RepeatGroupDataField(string brickId) : base(brickId)

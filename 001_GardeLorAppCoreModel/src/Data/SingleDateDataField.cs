@@ -9,7 +9,7 @@ namespace GardeLor.App.Core.Model.Data
     /// <summary>
     /// The key "SingleDate" must stay equal to the string that GetTypeString returns.
     /// </summary>
-    [Service(typeof(IDataField), "SingleDate", ServiceBehaviour.PerInstance, ServiceScope.Dependency)]
+    [Service(typeof(IDataField), "SingleDate", ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class SingleDateDataField : AbstractDataField<FieldMetaData, FieldClientMetaData>, ISingleValueField<LocalDate>
     {
         public SingleDateDataField(string brickId) : base(brickId)

@@ -9,7 +9,7 @@ namespace GardeLor.App.Core.Model.Data
     /// <summary>
     /// Uses FileFieldMetaData so that the audio length and the original file are kept in Meta.
     /// </summary>
-    [Service(typeof(IDataField), "SingleFile", ServiceBehaviour.PerInstance, ServiceScope.Dependency)]
+    [Service(typeof(IDataField), "SingleFile", ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class SingleFileDataField : AbstractDataField<FileFieldMetaData, FieldClientMetaData>
     {
 		public SingleFileDataField(string brickId) : base(brickId)

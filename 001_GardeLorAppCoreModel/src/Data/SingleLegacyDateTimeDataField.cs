@@ -9,7 +9,7 @@ namespace GardeLor.App.Core.Model.Data
     /// <summary>
     /// This DateTimeField is used by Legacy custom fields created with DateTime.
     /// </summary>
-    [Service(typeof(IDataField), "SingleDateTime", ServiceBehaviour.PerInstance, ServiceScope.Dependency)]
+    [Service(typeof(IDataField), "SingleDateTime", ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class SingleLegacyDateTimeDataField : AbstractDataField<FieldMetaData, FieldClientMetaData>,  ISingleValueField<LocalDateTime>
     {
         /// <summary>

@@ -8,7 +8,7 @@ namespace GardeLor.App.Core.Model.Data
     /// The key "SingleLocalDateTime" keeps this field apart from the legacy "SingleDateTime" field,
     /// though both hold a LocalDateTime.
     /// </summary>
-    [Service(typeof(IDataField), "SingleLocalDateTime", ServiceBehaviour.PerInstance, ServiceScope.Dependency)]
+    [Service(typeof(IDataField), "SingleLocalDateTime", ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class SingleLocalDateTimeDataField : AbstractDataField<FieldMetaData, FieldClientMetaData>, ISingleValueField<LocalDateTime>
     {
         public SingleLocalDateTimeDataField(string brickId) : base(brickId)

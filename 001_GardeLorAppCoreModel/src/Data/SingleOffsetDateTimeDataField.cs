@@ -7,7 +7,7 @@ namespace GardeLor.App.Core.Model.Data
     /// <summary>
     /// The key "SingleOffsetDateTime" must stay equal to the string that GetTypeString returns.
     /// </summary>
-    [Service(typeof(IDataField), "SingleOffsetDateTime", ServiceBehaviour.PerInstance, ServiceScope.Dependency)]
+    [Service(typeof(IDataField), "SingleOffsetDateTime", ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class SingleOffsetDateTimeDataField : AbstractDataField<FieldMetaData, FieldClientMetaData>, ISingleValueField<OffsetDateTime>
     {
         public SingleOffsetDateTimeDataField(string brickId) : base(brickId)

@@ -7,7 +7,7 @@ namespace GardeLor.App.Core.Model.Data
     /// <summary>
     /// Does not implement ISingleValueField, unlike the other single-value fields.
     /// </summary>
-    [Service(typeof(IDataField), "SingleTime", ServiceBehaviour.PerInstance, ServiceScope.Dependency)]
+    [Service(typeof(IDataField), "SingleTime", ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class SingleTimeDataField : AbstractDataField<FieldMetaData, FieldClientMetaData>
     {
         public SingleTimeDataField(string brickId) : base(brickId)

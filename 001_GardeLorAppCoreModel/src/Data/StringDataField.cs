@@ -6,7 +6,7 @@ namespace GardeLor.App.Core.Model.Data
     /// <summary>
     /// Uses the metadata type with FaultyValue, so rejected input can be kept next to Value.
     /// </summary>
-    [Service(typeof(IDataField), "String", ServiceBehaviour.PerInstance, ServiceScope.Dependency)]
+    [Service(typeof(IDataField), "String", ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class StringDataField : AbstractDataField<FieldMetaDataWithFaultyValue, FieldClientMetaData>, ISingleValueField<string>
     {
         public StringDataField(string brickId) : base(brickId)

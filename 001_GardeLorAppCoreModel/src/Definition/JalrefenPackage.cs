@@ -1,7 +1,7 @@
 using System;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using GardeLor.App.Core.Model.JalrefenToken;
+using GardeLor.App.Core.Model.SmapToken;
 using GardeLor.App.Core.Shared.IoC;
 
 namespace GardeLor.App.Core.Model.Definition

@@ -9,13 +9,13 @@ namespace GardeLor.App.Core.Model.SmapToken
     {
         public int OpenTasksCount { get; set; }
         /// <summary>
-        /// Only CanForwardOutside is known; any other key throws.
+        /// Only TaskCreationActivated (the token's task forwarding permission) is known; any other key throws.
         /// </summary>
         public bool HasSmapFeatureActivated(SmapFeatureEnum featureKey)
         {
             switch (featureKey)
             {
-                case SmapFeatureEnum.CanForwardOutside:
+                case SmapFeatureEnum.TaskCreationActivated:
                     // A null permissions object counts as not activated.
                     return this.FeaturePermissions?.Tasks?.CanForward == true;
 

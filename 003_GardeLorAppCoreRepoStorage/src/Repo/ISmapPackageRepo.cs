@@ -18,7 +18,7 @@ namespace GardeLor.App.Core.Repo.Storage.Repo
         /// </summary>
         /// <returns>The SmapPackage task.</returns>
         /// <param name="token">TokenDescriptor.</param>
-        Task<SmapPackage> GetAppDefinitionForTokenAsync(TokenDescriptor token);
+        Task<JalrefenPackage> GetAppDefinitionForTokenAsync(TokenDescriptor token);
 
         /// <summary>
         /// Deletes the SmapPackage based on the given SmapInfo snapshot.
@@ -51,6 +51,6 @@ namespace GardeLor.App.Core.Repo.Storage.Repo
         /// Writes the app to the disk
         /// </summary>
         /// <param name="smapPackageJObject">smap Package as jobject</param>
-        Task<SmapPackage> WriteAsync(JObject smapPackageJObject);
+        Task<JalrefenPackage> WriteAsync(JObject smapPackageJObject);
     }
 }

@@ -9,14 +9,13 @@ using GardeLor.App.Core.Model;
 using GardeLor.App.Core.Model.Definition;
 using GardeLor.App.Core.Model.SmapToken;
 using GardeLor.App.Core.Repo.Storage.Services;
-using GardeLor.App.Core.Shared.DataIntegrity;
 using GardeLor.App.Core.Shared.Ensure;
 using GardeLor.App.Core.Shared.IoC;
 using GardeLor.App.Core.Shared.Logging;
 
 namespace GardeLor.App.Core.Repo.Storage.Repo
 {
-    [Service(typeof(SmapAssetRepo), ServiceBehaviour.Default)]
+    [Service(typeof(SmapAssetRepo), ServiceBehaviour.NewInstance)]
     public class SmapAssetRepo : AbstractIoRepoBase
     {
         public SmapAssetRepo(
@@ -33,7 +32,7 @@ namespace GardeLor.App.Core.Repo.Storage.Repo
         }
 
         public async Task<bool> CheckSmapAssetFileCompleteAndCorrectAsync(
-            TokenDescriptor token, SmapAsset asset)
+            TokenDescriptor token, JalrefenAsset asset)
         {
             Ensure.IsNotNull(token, nameof(token));
             Ensure.IsNotNull(asset, nameof(asset));
@@ -52,7 +51,7 @@ namespace GardeLor.App.Core.Repo.Storage.Repo
             return result;
         }
 
-        public string GetSmapAssetFileFullPath(TokenDescriptor token, SmapAsset asset)
+        public string GetSmapAssetFileFullPath(TokenDescriptor token, JalrefenAsset asset)
         {
             Ensure.IsNotNull(token, nameof(token));
             Ensure.IsNotNull(asset, nameof(asset));

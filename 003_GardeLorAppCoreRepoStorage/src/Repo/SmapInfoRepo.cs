@@ -12,7 +12,7 @@ using GardeLor.App.Core.Shared.Logging;
 
 namespace GardeLor.App.Core.Repo.Storage.Repo
 {
-    [Service(typeof(ISmapInfoRepo), ServiceBehaviour.Default)]
+    [Service(typeof(ISmapInfoRepo), ServiceBehaviour.NewInstance)]
     public class SmapInfoRepo : AbstractIoRepoBase, ISmapInfoRepo
     {
         private readonly object smapInfoListLock;

@@ -17,7 +17,7 @@ using GardeLor.App.Core.Shared.Logging;
 
 namespace GardeLor.App.Core.Repo.Storage.Repo
 {
-    [Service(typeof(ISmapPackageRepo), ServiceBehaviour.Exclusive, ServiceScope.Singleton)]
+    [Service(typeof(ISmapPackageRepo), ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class SmapPackageRepo : AbstractIoRepoBase, ISmapPackageRepo
     {
         public SmapPackageRepo(IMvxFileStore fileStorage, IMvxFileStoreAsync fileStorageAsync, IJSONFileValidator jsonFileValidator, ILogService logService)
@@ -44,7 +44,7 @@ namespace GardeLor.App.Core.Repo.Storage.Repo
             }
         }
 
-        public Task<SmapPackage> GetAppDefinitionForTokenAsync(TokenDescriptor token)
+        public Task<JalrefenPackage> GetAppDefinitionForTokenAsync(TokenDescriptor token)
         {
             if (token == null)
             {
@@ -52,17 +52,17 @@ namespace GardeLor.App.Core.Repo.Storage.Repo
             }
 
             var filePath = StorageFolders.GetSmapDefinitionFile(token);
-            return ReadJsonAsync<SmapPackage>(filePath);
+            return ReadJsonAsync<JalrefenPackage>(filePath);
         }
 
-        public async Task<SmapPackage> WriteAsync(JObject smapPackageJObject)
+        public async Task<JalrefenPackage> WriteAsync(JObject smapPackageJObject)
         {
             if (smapPackageJObject == null)
             {
                 throw new ArgumentNullException(nameof(smapPackageJObject));
             }
 
-            var smapPackage = CustomJsonConverter.ReadFromJObject<SmapPackage>(smapPackageJObject);
+            var smapPackage = CustomJsonConverter.ReadFromJObject<JalrefenPackage>(smapPackageJObject);
             // A package without a token has no version folder to go in, so nothing is written and
             // null is returned.
             if (smapPackage?.Token == null)

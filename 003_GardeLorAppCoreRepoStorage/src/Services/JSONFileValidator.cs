@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 
 namespace GardeLor.App.Core.Repo.Storage.Services;
 
-[Service(typeof(IJSONFileValidator), ServiceBehaviour.Singleton, ServiceScope.InstanceGlobal)]
+[Service(typeof(IJSONFileValidator), ServiceBehaviour.Singleton, ServiceScope.Every)]
 public class JSONFileValidator : IJSONFileValidator
 {
     public async Task<bool> ValidateAsync(string filePath)

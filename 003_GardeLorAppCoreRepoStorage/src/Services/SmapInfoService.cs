@@ -12,7 +12,7 @@ using GardeLor.App.Core.Shared.IoC;
 using GardeLor.App.Core.Shared.Messages;
 
 namespace GardeLor.App.Core.Repo.Storage.Services {
-    [Service(typeof(ISmapInfoService), ServiceBehaviour.ViewModelDependency, ServiceScope.Singleton)]
+    [Service(typeof(ISmapInfoService), ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class SmapInfoService : ISmapInfoService {
         private readonly IMvxMessenger messenger;
         private readonly ISmapInfoRepo smapInfoRepo;
@@ -93,11 +93,11 @@ namespace GardeLor.App.Core.Repo.Storage.Services {
         /// The message carries only the token id and the kind of change. Listeners must look the
         /// record up themselves.
         /// </summary>
-        private void PublishMessage(SmapInfo smapInfo, SmapInfoMessage.SmapInfoChangeEnum smapInfoChange = SmapInfoMessage.SmapInfoChangeEnum.Any) {
+        private void PublishMessage(SmapInfo smapInfo, SmapInfoMessage.SmapInfoChangeEnum smapInfoChange = SmapInfoMessage.SmapInfoChangeEnum.Default) {
             this.messenger.Publish(new SmapInfoMessage(this, smapInfo.TokenId, smapInfoChange));
         }
 
-        private async Task SaveAndPublishMessageAsync(SmapInfo smapInfo, SmapInfoMessage.SmapInfoChangeEnum smapInfoChange = SmapInfoMessage.SmapInfoChangeEnum.Any) {
+        private async Task SaveAndPublishMessageAsync(SmapInfo smapInfo, SmapInfoMessage.SmapInfoChangeEnum smapInfoChange = SmapInfoMessage.SmapInfoChangeEnum.Default) {
             // Saves before publishing, so a listener that reloads the record on the message sees
             // the stored opening time.
             await smapInfoRepo.SaveAsync().ConfigureAwait(false);

@@ -10,7 +10,7 @@ using GardeLor.App.Core.Shared.Logging;
 
 namespace GardeLor.App.Core.Repo.Storage.Migrations.Steps
 {
-    [Service(typeof(IMigrationStep), ServiceBehaviour.Singleton, ServiceScope.Application)]
+    [Service(typeof(IMigrationStep), ServiceBehaviour.Singleton, ServiceScope.Runtime)]
     public class V10DefaultValue2Formula : StorageMigrationStepBase
     {
         public V10DefaultValue2Formula(

@@ -9,7 +9,7 @@ using GardeLor.App.Core.Shared.Logging;
 
 namespace GardeLor.App.Core.Repo.Storage.Migrations.Steps
 {
-    [Service(typeof(IMigrationStep), ServiceBehaviour.Singleton, ServiceScope.Application)]
+    [Service(typeof(IMigrationStep), ServiceBehaviour.Singleton, ServiceScope.Runtime)]
     public class V3PageTypes : StorageMigrationStepBase
     {
         public V3PageTypes(

@@ -9,7 +9,7 @@ using GardeLor.App.Core.Shared.Logging;
 
 namespace GardeLor.App.Core.Repo.Storage.Migrations.Steps
 {
-    [Service(typeof(IMigrationStep), Scope = ServiceScope.Singleton)]
+    [Service(typeof(IMigrationStep), ServiceBehaviour.Singleton)]
     public class V4AssetLastModified : StorageMigrationStepBase
     {
         private enum MigrateResultEnum

@@ -6,7 +6,7 @@ using GardeLor.App.Core.Shared.Logging;
 
 namespace GardeLor.App.Core.Repo.Storage.Migrations.Steps
 {
-    [Service(typeof(IMigrationStep), Scope = ServiceScope.Singleton)]
+    [Service(typeof(IMigrationStep), ServiceBehaviour.Singleton)]
     public class V5GlobalAsset_Empty : StorageMigrationStepBase
     {
         public V5GlobalAsset_Empty(IMvxFileStore fileStorage, IMvxFileStoreAsync fileStorageAsync, ILogService logger) : base(fileStorage, fileStorageAsync, logger)

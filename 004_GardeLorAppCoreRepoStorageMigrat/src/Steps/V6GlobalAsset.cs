@@ -13,7 +13,7 @@ using GardeLor.App.Core.Shared.Security;
 
 namespace GardeLor.App.Core.Repo.Storage.Migrations.Steps
 {
-    [Service(typeof(IMigrationStep), Scope = ServiceScope.Singleton)]
+    [Service(typeof(IMigrationStep), ServiceBehaviour.Singleton)]
     public class V6GlobalAsset : StorageMigrationStepBase
     {
         private enum MigrateResultEnum

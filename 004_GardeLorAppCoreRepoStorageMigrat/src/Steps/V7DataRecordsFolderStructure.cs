@@ -11,7 +11,7 @@ using GardeLor.App.Core.Shared.Logging;
 
 namespace GardeLor.App.Core.Repo.Storage.Migrations.Steps
 {
-    [Service(typeof(IMigrationStep), Scope = ServiceScope.Singleton)]
+    [Service(typeof(IMigrationStep), ServiceBehaviour.Singleton)]
     public class V7DataRecordsFolderStructure : StorageMigrationStepBase
     {
         private enum MigrateResultEnum

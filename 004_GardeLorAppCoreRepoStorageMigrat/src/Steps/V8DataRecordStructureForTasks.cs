@@ -17,7 +17,7 @@ namespace GardeLor.App.Core.Repo.Storage.Migrations.Steps
     /// Migrates each data record folder from draft.json/finished.json to a single record.json,
     /// carrying over upload state and validation errors from queued job files.
     /// </summary>
-    [Service(typeof(IMigrationStep), ServiceBehaviour.SingletonInstance, ServiceScope.Repository)]
+    [Service(typeof(IMigrationStep), ServiceBehaviour.Singleton, ServiceScope.Every)]
     public class V8DataRecordStructureForTasks : StorageMigrationStepBase
     {
         private readonly IMigrationSettings migrationSettings;

@@ -10,7 +10,7 @@ namespace GardeLor.App.Core.Repo.Storage.Migrations.Steps
     /// <summary>
     /// Registered as a step so storage version 9 is reached; it has no data to change.
     /// </summary>
-    [Service(typeof(IMigrationStep), ServiceBehaviour.SingletonInstance, ServiceScope.Repository)]
+    [Service(typeof(IMigrationStep), ServiceBehaviour.Singleton, ServiceScope.Every)]
     public class V9DefaultValue2Formula_Empty : StorageMigrationStepBase
     {
         public V9DefaultValue2Formula_Empty(IMvxFileStore fileStorage, IMvxFileStoreAsync fileStorageAsync, ILogService logger)

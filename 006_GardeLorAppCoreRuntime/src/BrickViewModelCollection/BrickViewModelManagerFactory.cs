@@ -4,7 +4,6 @@ using GardeLor.App.Core.Model.BrickModules;
 using GardeLor.App.Core.Platform.Contract;
 using GardeLor.App.Core.Shared.IoC;
 
-using ServiceLifetime = GardeLor.App.Core.Shared.IoC.ServiceScope;
 
 namespace GardeLor.App.Core.Runtime.BrickViewModelCollection {
 
@@ -12,7 +11,7 @@ namespace GardeLor.App.Core.Runtime.BrickViewModelCollection {
     /// Singleton: it holds only shared services, and each call to Create builds a new manager with
     /// its own state.
     /// </summary>
-    [Service(typeof(IBrickViewModelManagerFactory), ServiceLifetime = ServiceLifetime.Singleton)]
+    [Service(typeof(IBrickViewModelManagerFactory), ServiceBehaviour.Singleton)]
     public class BrickViewModelManagerFactory : IBrickViewModelManagerFactory {
         private readonly BrickViewModelVisibilityContext.BrickSpaceCalculator.IBrickSpaceCalculator brickSpaceCalculator;
         private readonly BrickViewModelVisibilityContext.IBrickViewModelVisibilityContextsBuilder brickViewModelVisibilityContextsBuilder;

@@ -6,7 +6,7 @@ using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
 using GardeLor.App.Core.Runtime.ViewModel;
 using GardeLor.App.Core.Services;
-using GardeLor.App.Core.Shared.Async;
+using GardeLor.App.Core.Shared;
 using GardeLor.App.Core.Shared.IoC;
 using GardeLor.App.Core.Shared.Localization;
 
@@ -15,7 +15,7 @@ namespace GardeLor.App.Core.Runtime.MvxApp
 	/// <summary>
 	/// Startup runs initialization synchronously before the first view model is shown.
 	/// </summary>
-	[Service(typeof(IMvxAppStart), ServiceBehaviour.LifeTimeDependent)]
+	[Service(typeof(IMvxAppStart), ServiceBehaviour.InstancePerLifetimeScope)]
 	public class AppStart : MvxAppStart
 	{
 		private readonly ServiceInitializer serviceInitializer;
@@ -50,7 +50,7 @@ namespace GardeLor.App.Core.Runtime.MvxApp
 
 			// Blocks until initialization completes, so services are running before navigation to
 			// the first page.
-			AsyncHelper.Run(InitAsync());
+			Async.Run(InitAsync());
 
 			return base.ApplicationStartup(hint);
 		}

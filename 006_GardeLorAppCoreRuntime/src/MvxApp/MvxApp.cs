@@ -7,7 +7,7 @@ using NodaTime;
 using Plugin.Connectivity;
 using Plugin.Connectivity.Abstractions;
 using GardeLor.App.Core.Services.Queue.Scheduler;
-using GardeLor.App.Core.Shared.Async;
+using GardeLor.App.Core.Shared;
 using GardeLor.App.Core.Shared.IoC;
 
 namespace GardeLor.App.Core.Runtime.MvxApp
@@ -15,7 +15,7 @@ namespace GardeLor.App.Core.Runtime.MvxApp
 	/// <summary>
 	/// Registers platform singletons and restarts the upload queue whenever connectivity returns.
 	/// </summary>
-	[Service(typeof(MvxApp), ServiceBehaviour.LifeTimeDependent)]
+	[Service(typeof(MvxApp), ServiceBehaviour.InstancePerLifetimeScope)]
 	public class MvxApp : MvvmCross.ViewModels.MvxApplication
 	{
 		public MvxApp()
@@ -37,7 +37,7 @@ namespace GardeLor.App.Core.Runtime.MvxApp
 			}
 
 			// Blocks the event callback until the queue reset finishes.
-			AsyncHelper.Run(Mvx.IoCProvider.Resolve<QueueManager>().ResetQueueAsync());
+			Async.Run(Mvx.IoCProvider.Resolve<QueueManager>().ResetQueueAsync());
 		}
 	}
 }

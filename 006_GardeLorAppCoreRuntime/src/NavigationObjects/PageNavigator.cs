@@ -10,7 +10,7 @@ namespace GardeLor.App.Core.Runtime.NavigationObjects
 	/// <summary>
 	/// Navigation to the list of smaps and to a smap's start page.
 	/// </summary>
-	[Service(typeof(IPageNavigator), ServiceBehaviour.LifeTimeDependent)]
+	[Service(typeof(IPageNavigator), ServiceBehaviour.InstancePerLifetimeScope)]
 	public class PageNavigator : IPageNavigator
 	{
 		private readonly IMvxNavigationService navigationService;

@@ -15,7 +15,7 @@ namespace GardeLor.App.Core.Runtime.ReleaseAnnouncements
 	/// Shows each release note once per installation and remembers which ones the user has already
 	/// seen.
 	/// </summary>
-	[Service(typeof(IReleaseAnnouncementsPresenter), ServiceBehaviour.LifeTimeDependent)]
+	[Service(typeof(IReleaseAnnouncementsPresenter), ServiceBehaviour.InstancePerLifetimeScope)]
 	public class ReleaseAnnouncementsPresenter : IReleaseAnnouncementsPresenter
 	{
 		//--------------------------------------------------------------------------

@@ -24,7 +24,7 @@ namespace GardeLor.App.Core.Runtime.Services
     /// Registered as a singleton, so both cached lists, the invalidation flags and the
     /// AccountsChanged subscription are shared by every caller for the life of the container.
     /// </summary>
-    [Service(typeof(IAvailableSmapsService), Factory, Singleton)]
+    [Service(typeof(IAvailableSmapsService), Singleton)]
     public class AvailableSmapsService : IAvailableSmapsService
     {
         readonly IMvxMessenger messenger;

@@ -22,7 +22,7 @@ namespace GardeLor.App.Core.Runtime.Services
     /// metadata is newer than this client understands, then stores the record, its state and its
     /// attachments. Each instance serves a single record id and token.
     /// </summary>
-    [Service(typeof(IRoamingRecordLoader), ServiceBehaviour.NewInstance, ServiceScope.Singleton)]
+    [Service(typeof(IRoamingRecordLoader), ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class RoamingRecordLoader : IRoamingRecordLoader
     {
         private readonly IDataRecordService dataRecordService;

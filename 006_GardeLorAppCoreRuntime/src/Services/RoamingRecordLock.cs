@@ -16,7 +16,7 @@ namespace GardeLor.App.Core.Runtime.Services
     /// Binds records to this device, or uploads and releases them so another device can take them
     /// over.
     /// </summary>
-    [Service(typeof(IRoamingRecordLock), ServiceBehaviour.Singleton, ServiceScope.Singleton)]
+    [Service(typeof(IRoamingRecordLock), ServiceBehaviour.Singleton, ServiceScope.Every)]
     public class RoamingRecordLock : IRoamingRecordLock
     {
         private readonly IConnectivity connectivity;

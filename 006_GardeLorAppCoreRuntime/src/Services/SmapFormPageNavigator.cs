@@ -7,7 +7,6 @@ using GardeLor.App.Core.Model.SmapToken;
 using GardeLor.App.Core.Runtime.NavigationObjects;
 using GardeLor.App.Core.Runtime.ViewModel;
 using GardeLor.App.Core.Services.Factories;
-using GardeLor.App.Core.Services.Services.Data;
 using GardeLor.App.Core.Services.SmapContext;
 using GardeLor.App.Core.Shared;
 using GardeLor.App.Core.Shared.Contract;
@@ -20,7 +19,7 @@ namespace GardeLor.App.Core.Runtime.Services
 	/// Navigates to the form presenter, either for an existing data record, for a freshly created
 	/// draft, or for a designer preview that has no record.
 	/// </summary>
-	[Service(typeof(ISmapFormPageNavigator), ServiceBehaviour.LifeTimeDependent)]
+	[Service(typeof(ISmapFormPageNavigator), ServiceBehaviour.InstancePerLifetimeScope)]
 	public class SmapFormPageNavigator : ISmapFormPageNavigator
 	{
 		//--------------------------------------------------------------------------

@@ -10,7 +10,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel
     /// Registered as the MvvmCross property change interceptor, so every view model's change
     /// notifications pass through here.
     /// </summary>
-    [Service(typeof(IMvxInpcInterceptor), ServiceBehaviour.SingleCall, ServiceScope.AppScope)]
+    [Service(typeof(IMvxInpcInterceptor), ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class DependsOnInpcInterceptor : IMvxInpcInterceptor
     {
         public MvxInpcInterceptionResult Intercept(IMvxNotifyPropertyChanged sender,

@@ -31,7 +31,7 @@ using GardeLor.App.Core.Shared.Messages;
 
 namespace GardeLor.App.Core.Runtime.ViewModel
 {
-    [Service(typeof(ListOfSmapsViewModel), ServiceBehaviour.RUNTIME, ServiceScope.SESSION)]
+    [Service(typeof(ListOfSmapsViewModel), ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class ListOfSmapsViewModel : BaseViewModel, IContainsDependOnCollection
     {
         private static readonly object smapInfoLockObject = new object();

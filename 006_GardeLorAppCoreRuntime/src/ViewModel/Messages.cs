@@ -4,8 +4,6 @@ using MvvmCross.ViewModels;
 using GardeLor.App.Core.Runtime.ViewModel;
 using GardeLor.App.Core.Services;
 using GardeLor.App.Core.Model;
-using GardeLor.App.Core.Services.Functions;
-using GardeLor.App.Core.Services.SmapBrowser;
 
 #if __MOBILE__
 using MvvmCross.Commands;

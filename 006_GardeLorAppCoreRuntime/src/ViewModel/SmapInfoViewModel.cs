@@ -129,9 +129,9 @@ namespace GardeLor.App.Core.Runtime.ViewModel
         /// </summary>
         public string LogoPath => this.Token is { } && this.LogoAsset is { } ? smapAssetService.GetAssetPath(this.Token, this.LogoAsset) : null;
 
-        public SmapToken.TokenDescriptor Token => smapInfo.ActiveToken;
+        public Model.SmapToken.TokenDescriptor Token => smapInfo.ActiveToken;
 
-        private Model.Definition.SmapAsset LogoAsset => smapInfo.LogoAsset;
+        private Model.Definition.JalrefenAsset LogoAsset => smapInfo.LogoAsset;
 
         public bool IsDeleted => smapInfo.IsDeleted;
 

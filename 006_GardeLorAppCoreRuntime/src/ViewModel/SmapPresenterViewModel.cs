@@ -37,7 +37,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel
 	/// MultipleInstances gives each navigation its own presenter, so several pages can be open at
 	/// once, each with its own state.
 	/// </summary>
-	[Service(typeof(SmapPresenterViewModel), ServiceBehaviour.MultipleInstances)]
+	[Service(typeof(SmapPresenterViewModel), ServiceBehaviour.NewInstance)]
 	public class SmapPresenterViewModel :
 		BaseViewModel<SmapPresenterNavigationObject>,
 		IBrickContainingViewModel

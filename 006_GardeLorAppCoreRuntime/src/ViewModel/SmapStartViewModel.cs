@@ -9,7 +9,6 @@ using MvvmCross.ViewModels;
 using MvvmCross.WeakSubscription;
 using GardeLor.App.Core.Model.Data.DataRecord.RecordEntry;
 using GardeLor.App.Core.Runtime.Attributes.DependsOn;
-using GardeLor.App.Core.Runtime.Messages;
 using GardeLor.App.Core.Runtime.NavigationObjects;
 using GardeLor.App.Core.Runtime.ViewModel.PreviewMode;
 using GardeLor.App.Core.Runtime.ViewModel.RecordEntry;

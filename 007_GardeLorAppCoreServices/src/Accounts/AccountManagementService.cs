@@ -18,7 +18,7 @@ namespace GardeLor.App.Core.Services.Accounts
     /// Registered as a singleton, so the account list and connection-error flag are shared by all
     /// callers in the scope.
     /// </summary>
-    [Service(typeof(IAccountManagementService), ServiceBehaviour.Singleton, ServiceScope.LocalScope)]
+    [Service(typeof(IAccountManagementService), ServiceBehaviour.Singleton, ServiceScope.Every)]
     public class AccountManagementService : IAccountManagementService
     {
         private readonly List<UserLink> accounts;

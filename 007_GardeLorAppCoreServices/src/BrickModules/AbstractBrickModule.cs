@@ -6,7 +6,6 @@ using GardeLor.App.Core.Model;
 using GardeLor.App.Core.Model.BrickModules;
 using GardeLor.App.Core.Model.BrickModules.ModuleDescriptor;
 using GardeLor.App.Core.Model.Definition;
-using GardeLor.App.Core.Model.Service;
 using GardeLor.App.Core.Model.SmapToken;
 
 namespace GardeLor.App.Core.Services.BrickModules

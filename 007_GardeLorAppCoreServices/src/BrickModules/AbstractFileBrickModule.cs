@@ -220,7 +220,7 @@ namespace GardeLor.App.Core.Services.BrickModules
     /// Records, plays, seeks and stops one audio attachment through a shared audio service. Events
     /// from that service are filtered by GetBrickAndIterationIdentifier.
     /// </summary>
-    [Service(typeof(IBrickModule), "AudioRecord", ServiceBehaviour.MultiInstance)]
+    [Service(typeof(IBrickModule), "AudioRecord", ServiceBehaviour.NewInstance)]
     public sealed class AudioRecordBrickModule : AbstractFileBrickModule<AudioRecordBrick>, IDisposable
     {
         private readonly SemaphoreSlim semaphore;
@@ -713,7 +713,7 @@ namespace GardeLor.App.Core.Services.BrickModules
     /// The checkbox always has a value. Without stored data it reads from a field built from the
     /// brick's initial state.
     /// </summary>
-    [Service(typeof(IBrickModule), "Checkbox", ServiceBehaviour.MultiInstance)]
+    [Service(typeof(IBrickModule), "Checkbox", ServiceBehaviour.NewInstance)]
     public class CheckboxBrickModule : AbstractSingleValueBrickModule<CheckboxBrick, BooleanDataField, bool>,
         IValueRetriever<bool?>
     {
@@ -767,7 +767,7 @@ namespace GardeLor.App.Core.Services.BrickModules
     /// Picks one record from a data set. The pick is held in SelectedComplexObject and becomes the
     /// stored value only when accepted.
     /// </summary>
-    [Service(typeof(IBrickModule), "DataRecordSelect", ServiceBehaviour.MultiInstance)]
+    [Service(typeof(IBrickModule), "DataRecordSelect", ServiceBehaviour.NewInstance)]
     public class DataSetBrickModule : AbstractBrickModule<DataSetBrick, ObjectDataField>
     {
         private IValueWatcher<string>? valueWatcher;

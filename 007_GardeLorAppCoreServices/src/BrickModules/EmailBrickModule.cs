@@ -17,7 +17,7 @@ namespace GardeLor.App.Core.Services.BrickModules
     /// Field module for e-mail bricks. Holds the typed text locally and mirrors it into a
     /// StringDataField; a calculation, when active, supplies the value instead.
     /// </summary>
-    [Service(typeof(IBrickModule), "Mail", ServiceBehaviour.Latest)]
+    [Service(typeof(IBrickModule), "Mail", ServiceBehaviour.NewInstance)]
     public class EmailBrickModule : AbstractBrickModule<EmailBrick, StringDataField>, ISingleValueBrickModules<string>, IValueRetriever<string>, ICalculatable<string>
     {
         private string value;

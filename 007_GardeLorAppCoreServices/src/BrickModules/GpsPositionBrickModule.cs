@@ -16,7 +16,7 @@ namespace GardeLor.App.Core.Services.BrickModules
     /// <summary>
     /// Captures one GPS fix on request and stores it rounded, with an optional local timestamp.
     /// </summary>
-    [Service(typeof(IBrickModule), "GpsPosition", ServiceBehaviour.Latest)]
+    [Service(typeof(IBrickModule), "GpsPosition", ServiceBehaviour.NewInstance)]
     public sealed class GpsPositionBrickModule : AbstractBrickModule<GpsPositionBrick, GpsPositionDataField>, IDisposable
     {
         /// <summary>

@@ -4,7 +4,6 @@ using System.Linq;
 using GardeLor.App.Core.Model.BrickModules;
 using GardeLor.App.Core.Model.Data;
 using GardeLor.App.Core.Model.Definition;
-using GardeLor.App.Core.Model.EventArgs;
 using GardeLor.App.Core.Services.Factories;
 using GardeLor.App.Core.Services.Validators;
 using GardeLor.App.Core.Shared;
@@ -17,13 +16,31 @@ namespace GardeLor.App.Core.Services.BrickModules
     /// Container brick that builds child modules for its bricks and adds synthetic static-text
     /// children for its label and description.
     /// </summary>
-    [Service(typeof(IBrickModule), "SimpleGroup", ServiceBehaviour.Latest)]
+    [Service(typeof(IBrickModule), "SimpleGroup", ServiceBehaviour.NewInstance)]
     public sealed class GroupBrickModule : AbstractBrickModule<GroupBrick>, IDisposable, IGroupBrickModule
     {
         private const string groupDescriptionSuffix = ".GroupDescription";
         private const string groupLabelSuffix = ".GroupLabel";
 
         private readonly List<IBrickModule> childModules;
+
+        public GroupBrickModule(
+            GroupBrick groupBrick,
+            IReadOnlyList<IDataField> dataFields,
+            IContainerModule parent,
+            IBrickModuleFactory brickModuleFactory)
+            : base(groupBrick, parent)
+        {
+            if (brickModuleFactory == null)
+            {
+                throw new ArgumentNullException(nameof(brickModuleFactory));
+            }
+
+            childModules = new List<IBrickModule>();
+            IsVirgin = true;
+            CreateChildBrickModules(dataFields, brickModuleFactory);
+            StartListeningToChildChanges();
+        }
 
         private void CreateChildBrickModules(
             IReadOnlyList<IDataField> dataFields,
@@ -66,7 +83,7 @@ namespace GardeLor.App.Core.Services.BrickModules
                 bricksToShow.Insert(0, new StaticTextBrick
                 {
                     BrickId = DescriptionBrickBrickId,
-                    TextLayout = TextLayoutEnum.StaticLayout,
+                    TextLayout = TextLayoutEnum.Information,
                     Label = Brick.Description
                 });
             }
@@ -109,9 +126,9 @@ namespace GardeLor.App.Core.Services.BrickModules
         public IReadOnlyList<IBrickModule> ChildModules => childModules;
         public bool IsVirgin { get; set; }
 
-        public bool DisplayOnOwnPage => Brick.Appearance == GroupBrick.AppearanceEnum.OnOwnPage;
+        public bool DisplayOnOwnPage => Brick.Appearance == GroupBrick.AppearanceEnum.AsPage;
 
-        public bool IsEmphasized => Brick.Appearance == GroupBrick.AppearanceEnum.Emphasized;
+        public bool IsEmphasized => Brick.Appearance == GroupBrick.AppearanceEnum.InlineVisualized;
 
         private void ChildModuleIsActiveChanged(object sender, System.EventArgs eventArgs) => OnIsActiveChanged();
 

@@ -10,7 +10,7 @@ namespace GardeLor.App.Core.Services.BrickModules
     /// Field module for hyperlink bricks; it holds no data field and adds only argument checks to
     /// the base.
     /// </summary>
-    [Service(typeof(IBrickModule), "Hyperlink", ServiceBehaviour.Latest)]
+    [Service(typeof(IBrickModule), "Hyperlink", ServiceBehaviour.NewInstance)]
     public class HyperlinkBrickModule : AbstractBrickModule<HyperlinkBrick>
     {
         public HyperlinkBrickModule(HyperlinkBrick brick, IContainerModule parent)

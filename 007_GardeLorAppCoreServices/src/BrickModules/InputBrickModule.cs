@@ -14,7 +14,7 @@ namespace GardeLor.App.Core.Services.BrickModules
     /// Field module for free-text input. Same model as the e-mail module, but values are stored
     /// without trimming.
     /// </summary>
-    [Service(typeof(IBrickModule), "Input", ServiceBehaviour.Latest)]
+    [Service(typeof(IBrickModule), "Input", ServiceBehaviour.NewInstance)]
     public sealed class InputBrickModule : AbstractBrickModule<InputBrick, StringDataField>, IValueRetriever<string>, ICalculatable<string>
     {
         private string value;

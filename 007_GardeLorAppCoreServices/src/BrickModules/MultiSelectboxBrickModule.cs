@@ -13,7 +13,7 @@ namespace GardeLor.App.Core.Services.BrickModules
     /// <summary>
     /// Field module for multi-select bricks storing the chosen strings.
     /// </summary>
-    [Service(typeof(IBrickModule), "MultiSelect", ServiceBehaviour.Latest)]
+    [Service(typeof(IBrickModule), "MultiSelect", ServiceBehaviour.NewInstance)]
     public class MultiSelectboxBrickModule : AbstractBrickModule<MultiSelectboxBrick, MultiStringDataField>
     {
         private readonly ILogService logService;

@@ -10,7 +10,7 @@ namespace GardeLor.App.Core.Services.BrickModules
     /// Field module for phone-call bricks; it holds no data field and adds only argument checks to
     /// the base.
     /// </summary>
-    [Service(typeof(IBrickModule), "PhoneCall", ServiceBehaviour.Latest)]
+    [Service(typeof(IBrickModule), "PhoneCall", ServiceBehaviour.NewInstance)]
     public class PhoneCallBrickModule : AbstractBrickModule<PhoneCallBrick>
     {
         public PhoneCallBrickModule(PhoneCallBrick brick, IContainerModule parent)

@@ -6,7 +6,7 @@ using GardeLor.App.Core.Shared.IoC;
 
 namespace GardeLor.App.Core.Services.BrickWorker
 {
-	[Service(typeof(IPictureChooserService), ServiceBehaviour.Singleton, ServiceScope.App)]
+	[Service(typeof(IPictureChooserService), ServiceBehaviour.Singleton, ServiceScope.Runtime)]
 	public class PictureChooserService : IPictureChooserService
 	{
 		private IPictureChooser pictureChooser;

@@ -2,22 +2,17 @@ using Newtonsoft.Json;
 using NodaTime;
 using GardeLor.App.Core.Model;
 using GardeLor.App.Core.Model.Data;
-using GardeLor.App.Core.Model.Data.Content.Field;
-using GardeLor.App.Core.Model.Data.Content.Field.SmapProperty;
 using GardeLor.App.Core.Model.Data.DataRecord;
 using GardeLor.App.Core.Model.Data.DataRecord.Error;
-using GardeLor.App.Core.Model.Data.DataRecord.Extra.Location;
 using GardeLor.App.Core.Model.Jobs;
 using GardeLor.App.Core.Model.SmapToken;
-using GardeLor.App.Core.Model.Template.Description;
 using GardeLor.App.Core.Platform.Contract;
 using GardeLor.App.Core.Platform.EventArgs;
 using GardeLor.App.Core.Repo.Storage.Repo.DataRecord;
 using GardeLor.App.Core.Services.Queue.Scheduler;
 using GardeLor.App.Core.Shared;
-using GardeLor.App.Core.Shared.Diagnostics;
 using GardeLor.App.Core.Shared.Exception;
-using GardeLor.App.Core.Shared.Exception.DataValidationException;
+using static GardeLor.App.Core.Shared.Exception.DataValidationException;
 using GardeLor.App.Core.Shared.IoC;
 using GardeLor.App.Core.Shared.Json;
 using GardeLor.App.Core.Shared.Logging;
@@ -31,7 +26,7 @@ namespace GardeLor.App.Core.Services.DataRecords
 {
     using Queue = GardeLor.App.Core.Services.Queue.Scheduler.Queue;
 
-    [GardeLor.App.Core.Shared.IoC.Service(typeof(IDataRecordService), ServiceBehaviour.Singleton, ServiceScope.InScope)]
+    [GardeLor.App.Core.Shared.IoC.Service(typeof(IDataRecordService), ServiceBehaviour.Singleton, ServiceScope.Every)]
     public sealed class DataRecordService : IDataRecordService
     {
         private readonly IDataRecordRepo dataRecordRepo;
@@ -369,7 +364,7 @@ namespace GardeLor.App.Core.Services.DataRecords
         /// <summary>
         /// The preview draft is only returned, never saved, and no listener is told about it.
         /// </summary>
-        public async Task<(Guid id, DataRecord record)> CreateDraftForPreviewSmapAsync(TokenDescriptor token)
+        public async Task<(Guid recordId, DataRecord record)> CreateDraftForPreviewSmapAsync(TokenDescriptor token)
         {
             if (token == null)
             {

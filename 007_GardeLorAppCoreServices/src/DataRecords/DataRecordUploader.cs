@@ -20,7 +20,7 @@ using System.Threading.Tasks;
 
 namespace GardeLor.App.Core.Services.DataRecords
 {
-    [Service(typeof(IDataRecordUploader), ServiceBehaviour.Default, ServiceScope.Singleton)]
+    [Service(typeof(IDataRecordUploader), ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class DataRecordUploader : IDataRecordUploader
     {
         private readonly IRuntimeInitializer runtimeInitializer;

@@ -10,7 +10,7 @@ namespace GardeLor.App.Core.Services.DataRecords
 	/// Keeps one entry cache per token id for the app's lifetime; caches are created on first use
 	/// and never removed.
 	/// </summary>
-	[Service(typeof(IRecordEntryService), ServiceBehaviour.Singleton, ServiceScope.App)]
+	[Service(typeof(IRecordEntryService), ServiceBehaviour.Singleton, ServiceScope.Runtime)]
 	public class RecordEntryService : IRecordEntryService
 	{
 		private readonly RecordEntryCache.Factory factory;

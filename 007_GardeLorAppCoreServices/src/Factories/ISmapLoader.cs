@@ -15,7 +15,7 @@ namespace GardeLor.App.Core.Services.Factories
         /// container resolved for it.
         /// </summary>
         Task<Owned<ISmapModule>> CreateSmapModuleAsync(Guid smapTokenId, Guid? recordId);
-        Task<SmapPackage> GetSmapPackageAsync(TokenDescriptor token);
+        Task<JalrefenPackage> GetSmapPackageAsync(TokenDescriptor token);
         Task<SmapInfo> GetSmapInfoAsync(Guid smapTokenId);
         /// <summary>
         /// Creates an empty draft record for the token and returns its id.

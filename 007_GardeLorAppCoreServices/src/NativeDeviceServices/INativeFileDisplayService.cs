@@ -14,6 +14,6 @@ namespace GardeLor.App.Core.Services.NativeDeviceServices
         /// The creation date is used when the PDF is shown.
         /// </summary>
         Task ShowPdfOnDeviceAsync(DataRecordPdf stream, Instant creationDate);
-        Task ShowFileOnDeviceAsync(string filePath, SmapAsset smapAsset);
+        Task ShowFileOnDeviceAsync(string filePath, JalrefenAsset smapAsset);
     }
 }

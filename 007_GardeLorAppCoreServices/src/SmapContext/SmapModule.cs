@@ -17,7 +17,7 @@ namespace GardeLor.App.Core.Services.SmapContext
     public class SmapModule : MvvmCross.ViewModels.MvxNotifyPropertyChanged, ISmapModule
     {
         public SmapModule(
-            SmapPackage smapPackage,
+            JalrefenPackage smapPackage,
             DataRecord record,
             Guid? recordId,
             SmapDataController.Factory smapDataFactory,
@@ -175,7 +175,7 @@ namespace GardeLor.App.Core.Services.SmapContext
         }
 
         public delegate Owned<ISmapModule> Factory(
-            SmapPackage smapPackage,
+            JalrefenPackage smapPackage,
             DataRecord record = default(DataRecord),
             Guid? recordId = null);
     }

@@ -15,7 +15,7 @@ namespace GardeLor.App.Core.Services.SmapContext
     /// <summary>
     /// Keeps at most one owned form module; a new load replaces and disposes the previous one.
     /// </summary>
-    [Service(typeof(ISmapModuleCache), ServiceBehaviour.PerInvocation)]
+    [Service(typeof(ISmapModuleCache), ServiceBehaviour.NewInstance)]
     public class SmapModuleCache : ISmapModuleCache
     {
         private readonly ISmapLoader smapLoader;

@@ -18,7 +18,7 @@ using GardeLor.App.Core.Shared.MvxPresentationHint;
 
 namespace GardeLor.App.Core.Services.SmapContext
 {
-    [Service(typeof(ISmapUpdateController), ServiceBehaviour.ViewModel)]
+    [Service(typeof(ISmapUpdateController), ServiceBehaviour.NewInstance)]
     public class SmapUpdateController : IDisposable, ISmapUpdateController
     {
         private readonly IUserDialogs                userDialogs;

@@ -33,7 +33,7 @@ namespace GardeLor.App.Core.Services.Queue.JobRunner
 
         /// <summary>
         /// Returns the outcome that ExecuteJobAsync maps onto the job state; exceptions thrown here
-        /// become the Error state.
+        /// become the Failed state.
         /// </summary>
         protected abstract Task<JobResultEnum> DoAsync();
 
@@ -43,12 +43,12 @@ namespace GardeLor.App.Core.Services.Queue.JobRunner
         }
 
         /// <summary>
-        /// Never throws for failures inside DoAsync: every exception ends with the job in Error,
+        /// Never throws for failures inside DoAsync: every exception ends with the job in Failed,
         /// which the queue runner leaves in the queue.
         /// </summary>
         public virtual async Task ExecuteJobAsync()
         {
-            job.State = JobStateEnum.Running;
+            job.State = JobStateEnum.Executing;
 
             try
             {
@@ -57,9 +57,9 @@ namespace GardeLor.App.Core.Services.Queue.JobRunner
                 JobResultEnum result = await DoAsync().ConfigureAwait(false);
                 job.State = result switch
                 {
-                    JobResultEnum.Succeeded => JobStateEnum.Succeeded,
+                    JobResultEnum.Succeeded => JobStateEnum.Finished,
                     JobResultEnum.Retry => JobStateEnum.Retry,
-                    JobResultEnum.Canceled => JobStateEnum.Canceled,
+                    JobResultEnum.Canceled => JobStateEnum.Removed,
                     _ => throw new ArgumentOutOfRangeException()
                 };
 
@@ -108,13 +108,13 @@ namespace GardeLor.App.Core.Services.Queue.JobRunner
 
                 DebugLog("ERROR", ex.ToString());
 
-                job.State = JobStateEnum.Error;
+                job.State = JobStateEnum.Failed;
             }
             catch (Exception ex)
             {
                 ReportExceptionWithJob(ex);
                 
-                job.State = JobStateEnum.Error;
+                job.State = JobStateEnum.Failed;
             }
         }
 

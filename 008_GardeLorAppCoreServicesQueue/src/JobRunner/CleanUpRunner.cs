@@ -20,7 +20,7 @@ namespace GardeLor.App.Core.Services.Queue.JobRunner
     /// <summary>
     /// Per-dependency registration gives each CleanUpJob its own runner instance.
     /// </summary>
-    [Service(typeof(IJobRunner), typeof(CleanUpJob), ServiceBehaviour.PerDependency)]
+    [Service(typeof(IJobRunner), typeof(CleanUpJob), ServiceBehaviour.NewInstance)]
 	public class CleanUpRunner : AbstractJobRunner<CleanUpJob>
 	{
 		private readonly ISmapPackageRepo smapPackageRepo;

@@ -17,7 +17,7 @@ namespace GardeLor.App.Core.Services.Queue.JobRunner
 
     #endregion
 
-	[Service(typeof(IJobRunner), typeof(RecordDeleteJob), ServiceBehaviour.PerDependency)]
+	[Service(typeof(IJobRunner), typeof(RecordDeleteJob), ServiceBehaviour.NewInstance)]
 	public class RecordDeleteJobRunner : AbstractJobRunner<RecordDeleteJob>
     {
         private readonly IDataRecordService dataRecordService;

@@ -10,7 +10,7 @@ using GardeLor.App.Core.Shared.Logging;
 
 namespace GardeLor.App.Core.Services.Queue.JobRunner
 {
-    [Service(typeof(IJobRunner), typeof(RuntimeSyncJob), ServiceBehaviour.PerDependency)]
+    [Service(typeof(IJobRunner), typeof(RuntimeSyncJob), ServiceBehaviour.NewInstance)]
     public class RuntimeSyncJobRunner : AbstractJobRunner<RuntimeSyncJob>
     {
         public RuntimeSyncJobRunner(

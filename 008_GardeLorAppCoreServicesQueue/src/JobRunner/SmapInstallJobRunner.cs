@@ -22,8 +22,8 @@ namespace GardeLor.App.Core.Services.Queue.JobRunner
     /// One shared runner handles both job types; only SmapInstallAndRegisterJob takes the
     /// registration step.
     /// </summary>
-    [Service(typeof(IJobRunner), typeof(SmapInstallJob), ServiceBehaviour.Single)]
-    [Service(typeof(IJobRunner), typeof(SmapInstallAndRegisterJob), ServiceBehaviour.Single)]
+    [Service(typeof(IJobRunner), typeof(SmapInstallJob), ServiceBehaviour.NewInstance)]
+    [Service(typeof(IJobRunner), typeof(SmapInstallAndRegisterJob), ServiceBehaviour.NewInstance)]
     public class SmapInstallJobRunner : AbstractJobRunner<SmapInstallJob>
     {
         private readonly ITransferManager transferManager;

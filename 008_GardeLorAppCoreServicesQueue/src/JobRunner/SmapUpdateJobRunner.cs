@@ -16,7 +16,7 @@ namespace GardeLor.App.Core.Services.Queue.JobRunner
     /// Registered per session as the job runner for SmapUpdateJob, so the container picks this
     /// runner by job type.
     /// </summary>
-    [Service(typeof(IJobRunner), ServiceScope:ServiceScope.Session, Job:typeof(SmapUpdateJob))]
+    [Service(typeof(IJobRunner), typeof(SmapUpdateJob), ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class SmapUpdateJobRunner : AbstractJobRunner<SmapUpdateJob>
     {
         public SmapUpdateJobRunner(

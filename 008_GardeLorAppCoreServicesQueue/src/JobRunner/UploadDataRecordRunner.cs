@@ -18,7 +18,7 @@ namespace GardeLor.App.Core.Services.Queue.JobRunner
     /// <summary>
     /// Registered per session as the runner for UploadDataRecordJob.
     /// </summary>
-    [Service(typeof(IJobRunner), ServiceScope:ServiceScope.Session, Job:typeof(UploadDataRecordJob))]
+    [Service(typeof(IJobRunner), typeof(UploadDataRecordJob), ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class UploadDataRecordRunner : AbstractJobRunner<UploadDataRecordJob>
     {
         private readonly IDataRecordUploader dataRecordUploader;

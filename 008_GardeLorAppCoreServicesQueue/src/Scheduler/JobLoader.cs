@@ -113,7 +113,7 @@ namespace GardeLor.App.Core.Services.Queue.Scheduler
 					return null;
 				}
 			}
-			//Jobs for Unprocessed records
+			//Jobs for unprocessed (Created) records
 			if (record.SendDate == null && (record.SubmissionRequest == null || record.SubmissionRequest.SubmissionCompletedDate != null))
 			{
 				return null;
@@ -123,11 +123,11 @@ namespace GardeLor.App.Core.Services.Queue.Scheduler
 
 		private static UploadDataRecordJob CreateDataSendJobFromState(DataRecordDescriptor dataRecordDescriptor, DataRecordHeader record)
 		{
-			// Validation or send errors put the job straight into the Error state rather than
-			// Unprocessed.
+			// Validation or send errors put the job straight into the Failed state rather than
+			// Created.
 			return new UploadDataRecordJob(dataRecordDescriptor.Token, dataRecordDescriptor.Id)
 			{
-				State = (record.ValidationErrors != null || record.HasSendError) ? JobStateEnum.Error : JobStateEnum.Unprocessed
+				State = (record.ValidationErrors != null || record.HasSendError) ? JobStateEnum.Failed : JobStateEnum.Created
 			};
 		}
 

@@ -79,9 +79,9 @@ namespace GardeLor.App.Core.Services.Queue.Scheduler
 		public async Task RemoveJobAsync(Job job)
 		{
 			if (job == null) throw new ArgumentNullException(nameof(job));
-			// State is set and the handler detached before removal, so the Deleting change raises
+			// State is set and the handler detached before removal, so the Removed change raises
 			// no further messages from this queue.
-			job.State = JobStateEnum.Deleting;
+			job.State = JobStateEnum.Removed;
 			job.JobStateChanged -= JobOnJobStateChanged;
 
 			await EnsureInitializedAsync().ConfigureAwait(false);
@@ -132,7 +132,7 @@ namespace GardeLor.App.Core.Services.Queue.Scheduler
 			lock (jobListLock)
 			{
 				//Check for already existing GardeLorCoreLogic jobs
-				if (!(job is CleanUpJob || job is RuntimeSyncJob) || !jobs.Any(j => j.GetType() == job.GetType() && ((j.State==JobStateEnum.Unprocessed || j.State==JobStateEnum.InProcess))))
+				if (!(job is CleanUpJob || job is RuntimeSyncJob) || !jobs.Any(j => j.GetType() == job.GetType() && ((j.State==JobStateEnum.Created || j.State==JobStateEnum.Executing))))
 				{
 					job.JobStateChanged += JobOnJobStateChanged;
 					jobs.Add(job);

@@ -19,7 +19,7 @@ namespace GardeLor.App.Core.Services.Queue.Scheduler
     /// <summary>
     /// Registered as a single instance so every caller shares one queue loop and one IsActive flag.
     /// </summary>
-    [Service(typeof(IQueueRunner), ServiceBehaviour.SingleInstance)]
+    [Service(typeof(IQueueRunner), ServiceBehaviour.Singleton)]
     public class QueueRunner : IQueueRunner
     {
         private readonly Queue queue;
@@ -74,7 +74,7 @@ namespace GardeLor.App.Core.Services.Queue.Scheduler
 
         private async Task<int> CountWaitingJobsAsync()
         {
-            List<Job> jobs = await queue.GetJobsOfStateAsync(Model.Job.JobStateEnum.Waiting)
+            List<Job> jobs = await queue.GetJobsOfStateAsync(Model.Job.JobStateEnum.Created)
                                         .ConfigureAwait(false);
 
             return jobs.Count;
@@ -90,7 +90,7 @@ namespace GardeLor.App.Core.Services.Queue.Scheduler
 
             while (isOnline)
             {
-                List<Job> waitingJobs = await queue.GetJobsOfStateAsync(Model.Job.JobStateEnum.Waiting)
+                List<Job> waitingJobs = await queue.GetJobsOfStateAsync(Model.Job.JobStateEnum.Created)
                                                    .ConfigureAwait(false);
 
                 if (!waitingJobs.Any()) break;
@@ -99,21 +99,21 @@ namespace GardeLor.App.Core.Services.Queue.Scheduler
 
                 foreach (Job job in waitingJobs)
                 {
-                    // The state is set to Running before the runner starts, so a job already
-                    // marked Running is skipped here and only its resulting state is handled
+                    // The state is set to Executing before the runner starts, so a job already
+                    // marked Executing is skipped here and only its resulting state is handled
                     // below.
-                    if (job.State != Model.Job.JobStateEnum.Running)
+                    if (job.State != Model.Job.JobStateEnum.Executing)
                     {
-                        job.State = Model.Job.JobStateEnum.Running;
+                        job.State = Model.Job.JobStateEnum.Executing;
                         await GetJobRunner(job).ExecuteJobAsync().ConfigureAwait(false);
                     }
 
                     switch (job.State)
                     {
-                        case Model.Job.JobStateEnum.Succeeded:
-                        case Model.Job.JobStateEnum.Canceled:
-                            // Only Succeeded and Canceled jobs leave the queue; Error jobs stay
-                            // there and are never picked again, since only Waiting jobs are read.
+                        case Model.Job.JobStateEnum.Finished:
+                        case Model.Job.JobStateEnum.Removed:
+                            // Only Finished and cancelled (Removed) jobs leave the queue; Failed jobs stay
+                            // there and are never picked again, since only Created jobs are read.
                             await queue.RemoveJobAsync(job).ConfigureAwait(false);
                             break;
 
@@ -125,7 +125,7 @@ namespace GardeLor.App.Core.Services.Queue.Scheduler
                     }
                 }
 
-                // Retry jobs go back to Waiting only while the loop continues, so a retry
+                // Retry jobs go back to Created only while the loop continues, so a retry
                 // requested in this pass is not re-run until the next RunJobsAsync.
                 if (isOnline)
                     await ResetRetryJobStatesAsync().ConfigureAwait(false);
@@ -172,7 +172,7 @@ namespace GardeLor.App.Core.Services.Queue.Scheduler
             foreach (Job job in await queue.GetJobsOfStateAsync(Model.Job.JobStateEnum.Retry)
                                            .ConfigureAwait(false))
             {
-                job.State = Model.Job.JobStateEnum.Waiting;
+                job.State = Model.Job.JobStateEnum.Created;
             }
         }
     }

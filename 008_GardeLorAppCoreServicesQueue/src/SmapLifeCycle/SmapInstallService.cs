@@ -17,7 +17,7 @@ namespace GardeLor.App.Core.Services.Queue.SmapLifeCycle
     /// Registered as one shared instance for the application, so every queued install job reports
     /// state changes to this same handler.
     /// </summary>
-    [Service(typeof(ISmapInstallService), ServiceBehaviour.Shared, ServiceScope.Application)]
+    [Service(typeof(ISmapInstallService), ServiceBehaviour.Singleton, ServiceScope.Runtime)]
     public class SmapInstallService : ISmapInstallService
     {
         private readonly ISmapInfoService smapInfoService;
@@ -103,13 +103,13 @@ namespace GardeLor.App.Core.Services.Queue.SmapLifeCycle
 
             switch (args.JobState)
             {
-                case Core.Model.Job.JobStateEnum.Running:
+                case Core.Model.Job.JobStateEnum.Executing:
                     // Starting or restarting a job clears the item's previous errors, so a retry
                     // begins with no errors recorded.
                     await this.smapLifecycleManager.ResetErrorsAsync(smapChangeJob.TokenId).ConfigureAwait(false);
                     break;
 
-                case Core.Model.Job.JobStateEnum.Error:
+                case Core.Model.Job.JobStateEnum.Failed:
                     // An error already recorded for the item is kept, so the generic unknown error
                     // only fills in when nothing more specific was set.
                     var smapInfo1 = await this.smapInfoService.GetAsync(smapChangeJob.TokenId).ConfigureAwait(false);
@@ -119,7 +119,7 @@ namespace GardeLor.App.Core.Services.Queue.SmapLifeCycle
                     await this.smapLifecycleManager.SetErrorAsync(smapChangeJob.TokenId, new UnknownSmapError()).ConfigureAwait(false);
                     break;
 
-                case Core.Model.Job.JobStateEnum.Offline:
+                case Core.Model.Job.JobStateEnum.Retry:
                     // An existing error is kept here as well; the no-connection error is recorded
                     // only when the item has none.
                     var smapInfo2 = await this.smapInfoService.GetAsync(smapChangeJob.TokenId).ConfigureAwait(false);
@@ -131,13 +131,13 @@ namespace GardeLor.App.Core.Services.Queue.SmapLifeCycle
 
                 case Core.Model.Job.JobStateEnum.Finished:
                     // Unsubscribing once finished releases the job from this long-lived service;
-                    // the handler is not removed on Error or Offline, so those states can still be
+                    // the handler is not removed on Failed or Retry, so those states can still be
                     // followed by later events.
                     smapChangeJob.JobStateChanged -= this.InstallJobStateChanged;
                     break;
                 
-                case Core.Model.Job.JobStateEnum.Queued:
-                case Core.Model.Job.JobStateEnum.Offline2:
+                case Core.Model.Job.JobStateEnum.Created:
+                case Core.Model.Job.JobStateEnum.Removed:
                     break;
                 
                 default:

@@ -1,5 +1,5 @@
 using GardeLor.App.Core.Model.Data.DataRecord;
-using GardeLor.App.Core.Model.JalrefenToken;
+using GardeLor.App.Core.Model.SmapToken;
 using GardeLor.App.Core.Shared;
 using GardeLor.App.Core.Shared.IoC;
 using System.Threading.Tasks;

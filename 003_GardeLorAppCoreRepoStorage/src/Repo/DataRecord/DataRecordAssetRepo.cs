@@ -18,7 +18,7 @@ namespace GardeLor.App.Core.Repo.Storage.Repo.DataRecord
     /// Registered as a single global instance, so every caller shares one repo and the per-file
     /// locking it takes in SaveAssetFileAsync.
     /// </summary>
-    [Service(typeof(IDataRecordAssetRepo), ServiceBehaviour.SingleInstance, ServiceScope.Global)]
+    [Service(typeof(IDataRecordAssetRepo), ServiceBehaviour.Singleton, ServiceScope.Every)]
     public class DataRecordAssetRepo : AbstractIoRepoBase, IDataRecordAssetRepo
     {
         public DataRecordAssetRepo(IMvxFileStore fileStorage, IMvxFileStoreAsync fileStorageAsync, IJSONFileValidator jsonFileValidator, ILogService logService) : base(fileStorage, fileStorageAsync, jsonFileValidator, logService)

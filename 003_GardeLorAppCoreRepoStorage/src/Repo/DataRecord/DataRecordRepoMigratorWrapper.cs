@@ -15,7 +15,7 @@ namespace GardeLor.App.Core.Repo.Storage.Repo.DataRecord
     /// Registered as IDataRecordRepo, so callers of that interface get records already migrated on
     /// load.
     /// </summary>
-    [Service(typeof(IDataRecordRepo), ServiceBehaviour.SingleInstance, ServiceScope.Global)]
+    [Service(typeof(IDataRecordRepo), ServiceBehaviour.Singleton, ServiceScope.Every)]
     public class DataRecordRepoMigratorWrapper : IDataRecordRepo
     {
         private readonly ICurrentDataRecordMigrator currentDataRecordMigrator;

@@ -13,7 +13,7 @@ namespace GardeLor.App.Core.Repo.Storage.Repo.DataRecord
     /// Registered as a shared singleton, so it must hold no per-call state; all inputs arrive
     /// through GenerateAsync.
     /// </summary>
-    [ServiceAttribute(typeof(IDataRecordTitleGenerator), ServiceBehaviour.Singleton, ServiceScope.Shared)]
+    [ServiceAttribute(typeof(IDataRecordTitleGenerator), ServiceBehaviour.Singleton, ServiceScope.Every)]
     public class DataRecordTitleGenerator : IDataRecordTitleGenerator
     {
         /// <summary>

@@ -11,7 +11,7 @@ using GardeLor.App.Core.Services.BrickModules;
 using GardeLor.App.Core.Shared.IoC;
 
 namespace GardeLor.App.Core.Runtime.BrickViewModelCollection.BrickViewModelVisibilityContext {
-    [Service(typeof(IBrickViewModelVisibilityContextsBuilder), ServiceLifetime = ServiceScope.Singleton)]
+    [Service(typeof(IBrickViewModelVisibilityContextsBuilder), ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class BrickViewModelVisibilityContextsBuilder : IBrickViewModelVisibilityContextsBuilder {
         private readonly IBrickViewModelFactory brickViewModelFactory;
 

@@ -3,7 +3,7 @@ using System.Linq;
 using GardeLor.App.Core.Runtime.ViewModel.BrickViewModel;
 using GardeLor.App.Core.Model.BrickModules;
 using GardeLor.App.Core.Services.BrickModules;
-using GardeLor.App.Core.Services.JalrefenContext;
+using GardeLor.App.Core.Services.SmapContext;
 
 namespace GardeLor.App.Core.Runtime.BrickViewModelCollection.BrickViewModelVisibilityContext
 {

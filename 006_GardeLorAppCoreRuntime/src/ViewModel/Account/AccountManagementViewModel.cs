@@ -25,7 +25,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.Account
     /// Registered as a single instance, so the account list and subscriptions are shared by every
     /// navigation to this page.
     /// </summary>
-    [Service(typeof(AccountManagementViewModel), ServiceBehaviour.SingleInstance)]
+    [Service(typeof(AccountManagementViewModel), ServiceBehaviour.Singleton)]
     public class AccountManagementViewModel : BaseViewModel, IContainsDependOnCollection
     {
         private readonly IAccountManagementService accountManagementService;
@@ -248,7 +248,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.Account
             {
                 await ShowToManyDevicesRegisteredAlertAsync(email);
             }
-            catch (JalrefenConnectionException e)
+            catch (SmapConnectionException e)
             {
                 await ShowFailureAlertAsync(email);
             }

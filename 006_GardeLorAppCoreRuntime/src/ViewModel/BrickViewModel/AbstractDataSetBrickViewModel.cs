@@ -1,7 +1,6 @@
 using System;
 using Acr.UserDialogs;
 using MvvmCross.Navigation;
-using GardeLor.App.Core.Runtime.ViewModel.Base;
 using GardeLor.App.Core.Services.BrickModules;
 using GardeLor.App.Core.Services.SmapContext;
 using GardeLor.App.Core.Shared.Logging;

@@ -3,7 +3,6 @@ using GardeLor.App.Core.Shared.IoC;
 using JetBrains.Annotations;
 using GardeLor.App.Core.Model.Data;
 using GardeLor.App.Core.Model.Definition;
-using GardeLor.App.Core.Model.Definition.DataFields;
 
 namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel
 {

@@ -18,7 +18,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel
     /// Registered under the key "Attachment" as a new instance per resolve, so every attachment
     /// brick gets its own view model and commands.
     /// </summary>
-    [Service(typeof(IIdentifiedBrickViewModel), "Attachment", ServiceBehaviour.Default, ServiceScope.InstancePerDependency)]
+    [Service(typeof(IIdentifiedBrickViewModel), "Attachment", ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class AttachmentBrickViewModel : AbstractBrickViewModel<AttachmentBrickModule, AttachmentBrick>
     {
         private readonly IUserDialogs _userDialogs;

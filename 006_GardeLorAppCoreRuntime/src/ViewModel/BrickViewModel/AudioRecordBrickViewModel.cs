@@ -1,7 +1,6 @@
 using MvvmCross.Navigation;
 using NodaTime;
 using GardeLor.App.Core.Model.BrickModules.ModuleDescriptor;
-using GardeLor.App.Core.Runtime.BrickModules;
 using GardeLor.App.Core.Services.BrickModules;
 using GardeLor.App.Core.Shared;
 using GardeLor.App.Core.Shared.Command;
@@ -10,14 +9,13 @@ using GardeLor.App.Core.Shared.Localization;
 using System.Threading.Tasks;
 using JetBrains.Annotations;
 using GardeLor.App.Core.Model.Definition;
-using GardeLor.App.Core.Model.Definition.DataFields;
 
 namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel
 {
     /// <summary>
     /// Registered under the key "AudioRecord" as a new instance per resolve.
     /// </summary>
-    [Service(typeof(IIdentifiedBrickViewModel), "AudioRecord", ServiceBehaviour.Default, ServiceScope.InstancePerDependency)]
+    [Service(typeof(IIdentifiedBrickViewModel), "AudioRecord", ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class AudioRecordBrickViewModel : AbstractFileViewModel<AudioRecordBrickModule, AudioRecordBrick>
     {
         private readonly IDateTimeZoneProvider _dateTimeZoneProvider;

@@ -1,6 +1,5 @@
 using System;
 using GardeLor.App.Core.Model.Definition;
-using GardeLor.App.Core.Runtime.ViewModel.Base;
 using GardeLor.App.Core.Services.BrickModules;
 using GardeLor.App.Core.Shared.IoC;
 

@@ -11,7 +11,7 @@ using GardeLor.App.Core.Shared.IoC;
 
 namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel
 {
-    [Service(typeof(DataSetBrickSearchService), ServiceBehaviour.Singelton)]
+    [Service(typeof(DataSetBrickSearchService), ServiceBehaviour.Singleton)]
     public class DataSetBrickSearchService
     {
         // Fields

@@ -18,7 +18,7 @@ using GardeLor.App.Core.Shared.Logging;
 
 namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel
 {
-    [Service(typeof(DataSetBrickSearchViewModel), ServiceBehaviour.Transient)]
+    [Service(typeof(DataSetBrickSearchViewModel), ServiceBehaviour.NewInstance)]
     public class DataSetBrickSearchViewModel : AbstractDataSetBrickViewModel
     {
         // Constants

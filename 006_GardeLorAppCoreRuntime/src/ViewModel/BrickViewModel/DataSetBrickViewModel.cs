@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
-using GardeLor.App.Core.Core.Runtime.Control.ViewModel.BrickViewModel;
 using GardeLor.App.Core.Model.BrickModules.ModuleDescriptor;
 using GardeLor.App.Core.Model.Definition;
 using GardeLor.App.Core.Runtime.Services;

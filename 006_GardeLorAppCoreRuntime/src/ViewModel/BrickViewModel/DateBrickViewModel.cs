@@ -3,8 +3,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using NodaTime;
-using GardeLor.App.Core.Control.Runtime.ViewModel.BrickViewModel;
-using GardeLor.App.Core.Core.Runtime.Control.ViewModel.BrickViewModel;
 using GardeLor.App.Core.Model.Definition;
 using GardeLor.App.Core.Runtime.Attributes.DependsOn;
 using GardeLor.App.Core.Runtime.Services;

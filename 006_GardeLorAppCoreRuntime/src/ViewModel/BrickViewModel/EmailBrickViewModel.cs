@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using Acr.UserDialogs;
 using MvvmCross.Commands;
-using GardeLor.App.Core.Control.Runtime.ViewModel.BrickViewModel;
-using GardeLor.App.Core.Core.Runtime.Control.ViewModel.BrickViewModel;
 using GardeLor.App.Core.Model.Definition;
 using GardeLor.App.Core.Runtime.Attributes.DependsOn;
 using GardeLor.App.Core.Runtime.Services;

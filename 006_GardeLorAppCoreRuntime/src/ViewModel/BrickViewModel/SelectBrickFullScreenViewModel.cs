@@ -17,7 +17,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel
     /// Separate instance per resolution, shown full-screen for a select list reached by navigating
     /// with a module descriptor; the module itself arrives later through BrickModuleLoaded.
     /// </summary>
-    [Service(typeof(SelectBrickFullScreenViewModel), ServiceBehaviour.MultipleInstances, ServiceScope.SingleObjectGraph)]
+    [Service(typeof(SelectBrickFullScreenViewModel), ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class SelectBrickFullScreenViewModel: AbstractBrickDetailViewModel<SelectboxBrickModule>
     {
         #region Private Fields

@@ -1,3 +1,4 @@
+using GardeLor.App.Core.Model;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -19,7 +20,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel
     /// Inline select field; when there are more than InlineViewMaxEntriesCount choices, the
     /// full-screen view is used instead.
     /// </summary>
-    [Service(typeof(IIdentifiedBrickViewModel), ModuleType.Select, ServiceBehaviour.MultipleInstances, ServiceScope.SingleObjectGraph)]
+    [Service(typeof(IIdentifiedBrickViewModel), BrickModuleTypes.Select, ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class SelectBrickViewModel: AbstractSingleValueBrickViewModel<SelectboxBrickModule, SelectboxBrick, string>
     {
         #region Constructor

@@ -1,3 +1,4 @@
+using GardeLor.App.Core.Model;
 using System;
 using GardeLor.App.Core.Model.Definition;
 using GardeLor.App.Core.Services.BrickModules;
@@ -8,7 +9,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel
     /// <summary>
     /// Display-only field with no value; the appearance enum decides how the line is drawn.
     /// </summary>
-    [Service(typeof(IIdentifiedBrickViewModel), ModuleType.Separator, ServiceBehaviour.MultipleInstances, ServiceScope.SingleObjectGraph)]
+    [Service(typeof(IIdentifiedBrickViewModel), BrickModuleTypes.Separator, ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class SeparatorBrickViewModel: AbstractBrickViewModel<SeparatorBrickModule, SeparatorBrick>
     {
         public SeparatorBrickViewModel(SeparatorBrickModule brickModule) : base(brickModule)

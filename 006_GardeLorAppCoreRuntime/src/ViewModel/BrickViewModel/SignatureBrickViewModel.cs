@@ -1,3 +1,4 @@
+using GardeLor.App.Core.Model;
 using System;
 using System.Threading.Tasks;
 using MvvmCross.Navigation;
@@ -14,7 +15,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel
     /// Inline signature field; capture, viewing and reset happen on separate screens opened with
     /// the module's descriptor.
     /// </summary>
-    [Service(typeof(IIdentifiedBrickViewModel), ModuleType.Signature, ServiceBehaviour.MultipleInstances, ServiceScope.SingleObjectGraph)]
+    [Service(typeof(IIdentifiedBrickViewModel), BrickModuleTypes.Signature, ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class SignatureBrickViewModel: AbstractFileViewModel<SignatureBrickModule, SignatureBrick>
     {
         #region Constructor

@@ -15,7 +15,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel
     /// <summary>
     /// Detail view for a stored signature; it uses the image detail base but has no drawing view.
     /// </summary>
-    [Service(typeof(SignatureDetailViewModel), ServiceBehaviour.MultipleInstances, ServiceScope.SingleObjectGraph)]
+    [Service(typeof(SignatureDetailViewModel), ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class SignatureDetailViewModel: AbstractImageDetailViewModel<SignatureBrickModule>
     {
         public SignatureDetailViewModel(IMvxNavigationService navigationService,

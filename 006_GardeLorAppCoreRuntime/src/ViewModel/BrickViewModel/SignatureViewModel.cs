@@ -18,7 +18,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel
     /// Capture screen for a signature; back navigation can be taken over by the view through
     /// GoBackAction.
     /// </summary>
-    [Service(typeof(SignatureViewModel), ServiceBehaviour.MultipleInstances, ServiceScope.SingleObjectGraph)]
+    [Service(typeof(SignatureViewModel), ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class SignatureViewModel: AbstractBrickDetailViewModel<SignatureBrickModule>, IHasGoBackAction
     {
         #region Private Fields

@@ -1,3 +1,4 @@
+using GardeLor.App.Core.Model;
 using System.Threading.Tasks;
 using MvvmCross.Navigation;
 using GardeLor.App.Core.Model.BrickModules.ModuleDescriptor;
@@ -12,7 +13,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel
     /// <summary>
     /// Inline sketch field; it opens an editor or a viewer with the module's descriptor.
     /// </summary>
-    [Service(typeof(IIdentifiedBrickViewModel), ModuleType.Sketch, ServiceBehaviour.MultipleInstances, ServiceScope.SingleObjectGraph)]
+    [Service(typeof(IIdentifiedBrickViewModel), BrickModuleTypes.Sketch, ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class SketchBrickViewModel: AbstractFileViewModel<SketchBrickModule, SketchBrick>
     {
         #region Constructor

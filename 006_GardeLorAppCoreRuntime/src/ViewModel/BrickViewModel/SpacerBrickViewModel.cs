@@ -2,6 +2,7 @@ using MvvmCross.ViewModels;
 using GardeLor.App.Core.Model.Definition;
 using GardeLor.App.Core.Runtime.Attributes.DependsOn;
 using GardeLor.App.Core.Runtime.BrickViewModelCollection.BrickViewModelVisibilityContext;
+using BrickSpaceCalculator = GardeLor.App.Core.Runtime.BrickViewModelCollection.BrickViewModelVisibilityContext.BrickSpaceCalculator;
 using GardeLor.App.Core.Services.BrickModules;
 using GardeLor.App.Core.Services.SmapContext;
 using GardeLor.App.Core.Shared.IoC;

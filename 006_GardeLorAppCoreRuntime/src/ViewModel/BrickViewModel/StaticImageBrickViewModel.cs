@@ -4,7 +4,6 @@ using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using GardeLor.App.Core.Model.BrickModules.ModuleDescriptor;
 using GardeLor.App.Core.Model.Definition;
-using GardeLor.App.Core.Runtime.Extension;
 using GardeLor.App.Core.Services.BrickModules;
 using GardeLor.App.Core.Services.SmapContext;
 using GardeLor.App.Core.Shared;

@@ -22,7 +22,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.Installation
     /// Installation screen: scanning install QR codes, listing user and demo forms, and reloading
     /// or clearing both lists as the network comes and goes.
     /// </summary>
-    [Service(typeof(InstallationViewModel), ServiceScope.ViewModel)]
+    [Service(typeof(InstallationViewModel), ServiceBehaviour.NewInstance)]
     public class InstallationViewModel : BaseViewModel, IContainsDependOnCollection
     {
         private readonly IBarcodeScannerService barcodeScannerService;

@@ -19,7 +19,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.Installation
     /// Lists the signed-in user's installable forms and reloads whenever the service reports that
     /// they changed.
     /// </summary>
-    [Service(typeof(IUserSmapsListViewModel), ServiceScope.ViewModel)]
+    [Service(typeof(IUserSmapsListViewModel), ServiceBehaviour.NewInstance)]
     public class UserSmapsListViewModel : AbstractSmapsListViewModel, IUserSmapsListViewModel
     {
         private readonly IMvxNavigationService navigationService;

@@ -8,7 +8,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.PreviewMode
     /// This is a text-only page; every string comes from the localized resources and it does no
     /// other work.
     /// </summary>
-    [Service(typeof(PreviewModeDetailViewModel), ServiceBehaviour.MultiInstance, ServiceScope.InstancePerDependency)]
+    [Service(typeof(PreviewModeDetailViewModel), ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class PreviewModeDetailViewModel : MvxViewModel
     {
         /// <summary>

@@ -9,7 +9,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.PreviewMode
     /// It is registered as a singleton and holds only the navigation service, with no
     /// per-connection state.
     /// </summary>
-    [Service(typeof(IPreviewModeViewModelFactory), ServiceBehaviour.Singleton, ServiceScope.InstancePerDependency)]
+    [Service(typeof(IPreviewModeViewModelFactory), ServiceBehaviour.Singleton, ServiceScope.Every)]
     public class PreviewModeViewModelFactory : IPreviewModeViewModelFactory
     {
         private readonly IMvxNavigationService navigationService;

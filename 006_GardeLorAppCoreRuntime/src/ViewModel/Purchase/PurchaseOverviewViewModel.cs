@@ -14,7 +14,7 @@ using GardeLor.App.Core.Shared.Localization;
 
 namespace GardeLor.App.Core.Runtime.ViewModel.Purchase
 {
-    [Service(typeof(PurchaseOverviewViewModel), ServiceBehaviour.MultiInstance, ServiceScope.InstancePerDependency)]
+    [Service(typeof(PurchaseOverviewViewModel), ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class PurchaseOverviewViewModel : AbstractPurchaseViewModel
     {
         private readonly IUserDialogs userDialogs;

@@ -14,7 +14,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.Purchase
     /// A new instance is created on each resolve, so the product and email load again every time
     /// the screen opens.
     /// </summary>
-    [Service(typeof(PurchaseSummeryViewModel), ServiceBehaviour.MultiInstance, ServiceScope.InstancePerDependency)]
+    [Service(typeof(PurchaseSummeryViewModel), ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class PurchaseSummeryViewModel : AbstractPurchaseViewModel
     {
         private PurchaseProductInformation? purchaseProductInformation;

@@ -26,7 +26,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.Purchase
     /// A new instance is created on each resolve; IContainsDependOnCollection lets
     /// DependsOn(Accounts) respond to changes in the collection.
     /// </summary>
-    [Service(typeof(PurchasingViewModel), ServiceBehaviour.MultiInstance, ServiceScope.InstancePerDependency)]
+    [Service(typeof(PurchasingViewModel), ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class PurchasingViewModel : AbstractPurchaseViewModel, IContainsDependOnCollection
     {
         private readonly IAccountManagementService accountManagementService;

@@ -21,7 +21,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.RecordEntry
 	/// <summary>
 	/// Transient scope means a new view model is made for each record entry.
 	/// </summary>
-	[Service(typeof(FailedRecordEntryViewModel), Shared.IoC.ServiceBehaviour.DistinctPerContruction, ServiceScope.Transient)]
+	[Service(typeof(FailedRecordEntryViewModel), Shared.IoC.ServiceBehaviour.NewInstance, ServiceScope.Every)]
 	public class FailedRecordEntryViewModel : RecordEntryViewModel
 	{
 		private AsyncCommand restartTransmissionCommand;

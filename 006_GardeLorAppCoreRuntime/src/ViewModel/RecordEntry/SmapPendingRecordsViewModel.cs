@@ -11,7 +11,7 @@ using GardeLor.App.Core.Model.Data.DataRecord.RecordEntry;
 using GardeLor.App.Core.Services;
 using GardeLor.App.Core.Services.DataRecords;
 using GardeLor.App.Core.Services.Queue.JobRunner;
-using GardeLor.App.Core.Shared.Annotations;
+using JetBrains.Annotations;
 using GardeLor.App.Core.Shared.Command;
 using GardeLor.App.Core.Shared.IoC;
 using GardeLor.App.Core.Shared.Localization;

@@ -10,7 +10,7 @@ using GardeLor.App.Core.Platform.Contract;
 using GardeLor.App.Core.Runtime.Services;
 using GardeLor.App.Core.Services.Factories;
 using GardeLor.App.Core.Shared;
-using GardeLor.App.Core.Shared.Annotations;
+using JetBrains.Annotations;
 using GardeLor.App.Core.Shared.IoC;
 using GardeLor.App.Core.Shared.Localization;
 using GardeLor.App.Core.Shared.Logging;

@@ -99,7 +99,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.RecordTransmissionChooser
     /// <summary>
     /// One instance per login session builds a fresh chooser for each finished record.
     /// </summary>
-    [Service(typeof(RecordTransmissionChooserViewModelFactory), ServiceBehaviour.SingleInstance, ServiceScope.LoginSession)]
+    [Service(typeof(RecordTransmissionChooserViewModelFactory), ServiceBehaviour.Singleton, ServiceScope.Every)]
     public class RecordTransmissionChooserViewModelFactory
     {
         private readonly IMvxNavigationService navigationService;

@@ -12,7 +12,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.Smap
     /// Single instance holding at most one loaded form; the owned wrapper lets the cache dispose
     /// the view model and its dependencies together.
     /// </summary>
-    [Service(typeof(IExistingSmapViewModelCache), ServiceBehaviour.SingleInstance)]
+    [Service(typeof(IExistingSmapViewModelCache), ServiceBehaviour.Singleton)]
     public class ExistingSmapViewModelCache : IExistingSmapViewModelCache
     {
         private readonly ISmapLoader smapLoader;

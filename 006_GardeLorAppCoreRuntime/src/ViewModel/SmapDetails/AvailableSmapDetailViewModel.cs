@@ -15,7 +15,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.SmapDetails
     /// Separated registration gives each navigation its own instance, so smapId and the error
     /// subscription belong to one detail screen.
     /// </summary>
-    [Service(typeof(AvailableSmapDetailViewModel), ServiceBehaviour.Separated, ServiceScope.ActiveSmap)]
+    [Service(typeof(AvailableSmapDetailViewModel), ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class AvailableSmapDetailViewModel
         : BaseViewModel<Guid>, ISmapDetailsViewModel
     {

@@ -5,7 +5,6 @@ using Acr.UserDialogs;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
 using GardeLor.App.Core.Runtime.NavigationObjects;
-using GardeLor.App.Core.Runtime.ViewModel.Base;
 using GardeLor.App.Core.Runtime.ViewModel.PreviewMode;
 using GardeLor.App.Core.Runtime.ViewModel.Smap;
 using GardeLor.App.Core.Shared;
@@ -18,7 +17,7 @@ using GardeLor.App.Core.Runtime.ViewModel.SmapDetails;
 
 namespace GardeLor.App.Core.Runtime.ViewModel.SmapDetails
 {
-    [Service(typeof(ExistingSmapDetailsViewModel), ServiceBehaviour.Separated, ServiceScope.ActiveSmap)]
+    [Service(typeof(ExistingSmapDetailsViewModel), ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class ExistingSmapDetailsViewModel :
         BaseViewModel<SmapNavigationObject>, ISmapDetailsViewModel, IHaveSmapMenuViewModel
     {

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using GardeLor.App.Core.Model.JalrefenToken;
+using GardeLor.App.Core.Model.SmapToken;
 using GardeLor.App.Core.Platform.Contract;
 using GardeLor.App.Core.Repo.Storage;
 using GardeLor.App.Core.Shared;
@@ -10,7 +10,7 @@ using GardeLor.App.Core.Shared.IoC;
 
 namespace GardeLor.App.Core.Runtime.ViewModel.TaskSubmission
 {
-    [Service(typeof(IDataRecordInspector), ServiceBehaviour.SingleInstance)]
+    [Service(typeof(IDataRecordInspector), ServiceBehaviour.Singleton)]
     public class DataRecordInspector : IDataRecordInspector
     {
         private readonly IDataRecordService dataRecordService;

@@ -9,7 +9,6 @@ using GardeLor.App.Core.Shared;
 using GardeLor.App.Core.Shared.Command;
 using GardeLor.App.Core.Shared.Ensure;
 using GardeLor.App.Core.Shared.Localization;
-using GardeLor.App.Core.Shared.WeakEvent;
 
 namespace GardeLor.App.Core.Runtime.ViewModel.TaskSubmission
 {

@@ -1,20 +1,19 @@
 using System;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
+using GardeLor.App.Core.Shared;
 using GardeLor.App.Core.Model;
 using GardeLor.App.Core.Platform.Contract;
-using GardeLor.App.Core.Repo.Storage.Model.ClientData.CachedRemoteData;
 using GardeLor.App.Core.Repo.Storage.Repo;
 using GardeLor.App.Core.Repo.Transfer.Services;
 using GardeLor.App.Core.Shared.Exception;
-using GardeLor.App.Core.Shared.WeakEvent;
 using System.Collections.Generic;
 using GardeLor.App.Core.Shared.Ensure;
 using GardeLor.App.Core.Shared.IoC;
 
 namespace GardeLor.App.Core.Runtime.ViewModel.TaskSubmission
 {
-    [Service(typeof(ITaskRecipientsService), ServiceBehaviour.SingleInstance)]
+    [Service(typeof(ITaskRecipientsService), ServiceBehaviour.Singleton)]
     public class TaskRecipientsService : ITaskRecipientsService
     {
         private readonly ITransferManager transferManager;
@@ -43,8 +42,8 @@ namespace GardeLor.App.Core.Runtime.ViewModel.TaskSubmission
                 // InsufficientPermissionsException, which is how lack of permission is reported.
                 await taskRecipientsRepo.DeleteAsync(tokenId).ConfigureAwait(false);
             }
-            catch (Exception exception) when (exception is JalrefenConnectionException
-                                              || exception is JalrefenServerException)
+            catch (Exception exception) when (exception is SmapConnectionException
+                                              || exception is SmapServerException)
             {
                 // For best UX, do not display the error.
             }

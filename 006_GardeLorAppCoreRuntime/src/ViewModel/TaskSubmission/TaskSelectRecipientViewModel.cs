@@ -21,7 +21,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.TaskSubmission
     /// Picker listing recipients' e-mails, filtered by a search term; closes returning the chosen
     /// recipient, or nothing when cancelled or unavailable.
     /// </summary>
-    [Service(typeof(TaskSelectRecipientViewModel), ServiceBehaviour.PerDependency)]
+    [Service(typeof(TaskSelectRecipientViewModel), ServiceBehaviour.NewInstance)]
     public class TaskSelectRecipientViewModel : BaseViewModel<Guid, TaskRecipient>,
         IContainsDependOnCollection
     {

@@ -9,7 +9,7 @@ using GardeLor.App.Core.Services.DataRecords;
 using GardeLor.App.Core.Shared.Exception;
 
 namespace GardeLor.App.Core.Runtime.ViewModel.TaskSubmission {
-    [Service(typeof(ITaskSubmissionInitializer), ServiceBehaviour.New, ServiceScope.Session)]
+    [Service(typeof(ITaskSubmissionInitializer), ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class TaskSubmissionInitializer : ITaskSubmissionInitializer {
         private readonly ILogService logService;
         private readonly IRecordEntryService recordEntryService;

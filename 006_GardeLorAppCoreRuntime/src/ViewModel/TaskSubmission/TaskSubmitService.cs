@@ -7,7 +7,7 @@ using GardeLor.App.Core.Platform.Contract;
 
 namespace GardeLor.App.Core.Runtime.ViewModel.TaskSubmission {
 
-    [Service(typeof(ITaskSubmitService), ServiceBehaviour.New, ServiceScope.Session)]
+    [Service(typeof(ITaskSubmitService), ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class TaskSubmitService : ITaskSubmitService {
         private readonly IDataRecordService dataRecordService;
 

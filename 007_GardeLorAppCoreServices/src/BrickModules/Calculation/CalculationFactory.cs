@@ -6,7 +6,7 @@ namespace GardeLor.App.Core.Services.BrickModules.Calculation
     /// <summary>
     /// A new factory per dependency; it only passes the logic factory through to each calculation.
     /// </summary>
-    [Service(typeof(CalculationFactory), ServiceBehaviour.InstancePerDependency, ServiceScope.Dependency)]
+    [Service(typeof(CalculationFactory), ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class CalculationFactory
     {
         private readonly ILogicFactory logicFactory;

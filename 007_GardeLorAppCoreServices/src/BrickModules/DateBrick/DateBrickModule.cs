@@ -13,7 +13,7 @@ namespace GardeLor.App.Core.Services.BrickModules.DateBrick
     /// Date field module covering date-only, time-only and date-time modes, chosen by the brick's
     /// date mode.
     /// </summary>
-    [Service(typeof(IBrickModule), "Date", ServiceBehaviour.Normal, ServiceScope.Dependency)]
+    [Service(typeof(IBrickModule), "Date", ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class DateBrickModule : AbstractBrickModule<Model.Definition.DateBrick, IDataField>, IValueRetriever<AnyDateTime>,
         IValueRetriever<LocalDateTime?>, IValueRetriever<LocalDate?>, IValueRetriever<LocalTime?>
     {

@@ -12,6 +12,6 @@ namespace GardeLor.App.Core.Services.BrickModules.DateBrick
         /// Either part of the returned tuple is null when the field holds no such value.
         /// </summary>
         IDataField CreateDataField();
-        (LocalTime?, LocalDate?) ReadFromDataField(IDataField dataField);
+        (LocalTime? Time, LocalDate? Date) ReadFromDataField(IDataField dataField);
     }
 }

@@ -15,7 +15,7 @@ namespace GardeLor.App.Core.Services.BrickModules.NumberBrick
     /// result, and writes the data field after each change.
     /// </summary>
     [System.Diagnostics.DebuggerDisplay("{Brick.BrickId} - {Brick.Label} : {DisplayValue}")]
-    [Service(typeof(IBrickModule), "Number", ServiceBehaviour.Normal, ServiceScope.Dependency)]
+    [Service(typeof(IBrickModule), "Number", ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class NumberBrickModule : AbstractBrickModule<Model.Definition.NumberBrick, IDataField>,
         IValueRetriever<double?>, ICalculatable<double?>
     {

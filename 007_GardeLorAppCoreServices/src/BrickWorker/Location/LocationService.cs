@@ -22,7 +22,7 @@ namespace GardeLor.App.Core.Services.BrickWorker.Location
 		}
 	}
 
-	[Service(typeof(ILocationService), ServiceBehaviour.Singleton, ServiceScope.App)]
+	[Service(typeof(ILocationService), ServiceBehaviour.Singleton, ServiceScope.Runtime)]
 	public class LocationService : ILocationService
 	{
 		private static readonly Comparer<MvxGeoLocation> mvxGeoLocationComparer = Comparer<MvxGeoLocation>.Create(CompareMvxGeoLocationAccuracy);

@@ -8,7 +8,7 @@ using GardeLor.App.Core.Shared.IoC;
 
 namespace GardeLor.App.Core.Services.BrickWorker.Location
 {
-	[Service(typeof(ILocationWatcherConnection), ServiceBehaviour.Singleton, ServiceScope.App)]
+	[Service(typeof(ILocationWatcherConnection), ServiceBehaviour.Singleton, ServiceScope.Runtime)]
 	public sealed class LocationWatcherConnection : ILocationWatcherConnection, IDisposable
 	{
 		static readonly MvxLocationOptions MvxLocationOptions = new MvxLocationOptions { Accuracy = MvxLocationAccuracy.Fine, MovementThresholdInM = 1 };

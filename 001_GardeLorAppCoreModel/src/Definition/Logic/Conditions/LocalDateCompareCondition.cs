@@ -2,7 +2,6 @@ using System.Diagnostics.CodeAnalysis;
 using GardeLor.App.Core.Model.BrickModules;
 using GardeLor.App.Core.Model.Definition.Logic.Values;
 using GardeLor.App.Core.Shared.Ensure;
-using GardeLor.App.Core.Shared.Extensions;
 
 namespace GardeLor.App.Core.Model.Definition.Logic.Conditions
 {

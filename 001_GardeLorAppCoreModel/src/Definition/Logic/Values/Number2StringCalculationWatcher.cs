@@ -6,7 +6,6 @@ using System;
 using System.Globalization;
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
-using Autofac.Core;
 using GardeLor.App.Core.Shared.Ensure;
 
 namespace GardeLor.App.Core.Model.Definition.Logic.Values

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using NodaTime;
 using GardeLor.App.Core.Model.BrickModules;
-using GardeLor.App.Core.Model.Definition.Logic.Exceptions;
 using GardeLor.App.Core.Model.Definition.Logic.Values.Period2NumberCalculations;
 using GardeLor.App.Core.Shared;
 using GardeLor.App.Core.Shared.Ensure;
@@ -83,9 +82,10 @@ namespace GardeLor.App.Core.Model.Definition.Logic.Values
             calculation = calculations[periodCalculation.Op];
             switch (periodCalculation.Op)
             {
-                case Period2NumberCalculation.OperationEnum.Months:
-                case Period2NumberCalculation.OperationEnum.Years:
-                case Period2NumberCalculation.OperationEnum.Milliseconds:
+                case Period2NumberCalculation.OperationEnum.TotalDays:
+                case Period2NumberCalculation.OperationEnum.TotalHours:
+                case Period2NumberCalculation.OperationEnum.TotalMinutes:
+                case Period2NumberCalculation.OperationEnum.TotalSeconds:
                 case Period2NumberCalculation.OperationEnum.Seconds:
                 case Period2NumberCalculation.OperationEnum.Minutes:
                 case Period2NumberCalculation.OperationEnum.Hours:

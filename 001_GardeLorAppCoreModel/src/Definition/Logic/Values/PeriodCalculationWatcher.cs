@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using NodaTime;
 using GardeLor.App.Core.Model.BrickModules;
-using GardeLor.App.Core.Model.Definition.Logic.Exceptions;
 using GardeLor.App.Core.Model.Definition.Logic.Values.PeriodCalculations;
 using GardeLor.App.Core.Shared;
 using GardeLor.App.Core.Shared.Ensure;

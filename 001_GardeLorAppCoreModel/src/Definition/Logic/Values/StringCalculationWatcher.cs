@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Autofac.Core.Registration;
 using GardeLor.App.Core.Model.BrickModules;
-using GardeLor.App.Core.Model.Definition.Logic.Exceptions;
 using GardeLor.App.Core.Model.Definition.Logic.Values.StringCalculations;
 using GardeLor.App.Core.Shared.Ensure;
 

@@ -9,7 +9,7 @@ namespace GardeLor.App.Core.Runtime.BrickViewModelCollection.BrickViewModelVisib
     /// <summary>
     /// One instance serves the whole container, so the combination list is read once and shared.
     /// </summary>
-    [Service(typeof(IBrickSpaceCalculator), ServiceBehaviour.Default, ServiceScope.SingleInstance)]
+    [Service(typeof(IBrickSpaceCalculator), ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class BrickSpaceCalculator : IBrickSpaceCalculator
     {
         private readonly IReadOnlyList<IBrickCombination> brickCombinations;

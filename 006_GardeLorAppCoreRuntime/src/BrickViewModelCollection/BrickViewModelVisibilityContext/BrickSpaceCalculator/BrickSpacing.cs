@@ -8,7 +8,7 @@ namespace GardeLor.App.Core.Runtime.BrickViewModelCollection.BrickViewModelVisib
     /// MultiInstance is passed to the Service attribute, so this does not register a shared single
     /// instance.
     /// </summary>
-    [Service(typeof(IBrickSpacing), ServiceBehaviour.MultiInstance)]
+    [Service(typeof(IBrickSpacing), ServiceBehaviour.NewInstance)]
     public class BrickSpacing : IBrickSpacing
     {
         /// <summary>

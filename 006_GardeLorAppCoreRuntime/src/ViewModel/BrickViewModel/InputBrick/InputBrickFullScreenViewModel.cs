@@ -5,15 +5,12 @@ using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using GardeLor.App.Core.Model.Data;
 using GardeLor.App.Core.Runtime.Attributes.DependsOn;
-using GardeLor.App.Core.Runtime.ViewModel.CommonViewModel.OrientationViewModel;
 using GardeLor.App.Core.Services.BrickModules;
 using GardeLor.App.Core.Services.SmapContext;
 using GardeLor.App.Core.Shared;
 using GardeLor.App.Core.Shared.Command;
 using GardeLor.App.Core.Shared.IoC;
 using GardeLor.App.Core.Shared.Logging;
-using GardeLor.App.Core.Shared.Notification;
-using GardeLor.App.Core.Shared.Notification.Color;
 
 namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel.InputBrick
 {
@@ -94,7 +91,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel.InputBrick
       }
     }
 
-    public Services.BrickModules.InputBrickModule.Selection CurrentSelection
+    public global::GardeLor.App.Core.Services.BrickModules.InputBrickModule.Selection CurrentSelection
     {
       get => BrickModule?.CurrentSelection;
       set

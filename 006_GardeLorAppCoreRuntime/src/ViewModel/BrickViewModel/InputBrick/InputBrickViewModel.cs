@@ -12,7 +12,6 @@ using GardeLor.App.Core.Shared;
 using GardeLor.App.Core.Shared.Command;
 using GardeLor.App.Core.Shared.IoC;
 using GardeLor.App.Core.Shared.Localization;
-using GardeLor.App.Core.Shared.Services.Navigation;
 
 namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel.InputBrick
 {
@@ -21,13 +20,13 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel.InputBrick
   /// full-screen editor.
   /// </summary>
   [Service(typeof(IIdentifiedBrickViewModel), "Input")]
-  public sealed class InputBrickViewModel : AbstractCalculableBrickViewModel<Services.BrickModules.InputBrickModule, Model.Definition.InputBrick, string>
+  public sealed class InputBrickViewModel : AbstractCalculableBrickViewModel<global::GardeLor.App.Core.Services.BrickModules.InputBrickModule, Model.Definition.InputBrick, string>
   {
     private readonly IMvxNavigationService navigationService;
 
     private AsyncCommand openFullScreenCommand;
 
-    public InputBrickViewModel(Services.BrickModules.InputBrickModule brickModule, IUserDialogs userDialogs, IMvxNavigationService navigationService)
+    public InputBrickViewModel(global::GardeLor.App.Core.Services.BrickModules.InputBrickModule brickModule, IUserDialogs userDialogs, IMvxNavigationService navigationService)
         : base(brickModule, userDialogs)
     {
       if (brickModule == null)

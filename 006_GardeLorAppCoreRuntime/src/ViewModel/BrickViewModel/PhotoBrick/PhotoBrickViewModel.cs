@@ -8,8 +8,6 @@ using GardeLor.App.Core.Shared.Command;
 using GardeLor.App.Core.Shared.IoC;
 using GardeLor.App.Core.Shared.Localization;
 using GardeLor.App.Core.Shared.Logging;
-using GardeLor.App.Core.Shared.Services.Message;
-using GardeLor.App.Core.Shared.Services.Navigation;
 
 namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel.PhotoBrick
 {
@@ -18,7 +16,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel.PhotoBrick
   /// "Photo".
   /// </summary>
   [Service(typeof(IIdentifiedBrickViewModel), "Photo")]
-  public class PhotoBrickViewModel : AbstractFileViewModel<Services.BrickModules.PhotoBrickModule, Model.Definition.PhotoBrick>
+  public class PhotoBrickViewModel : AbstractFileViewModel<global::GardeLor.App.Core.Services.BrickModules.PhotoBrickModule, Model.Definition.PhotoBrick>
   {
     private readonly IMvxNavigationService navigationService;
 
@@ -27,7 +25,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel.PhotoBrick
     private AsyncCommand openPhotoViewerCommand;
     private AsyncCommand openPhotoDrawingViewCommand;
 
-    public PhotoBrickViewModel(Services.BrickModules.PhotoBrickModule brickModule, IMvxNavigationService navigationService) : base(brickModule)
+    public PhotoBrickViewModel(global::GardeLor.App.Core.Services.BrickModules.PhotoBrickModule brickModule, IMvxNavigationService navigationService) : base(brickModule)
     {
       if (brickModule == null)
         throw new ArgumentNullException(nameof(brickModule));

@@ -4,15 +4,11 @@ using System.Threading.Tasks;
 using Acr.UserDialogs;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
-using GardeLor.App.Core.Runtime.Services.ImageLoader;
-using GardeLor.App.Core.Runtime.ViewModel.CommonViewModel.OrientationViewModel;
 using GardeLor.App.Core.Services.BrickModules;
 using GardeLor.App.Core.Services.SmapContext;
 using GardeLor.App.Core.Shared;
 using GardeLor.App.Core.Shared.IoC;
 using GardeLor.App.Core.Shared.Logging;
-using GardeLor.App.Core.Shared.Notification;
-using GardeLor.App.Core.Shared.Notification.Color;
 
 namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel.PhotoBrick
 {

@@ -51,7 +51,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.Smap.SmapDefinition
     /// One instance per form package scope, so all pages of one package share the same navigation
     /// service and module cache.
     /// </summary>
-    [Service(typeof(SmapPagesViewModelSource), ServiceBehaviour.SingleInstance, ServiceScope.Smap)]
+    [Service(typeof(SmapPagesViewModelSource), ServiceBehaviour.Singleton, ServiceScope.Every)]
     public class SmapPagesViewModelSource
     {
         private readonly ISmapLoader smapLoader;
@@ -95,7 +95,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.Smap.SmapDefinition
         /// <summary>
         /// A package without a page list yields an empty SmapPagesViewModel rather than failing.
         /// </summary>
-        private SmapPagesViewModel CreateSmapPagesViewModel(Model.Definition.SmapPackage smapPackage)
+        private SmapPagesViewModel CreateSmapPagesViewModel(Model.Definition.JalrefenPackage smapPackage)
         {
             var token = smapPackage.Token;
             var pageVMs = smapPackage.Definition.Pages?.Select(page => ConvertToSmapPageInfoViewModel(page, token))

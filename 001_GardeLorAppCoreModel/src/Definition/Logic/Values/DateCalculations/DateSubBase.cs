@@ -15,7 +15,7 @@ public abstract class DateSubBase : IDateCalculation
     PeriodUnits units)
   {
     // The result is minuend minus subtrahend, so a later subtrahend gives a negative period.
-    return subtrahend.ValueType == typeof (LocalDate) ? Period.Between((LocalDate) subtrahend.Value, minuend, units & PeriodUnits.YearMonthAndDay) : null;
+    return subtrahend.ValueType == typeof (LocalDate) ? Period.Between((LocalDate) subtrahend.Value, minuend, units & PeriodUnits.YearMonthDay) : null;
   }
 
   protected static Period? SubtractFromTime(

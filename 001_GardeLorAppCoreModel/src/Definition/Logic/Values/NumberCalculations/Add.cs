@@ -5,7 +5,7 @@ using GardeLor.App.Core.Shared.IoC;
 
 namespace GardeLor.App.Core.Model.Definition.Logic.Values.NumberCalculations;
 
-[Service(typeof (INumberCalculation), (object) NumberCalculation.OperationEnum.Add, ServiceBehaviour.RequestNew)]
+[Service(typeof (INumberCalculation), (object) NumberCalculation.OperationEnum.Add, ServiceBehaviour.NewInstance)]
 public class Add : INumberCalculation
 {
   /// <summary>

@@ -7,7 +7,7 @@ using GardeLor.App.Core.Shared.IoC;
 
 namespace GardeLor.App.Core.Model.Definition.Logic.Values.NumberCalculations;
 
-[Service(typeof (INumberCalculation), (object) NumberCalculation.OperationEnum.Div, ServiceBehaviour.RequestNew)]
+[Service(typeof (INumberCalculation), (object) NumberCalculation.OperationEnum.Div, ServiceBehaviour.NewInstance)]
 public class Div : INumberCalculation
 {
   public double? Calculate(double?[] values)

@@ -3,7 +3,7 @@ using GardeLor.App.Core.Shared.IoC;
 
 namespace GardeLor.App.Core.Model.Definition.Logic.Values.NumberCalculations;
 
-[Service(typeof (INumberCalculation), (object) NumberCalculation.OperationEnum.MRoundUp, ServiceBehaviour.RequestNew)]
+[Service(typeof (INumberCalculation), (object) NumberCalculation.OperationEnum.MRoundUp, ServiceBehaviour.NewInstance)]
 public class MRoundUp : AbstractRound
 {
   public override double? Calculate(double?[] values)

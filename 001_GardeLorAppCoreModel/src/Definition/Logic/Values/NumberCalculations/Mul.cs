@@ -5,7 +5,7 @@ using GardeLor.App.Core.Shared.IoC;
 
 namespace GardeLor.App.Core.Model.Definition.Logic.Values.NumberCalculations;
 
-[Service(typeof (INumberCalculation), (object) NumberCalculation.OperationEnum.Mul, ServiceBehaviour.RequestNew)]
+[Service(typeof (INumberCalculation), (object) NumberCalculation.OperationEnum.Mul, ServiceBehaviour.NewInstance)]
 public class Mul : INumberCalculation
 {
   public double? Calculate(double?[] values)

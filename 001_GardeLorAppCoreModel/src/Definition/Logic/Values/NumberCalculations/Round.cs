@@ -3,7 +3,7 @@ using GardeLor.App.Core.Shared.IoC;
 
 namespace GardeLor.App.Core.Model.Definition.Logic.Values.NumberCalculations;
 
-[Service(typeof (INumberCalculation), (object) NumberCalculation.OperationEnum.Round, ServiceBehaviour.RequestNew)]
+[Service(typeof (INumberCalculation), (object) NumberCalculation.OperationEnum.Round, ServiceBehaviour.NewInstance)]
 public class Round : AbstractRound
 {
   public override double? Calculate(double?[] values)

@@ -5,7 +5,7 @@ using GardeLor.App.Core.Shared.IoC;
 
 namespace GardeLor.App.Core.Model.Definition.Logic.Values.NumberCalculations;
 
-[Service(typeof (INumberCalculation), (object) NumberCalculation.OperationEnum.Sum, ServiceBehaviour.RequestNew)]
+[Service(typeof (INumberCalculation), (object) NumberCalculation.OperationEnum.Sum, ServiceBehaviour.NewInstance)]
 public class Sum : INumberCalculation
 {
   public double? Calculate(double?[] values)

@@ -2,7 +2,7 @@ using GardeLor.App.Core.Shared.IoC;
 
 namespace GardeLor.App.Core.Model.Definition.Logic.Values.Period2NumberCalculations;
 
-[Service(typeof (IPeriod2NumberCalculation), (object) Period2NumberCalculation.OperationEnum.TotalDays, ServiceBehaviour.RequestNew)]
+[Service(typeof (IPeriod2NumberCalculation), (object) Period2NumberCalculation.OperationEnum.TotalDays, ServiceBehaviour.NewInstance)]
 public class TotalDays : TotalCalculationBase
 {
   public override double? Calculate(IValueWatcher<NodaTime.Period> watcher)

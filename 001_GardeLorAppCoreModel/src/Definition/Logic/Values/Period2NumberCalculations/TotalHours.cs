@@ -2,7 +2,7 @@ using GardeLor.App.Core.Shared.IoC;
 
 namespace GardeLor.App.Core.Model.Definition.Logic.Values.Period2NumberCalculations;
 
-[Service(typeof (IPeriod2NumberCalculation), (object) Period2NumberCalculation.OperationEnum.TotalHours, ServiceBehaviour.RequestNew)]
+[Service(typeof (IPeriod2NumberCalculation), (object) Period2NumberCalculation.OperationEnum.TotalHours, ServiceBehaviour.NewInstance)]
 public class TotalHours : TotalCalculationBase
 {
   public override double? Calculate(IValueWatcher<NodaTime.Period> watcher)

@@ -9,7 +9,7 @@ namespace GardeLor.App.Core.Model.Definition.Logic.Values.StringCalculations
     /// </summary>
     [Service(
         typeof(IStringCalculation), StringCalculation.OperationEnum.Concat,
-        ServiceBehaviour.Multiple, ServiceScope.InstancePerDependency)]
+        ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class Concat : IStringCalculation
     {
         public string Calculate(IEnumerable<IValueWatcher> watchers)

@@ -10,7 +10,7 @@ namespace GardeLor.App.Core.Model.Definition.Logic.Values.StringCalculations
     /// </summary>
     [Service(
         typeof(IStringCalculation), StringCalculation.OperationEnum.Left,
-        ServiceBehaviour.Multiple, ServiceScope.InstancePerDependency)]
+        ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public class Left : IStringCalculation
     {
         public string Calculate(IEnumerable<IValueWatcher> watchers)

@@ -18,7 +18,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.Smap.SmapDefinition.SmapPageInfo
     /// Registered as shared within the active-smap scope, so every page tile created for one smap
     /// reuses the single messenger-backed change stream built in the constructor.
     /// </summary>
-    [Service(typeof(ISmapFormPageInfoViewModelFactory), ServiceBehaviour.Shared, ServiceScope.ActiveSmap)]
+    [Service(typeof(ISmapFormPageInfoViewModelFactory), ServiceBehaviour.Singleton, ServiceScope.Every)]
     public class SmapFormPageInfoViewModelFactory : ISmapFormPageInfoViewModelFactory
     {
         private readonly IRecordEntryService recordEntryService;
