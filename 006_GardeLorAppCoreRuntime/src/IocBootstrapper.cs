@@ -43,9 +43,8 @@ namespace GardeLor.App.Core.Runtime
 
             var coreAssemblies = GetAssemblies();
             var enumerable = System.Linq.Enumerable.Concat(coreAssemblies, assemblies);
-            // Default scope is Singleton, so services resolved from this container are shared
-            // unless registered otherwise.
-            IocContainer.Current = new IocContainer(ServiceScope.Singleton, enumerable);
+            // The app runs on the runtime path, so services registered for Runtime (or Every) are taken.
+            IocContainer.Current = new IocContainer(ServiceScope.Runtime, enumerable);
         }
     }
 }

@@ -90,11 +90,11 @@ namespace GardeLor.App.Core.Services
                 var dataFields = GetDataFieldsRecursively(containerModule.ChildModules);
                 foreach (var dataField in dataFields)
                 {
-                    // An inactive container marks every field beneath it NotActive, overriding an
+                    // An inactive container marks every field beneath it Inactive, overriding an
                     // Active state set at a lower level; this runs for each enclosing inactive
                     // ancestor.
                     if (!brickModule.IsActive)
-                        dataField.Meta.ActiveState = FieldMetaData.ActivityEnum.NotActive;
+                        dataField.Meta.ActiveState = FieldMetaData.ActivityEnum.Inactive;
                     yield return dataField;
                 }
             }
@@ -108,7 +108,7 @@ namespace GardeLor.App.Core.Services
             if (dataField == null) return null;
             dataField.Meta.ActiveState = module.IsActive
                 ? FieldMetaData.ActivityEnum.Active
-                : FieldMetaData.ActivityEnum.NotActive;
+                : FieldMetaData.ActivityEnum.Inactive;
             return dataField;
         }
     }

@@ -122,7 +122,7 @@ namespace GardeLor.App.Core.Services
 			var updateJobs = await queue.GetJobsForSmapTokenIdAsync<SmapUpdateJob>(smapTokenId).ConfigureAwait(false);
 
 			// Jobs in any other state do not count as a pending update.
-			return updateJobs.Any(job => job.State == Model.Job.JobStateEnum.Processing || job.State == Model.Job.JobStateEnum.Scheduled);
+			return updateJobs.Any(job => job.State == Model.Job.JobStateEnum.Executing || job.State == Model.Job.JobStateEnum.Created);
 		}
 	}
 }

@@ -267,7 +267,7 @@ namespace GardeLor.App.Core.Services.Queue {
       foreach (var token in allTokens) {
         // Recipients are cleared rather than left stale when the custom task creation feature is
         // switched off for a form.
-        if (token.HasSmapFeatureActivated(SmapFeatureEnum.EnabledCustomTaskCreation)) {
+        if (token.HasSmapFeatureActivated(SmapFeatureEnum.TaskCreationActivated)) {
           await taskRecipientsService.UpdateAsync(token.TokenId).ConfigureAwait(false);
         } else {
           await taskRecipientsService.ClearAsync(token.TokenId).ConfigureAwait(false);

@@ -28,7 +28,7 @@ namespace GardeLor.App.Core.Services.Queue
             this.smapAssetRepo = smapAssetRepo ?? throw new ArgumentNullException(nameof(smapAssetRepo));
         }
 
-        public async Task<SmapPackage> DownloadSmapPackageAsync(ITokenRelevantJob job)
+        public async Task<JalrefenPackage> DownloadSmapPackageAsync(ITokenRelevantJob job)
         {
             if (job == null) throw new ArgumentNullException(nameof(job));
 
@@ -42,7 +42,7 @@ namespace GardeLor.App.Core.Services.Queue
         public Task UninstallAsync(Guid tokenId)
             => transferManager.UninstallTokenAsync(tokenId);
 
-        public async Task<bool> DownloadAssetsAsync(SmapPackage package)
+        public async Task<bool> DownloadAssetsAsync(JalrefenPackage package)
         {
             if (package == null) throw new ArgumentNullException(nameof(package));
             // A package without a definition or token reports failure instead of throwing, unlike
@@ -62,7 +62,7 @@ namespace GardeLor.App.Core.Services.Queue
                         success &= await this.HandleCustomAssetAsync(package.Token, customAsset).ConfigureAwait(false);
                         break;
 
-                    case SmapAsset smapAsset:
+                    case JalrefenAsset smapAsset:
                         success &= await this.HandleSmapAssetAsync(package.Token, smapAsset).ConfigureAwait(false);
                         break;
                 }
@@ -71,7 +71,7 @@ namespace GardeLor.App.Core.Services.Queue
             return success;
         }
 
-        internal async Task<Stream> LoadAssetAsync(Model.SmapToken.TokenDescriptor token, SmapAsset asset)
+        internal async Task<Stream> LoadAssetAsync(Model.SmapToken.TokenDescriptor token, JalrefenAsset asset)
         {
             var stream = await this.transferManager.LoadAssetAsync(token.TokenId, asset.AssetId).ConfigureAwait(false);
             // A zero-length stream is treated the same as no stream.
@@ -79,7 +79,7 @@ namespace GardeLor.App.Core.Services.Queue
             return stream;
         }
 
-        private async Task<bool> HandleSmapAssetAsync(Model.SmapToken.TokenDescriptor token, SmapAsset asset)
+        private async Task<bool> HandleSmapAssetAsync(Model.SmapToken.TokenDescriptor token, JalrefenAsset asset)
         {
             // An asset whose stored file already passes the checksum check is not downloaded
             // again, which lets a partly finished package resume.

@@ -1,4 +1,6 @@
 // Stand-in for the unserved library Acr.UserDialogs: only the members GardeLor calls, written from its callers.
+// Interfaces and config types only: the host provides the IUserDialogs implementation and sets
+// UserDialogs.Instance (006 MvxApp registers that instance as the IUserDialogs singleton).
 #nullable enable annotations
 using System;
 using System.Collections.Generic;
@@ -37,6 +39,28 @@ namespace Acr.UserDialogs
         void ShowLoading(string? title = null, MaskType? maskType = null);
         void HideLoading();
         IProgressDialog Loading(string? title = null, Action? onCancel = null, string? cancelText = null, bool show = true, MaskType? maskType = null);
+        IDisposable Toast(string title, TimeSpan? dismissTimer = null);
+        IDisposable Toast(ToastConfig cfg);
+    }
+    /// <summary>A short message (010 sets the colours; a console host only prints Message).</summary>
+    public class ToastConfig
+    {
+        public static System.Drawing.Color? DefaultBackgroundColor { get; set; }
+        public static System.Drawing.Color? DefaultMessageTextColor { get; set; }
+        public static TimeSpan DefaultDuration { get; set; } = TimeSpan.FromSeconds(2.5);
+        public ToastConfig(string message) { Message = message; }
+        public string Message { get; set; }
+        public System.Drawing.Color? BackgroundColor { get; set; } = DefaultBackgroundColor;
+        public System.Drawing.Color? MessageTextColor { get; set; } = DefaultMessageTextColor;
+        public TimeSpan Duration { get; set; } = DefaultDuration;
+        public Action? Action { get; set; }
+    }
+    /// <summary>Runs an action once, on the first Dispose.</summary>
+    public class DisposableAction : IDisposable
+    {
+        private Action? action;
+        public DisposableAction(Action action) { this.action = action ?? throw new ArgumentNullException(nameof(action)); }
+        public void Dispose() => Interlocked.Exchange(ref action, null)?.Invoke();
     }
     public static class UserDialogs { public static IUserDialogs Instance { get; set; } = null!; }
 }

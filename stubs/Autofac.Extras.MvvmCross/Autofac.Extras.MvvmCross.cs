@@ -38,13 +38,14 @@ namespace Autofac.Extras.MvvmCross
             if (type == null) throw new ArgumentNullException(nameof(type));
             if (lateSingletons.TryGetValue(type, out var lazy))
                 return lazy.Value;
+            if (IsSelf(type)) return this;
             return container.Resolve(type);
         }
 
         public bool CanResolve<T>() where T : class => CanResolve(typeof(T));
 
         public bool CanResolve(Type type)
-            => type != null && (lateSingletons.ContainsKey(type) || container.IsRegistered(type));
+            => type != null && (lateSingletons.ContainsKey(type) || container.IsRegistered(type) || IsSelf(type));
 
         public bool TryResolve<T>(out T resolved) where T : class
         {
@@ -62,10 +63,22 @@ namespace Autofac.Extras.MvvmCross
                 resolved = lazy.Value;
                 return true;
             }
-            if (!container.IsRegistered(type)) return false;
-            resolved = container.Resolve(type);
-            return true;
+            if (container.IsRegistered(type))
+            {
+                resolved = container.Resolve(type);
+                return true;
+            }
+            if (IsSelf(type))
+            {
+                resolved = this;
+                return true;
+            }
+            return false;
         }
+
+        /// <summary>IMvxIoCProvider (and this class) resolve to this provider unless registered otherwise.</summary>
+        private bool IsSelf(Type type)
+            => (type == typeof(IMvxIoCProvider) || type == typeof(AutofacMvxIocProvider)) && !container.IsRegistered(type);
 
         public object IoCConstruct(Type type) => MvxIoCConstruction.Construct(this, type);
 

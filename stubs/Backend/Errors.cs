@@ -55,6 +55,11 @@ public sealed class ApiException : Exception
 
     public JObject ToBody() => new() { ["Code"] = Code, ["Text"] = Message, ["Data"] = Data ?? JValue.CreateNull() };
 
+    /// <summary>
+    /// 10324 with Data = the reason as a plain string, which the client parses into
+    /// DataRecordOperationForbiddenException.State (Readonly, WrongRevision, WrongRuntime,
+    /// RecordIncomplete, WrongToken).
+    /// </summary>
     public static ApiException Forbidden(string reason, string text)
-        => new(ErrorCodes.DataRecordOperationForbidden, text, new JObject { ["Reason"] = reason });
+        => new(ErrorCodes.DataRecordOperationForbidden, text, new JValue(reason));
 }

@@ -57,6 +57,7 @@ public static class Seed
     {
         var accounts = (JObject)StubJson.Parse(ReadText(source, "accounts.json"));
         if (accounts.Int("MaxDevicesPerUser") is { } max) store.MaxDevicesPerUser = max;
+        if (Version.TryParse(accounts.Str("MinClientVersion"), out var minClient)) store.MinClientVersion = minClient;
 
         foreach (var user in accounts.Prop("Users")?.OfType<JObject>() ?? Enumerable.Empty<JObject>())
         {

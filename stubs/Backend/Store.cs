@@ -114,6 +114,8 @@ public sealed class RecordState
     public int Revision { get; set; }
     public Guid? RuntimeInstanceId { get; set; }
     public Guid? CreatorRuntimeId { get; set; }
+    /// <summary>The device that last forwarded (AssignToUser) the record.</summary>
+    public Guid? ForwardedByRuntimeId { get; set; }
     /// <summary>"Record" or "Task".</summary>
     public string RecordType { get; set; } = "Record";
     public string Title { get; set; }
@@ -143,6 +145,8 @@ public sealed class Store
     public List<JObject> SystemMessages { get; } = new();
     /// <summary>How many devices one user account may be linked to (10108 beyond that).</summary>
     public int MaxDevicesPerUser { get; set; } = 5;
+    /// <summary>Hello pings from older clients (RuntimeInstance.Version) get 10106; null accepts all.</summary>
+    public Version MinClientVersion { get; set; }
 
     public IClock Clock { get; set; } = SystemClock.Instance;
     public Instant Now => Clock.GetCurrentInstant();

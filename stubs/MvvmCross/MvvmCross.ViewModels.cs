@@ -68,7 +68,9 @@ namespace MvvmCross.ViewModels
         {
             interceptor = null!;
             var provider = MvvmCross.Mvx.IoCProvider;
-            return provider != null && provider.TryResolve(out interceptor) && interceptor != null;
+            if (provider == null) return false;
+            try { return provider.TryResolve(out interceptor) && interceptor != null; }
+            catch (ObjectDisposedException) { return false; } // container already disposed (end of a test or of the app)
         }
     }
     /// <summary>Member name of a property expression such as () => Foo or () => x.Foo.</summary>

@@ -446,9 +446,9 @@ namespace GardeLor.App.Core.Runtime.ViewModel
                 return;
 
             // Only the runtime sync job drives the general progress indicator: it shows while the
-            // job is Started and hides for any other state.
+            // job is Executing and hides for any other state.
             if (msg.JobType == typeof(RuntimeSyncJob))
-                ShowProgressIndependentOfSmap = (JobStateEnum) msg.NewState == JobStateEnum.Started;
+                ShowProgressIndependentOfSmap = (JobStateEnum) msg.NewState == JobStateEnum.Executing;
         }
     }
 }

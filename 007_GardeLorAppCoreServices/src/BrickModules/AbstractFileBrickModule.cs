@@ -87,7 +87,7 @@ namespace GardeLor.App.Core.Services.BrickModules
 
             await SetNewFileAsync(stream).ConfigureAwait(true);
 
-            messenger.Publish(new BrickSubPageRequestMessage(this, BrickId));
+            messenger.Publish(new BrickSubPageRequestMessage(this, BrickId, true));
         }
 
 

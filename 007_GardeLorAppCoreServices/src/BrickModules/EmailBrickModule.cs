@@ -107,10 +107,10 @@ namespace GardeLor.App.Core.Services.BrickModules
                 dataField.Meta.FaultyValue = null;
             }
 
-            // Changed marks a value that came from the calculation; manual input is Unchanged.
+            // Calculated marks a value that came from the calculation; manual input is UserEdited.
             dataField.Meta.EditState = Calculation.IsActive
-                ? Model.Data.MetaData.FieldMetaData.EditEnum.Changed
-                : Model.Data.MetaData.FieldMetaData.EditEnum.Unchanged;
+                ? Model.Data.MetaData.FieldMetaData.EditEnum.Calculated
+                : Model.Data.MetaData.FieldMetaData.EditEnum.UserEdited;
 
             DataField = dataField;
         }

@@ -102,8 +102,8 @@ namespace GardeLor.App.Core.Services.BrickModules
             }
 
             dataField.Meta.EditState = Calculation.IsActive
-                ? Model.Data.MetaData.FieldMetaData.EditEnum.Changed
-                : Model.Data.MetaData.FieldMetaData.EditEnum.Unchanged;
+                ? Model.Data.MetaData.FieldMetaData.EditEnum.Calculated
+                : Model.Data.MetaData.FieldMetaData.EditEnum.UserEdited;
 
             DataField = dataField;
         }

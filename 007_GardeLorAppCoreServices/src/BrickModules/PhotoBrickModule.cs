@@ -87,7 +87,7 @@ namespace GardeLor.App.Core.Services.BrickModules
                 return;
             }
 
-            this.messenger.Publish(new BrickSubPageRequestMessage(this, this.BrickId));
+            this.messenger.Publish(new BrickSubPageRequestMessage(this, this.BrickId, false));
 
             // ConfigureAwait(true) resumes on the calling context after the camera returns, so the
             // save starts from there.
@@ -115,7 +115,7 @@ namespace GardeLor.App.Core.Services.BrickModules
                 return;
             }
 
-            this.messenger.Publish(new BrickSubPageRequestMessage(this, this.BrickId));
+            this.messenger.Publish(new BrickSubPageRequestMessage(this, this.BrickId, false));
 
             var resultStream = await this.pictureChooserService.ChoosePictureAsync(this.Brick.MaxImageDimension).ConfigureAwait(true);
             if (resultStream == null)

@@ -77,7 +77,7 @@ namespace GardeLor.App.Core.Services.BrickModules
             }
 
             // The field is marked Calculated only while the calculation is active.
-            datafield.Meta.EditState = this.Calculation.IsActive ? FieldMetaData.EditEnum.Calculated : FieldMetaData.EditEnum.NotEdited;
+            datafield.Meta.EditState = this.Calculation.IsActive ? FieldMetaData.EditEnum.Calculated : FieldMetaData.EditEnum.UserEdited;
 
             // Reassigned even when the existing field was edited, so the setter runs after every
             // update.

@@ -69,8 +69,8 @@ namespace GardeLor.App.Core.Services.BrickModules
                 datafield.Meta.FaultyValue = null;
             }
 
-            // Calculated only while the calculation is active; otherwise NotEdited.
-            datafield.Meta.EditState = this.Calculation.IsActive ? FieldMetaData.EditEnum.Calculated : FieldMetaData.EditEnum.NotEdited;
+            // Calculated only while the calculation is active; otherwise UserEdited.
+            datafield.Meta.EditState = this.Calculation.IsActive ? FieldMetaData.EditEnum.Calculated : FieldMetaData.EditEnum.UserEdited;
 
             this.DataField = datafield;
         }

@@ -61,7 +61,7 @@ namespace GardeLor.App.Core.Services.BrickModules
         {
             // The sub-page request is published before the scanner opens and again with true after
             // it closes, so the two messages bracket the scan.
-            this.messenger.Publish(new BrickSubPageRequestMessage(this, this.BrickId));
+            this.messenger.Publish(new BrickSubPageRequestMessage(this, this.BrickId, false));
             // A missing label is passed as an empty question, never null.
             var question = this.Brick.Label ?? string.Empty;
             var pattern = this.Brick.ValidationPattern;

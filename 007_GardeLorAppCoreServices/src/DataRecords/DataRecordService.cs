@@ -78,6 +78,37 @@ namespace GardeLor.App.Core.Services.DataRecords
         /// </summary>
         private Task<DataRecord> InternalGetAsync(TokenDescriptor token, Guid recordId) => dataRecordRepo.GetAsync(token, recordId);
 
+        /// <summary>
+        /// A missing record gives null. For the user a record stops being editable once it is sent,
+        /// forwarded or completed; the uploader (forUpload) gets it in any state and checks it
+        /// itself.
+        /// </summary>
+        public async Task<DataRecord> GetEditableDataRecordAsync(TokenDescriptor token, Guid recordId, bool forUpload)
+        {
+            if (token == null)
+            {
+                throw new ArgumentNullException(nameof(token));
+            }
+
+            using var sync = await CriticalSection.CreateAsync(this).ConfigureAwait(false);
+            DataRecord record;
+            try
+            {
+                record = await InternalGetAsync(token, recordId).ConfigureAwait(false);
+            }
+            catch (SmapDataRecordNotFoundException)
+            {
+                return null;
+            }
+
+            if (!forUpload && (record.HasSendDate || record.SubmissionRequest != null || record.CompletedDate.HasValue))
+            {
+                return null;
+            }
+
+            return record;
+        }
+
         public async Task<DataRecordHeader> GetHeaderAsync(TokenDescriptor token, Guid recordId)
         {
             if (token == null)
@@ -136,7 +167,7 @@ namespace GardeLor.App.Core.Services.DataRecords
 
             // A task record may only be deleted once it is completed or its forwarding is
             // completed; an open task throws and nothing is changed.
-            if (record.RecordType == RecordTypeEnum.TaskData)
+            if (record.RecordType == RecordTypeEnum.Task)
             {
                 if (!record.CompletedDate.HasValue)
                 {

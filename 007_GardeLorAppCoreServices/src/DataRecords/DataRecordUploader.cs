@@ -78,7 +78,7 @@ namespace GardeLor.App.Core.Services.DataRecords
             }
             // Uploads for the same local record are serialized by keying the critical section on
             // its id, so two concurrent calls cannot create or commit the same record twice.
-            await using (var cs = await CriticalSection.EnterAsync(localRecordId.ToString()).ConfigureAwait(false))
+            using (var cs = await CriticalSection.CreateAsync(localRecordId.ToString()).ConfigureAwait(false))
             {
                 // Throws ArgumentException when the token has no Version, before anything is read
                 // or sent.
@@ -100,13 +100,15 @@ namespace GardeLor.App.Core.Services.DataRecords
                     await UploadAttachedFilesAsync(localRecordId, smapVersionDescriptor, dataRecord, missing).ConfigureAwait(false);
                     // A single-user task is handed to its recipient before the commit; an
                     // exception in SubmitAsync skips the commit.
+                    DataRecord? submittedRecord = null;
                     if (dataRecord.IsSingleUserTask)
                     {
-                        await SubmitAsync(dataRecord, token, localRecordId).ConfigureAwait(false);
+                        submittedRecord = await SubmitAsync(dataRecord, token, localRecordId).ConfigureAwait(false);
                     }
                     // Commit is the last step; the server must report a CompletedDate or the whole
-                    // upload fails.
-                    return await CommitAsync(localRecordId, dataRecord, smapVersionDescriptor, new DataRecordCommitRequest(smapVersion)).ConfigureAwait(false);
+                    // upload fails. It refers to the revision of the last server reply.
+                    return await CommitAsync(localRecordId, dataRecord, smapVersionDescriptor,
+                        new DataRecordCommitRequest((submittedRecord ?? dataRecord).LocalRevision) { SendDate = clock.GetCurrentInstant() }).ConfigureAwait(false);
                 }
             }
         }

@@ -36,6 +36,11 @@ namespace GardeLor.App.Core.Services.SmapContext
     {
         Task<ISmapModule> GetOrCreateAsync(System.Guid smapTokenId, System.Guid? recordId = null);
         /// <summary>
+        /// The module that is open now (the one last loaded); a brick page opened from a form uses
+        /// it. Throws when no module is loaded.
+        /// </summary>
+        Task<ISmapModule> GetSmapModuleAsync();
+        /// <summary>
         /// Drops the cached module so the next call builds it anew.
         /// </summary>
         void Forget();

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autofac.Features.OwnedInstances;
+using GardeLor.App.Core.Model;
 using GardeLor.App.Core.Model.BrickModules;
 using GardeLor.App.Core.Model.BrickModules.ModuleDescriptor;
 using GardeLor.App.Core.Model.Data.DataRecord;

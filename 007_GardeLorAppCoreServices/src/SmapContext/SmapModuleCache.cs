@@ -49,6 +49,14 @@ namespace GardeLor.App.Core.Services.SmapContext
             }
         }
 
+        public async Task<ISmapModule> GetSmapModuleAsync()
+        {
+            using (await CriticalSection.CreateAsync(this).ConfigureAwait(false))
+            {
+                return cachedSmapModule?.Value ?? throw new SmapReadException(AppResources.Error_OnLoading_SmapContext);
+            }
+        }
+
         public void Forget()
         {
             cachedSmapModule?.Dispose();

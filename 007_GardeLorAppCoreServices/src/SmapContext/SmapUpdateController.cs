@@ -148,11 +148,11 @@ namespace GardeLor.App.Core.Services.SmapContext
             var info = await smapInfoService.GetAsync(smapInfoMessage.SmapInfoId).ConfigureAwait(false);
             switch (smapInfoMessage.SmapInfoChange)
             {
-                case SmapInfoMessage.SmapInfoChangeEnum.Update:
+                case SmapInfoMessage.SmapInfoChangeEnum.UpdateAvailable:
                     await ProcessUpdateAsync().ConfigureAwait(false);
 
                     break;
-                case SmapInfoMessage.SmapInfoChangeEnum.IsActive:
+                case SmapInfoMessage.SmapInfoChangeEnum.ErrorOccured:
                     // Only a licence error closes the form; an activity change without one is
                     // ignored.
                     if (info != null && info.HasLicenceError)
@@ -175,8 +175,8 @@ namespace GardeLor.App.Core.Services.SmapContext
                     }
 
                     break;
-                case SmapInfoMessage.SmapInfoChangeEnum.Purge:
-                case SmapInfoMessage.SmapInfoChangeEnum.Delete:
+                case SmapInfoMessage.SmapInfoChangeEnum.Removed:
+                case SmapInfoMessage.SmapInfoChangeEnum.Deleted:
                     // The form is closed before the alert so the dialog is not shown over a form
                     // whose data is gone.
                     await navigationService

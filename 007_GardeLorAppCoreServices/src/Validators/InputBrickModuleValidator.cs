@@ -32,7 +32,7 @@ namespace GardeLor.App.Core.Services.Validators
             }
 
             // Only "\n" is checked; a lone "\r" is not caught.
-            if (module.Brick.LineBreakMode == Model.Definition.InputBrick.LineBreakModeEnum.Disallow
+            if (module.Brick.LineBreakMode == Model.Definition.InputBrick.LineBreakModeEnum.NoUserLineBreaks
                 && module.Value.Contains("\n"))
             {
                 yield return new InvalidLineBreaksError();

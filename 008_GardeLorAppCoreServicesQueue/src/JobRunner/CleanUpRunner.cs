@@ -134,7 +134,7 @@ namespace GardeLor.App.Core.Services.Queue.JobRunner
 			List<string> assetList = new List<string>();
             foreach (Model.SmapToken.TokenDescriptor versionToken in versionTokens)
 			{
-				SmapPackage package = await smapPackageRepo.GetAppDefinitionForTokenAsync(versionToken).ConfigureAwait(false);
+				JalrefenPackage package = await smapPackageRepo.GetAppDefinitionForTokenAsync(versionToken).ConfigureAwait(false);
 				if (package?.Definition != null)
 				{
                     // Null file names are dropped; Except keeps the list free of duplicates across

@@ -6,7 +6,6 @@ namespace GardeLor.App.Core.Services.Queue.JobRunner
     using System.Threading.Tasks;
     using Acr.UserDialogs;
     using GardeLor.App.Core.Model;
-    using GardeLor.App.Core.Model.BusinessObjects;
     using GardeLor.App.Core.Model.Jobs;
     using GardeLor.App.Core.Model.SmapErrors;
     using GardeLor.App.Core.Model.SmapToken;
@@ -183,7 +182,7 @@ namespace GardeLor.App.Core.Services.Queue.JobRunner
 
                 // Recipients are only refreshed for tokens with automatic task distribution, and
                 // before FinishInstallationAsync so the app is never completed without them.
-                if (smapPackage.Token.HasSmapFeatureActivated(SmapFeatureEnum.AutoTaskDistribution))
+                if (smapPackage.Token.HasSmapFeatureActivated(SmapFeatureEnum.TaskCreationActivated))
                 {
                     await this.taskRecipientsService.UpdateAsync(smapPackage.Token.TokenId).ConfigureAwait(false);
                 }

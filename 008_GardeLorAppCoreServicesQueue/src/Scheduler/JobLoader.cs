@@ -14,7 +14,6 @@ using GardeLor.App.Core.Shared;
 using GardeLor.App.Core.Shared.Exception;
 using GardeLor.App.Core.Shared.IoC;
 using GardeLor.App.Core.Shared.Logging;
-using GardeLor.App.Core.Shared.Util;
 
 namespace GardeLor.App.Core.Services.Queue.Scheduler
 {
@@ -151,7 +150,7 @@ namespace GardeLor.App.Core.Services.Queue.Scheduler
 
 		private async Task<IEnumerable<DataRecordDescriptor>> GetRecordDescriptorsAsync()
 		{
-			IReadOnlyList<SmapInfo> packages = await smapInfoService.GetAllAsync().ConfigureAwait(false);
+			IEnumerable<SmapInfo> packages = await smapInfoService.GetAllAsync().ConfigureAwait(false);
 			// Preview and deleted packages contribute no records; each remaining package expands
 			// to all its version tokens.
 			IEnumerable<TokenDescriptor> tokens = packages.Where(s => !s.IsPreview).Where(s => !s.IsDeleted).Select(s => s.TokenId).SelectMany(id => smapPackageRepo.GetAllVersionTokensInFolder(id, false));

@@ -18,7 +18,7 @@ namespace GardeLor.App.Core.Services.Queue.Scheduler
 	/// Holds jobs in memory; the list is loaded once from IJobLoader on first access by any public
 	/// method.
 	/// </summary>
-	[Service(typeof(Queue))]
+	[Service(typeof(Queue), ServiceBehaviour.Singleton)]
 	public class Queue
 	{
 		/// <summary>

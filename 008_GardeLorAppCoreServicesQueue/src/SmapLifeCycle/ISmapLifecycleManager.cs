@@ -1,7 +1,6 @@
 using GardeLor.App.Core.Model.Definition;
 using GardeLor.App.Core.Model.SmapErrors;
 using GardeLor.App.Core.Model.SmapToken;
-using GardeLor.App.Core.Model.Sync;
 using System;
 using System.Threading.Tasks;
 using GardeLor.App.Core.Model.Parameter;
@@ -22,9 +21,9 @@ namespace GardeLor.App.Core.Services.Queue.SmapLifeCycle
         Task BeginUpdateDownloadAsync(Guid tokenId);
         Task CancelUpdateDownloadAsync(Guid tokenId);                        
         Task DeleteAsync(Guid tokenId);
-        Task EndUpdateDownloadAsync(SmapPackage smapPackage);
+        Task EndUpdateDownloadAsync(JalrefenPackage smapPackage);
         Task<bool> ExecuteUpdateAsync(Guid tokenId);
-        Task FinishInstallationAsync(SmapPackage smapPackage);        
+        Task FinishInstallationAsync(JalrefenPackage smapPackage);        
         Task RemoveAsync(Guid tokenId);
         Task ResetErrorsAsync(Guid tokenId);
         /// <summary>

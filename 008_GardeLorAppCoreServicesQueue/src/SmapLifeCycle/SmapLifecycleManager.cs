@@ -89,7 +89,7 @@ namespace GardeLor.App.Core.Services.Queue.SmapLifeCycle
         }        
 
         public async Task FinishInstallationAsync(
-            [NotNull] SmapPackage smapPackage)
+            [NotNull] JalrefenPackage smapPackage)
         {
             if (smapPackage == null)
             {
@@ -126,7 +126,7 @@ namespace GardeLor.App.Core.Services.Queue.SmapLifeCycle
             smapInfo.AppName = smapPackage.Definition.Manifest.AppName;
             smapInfo.AppAuthor = smapPackage.Definition.Manifest.Author;
 
-            await SaveAndPublishMessageAsync(smapInfo, SmapInfoMessage.SmapInfoChangeEnum.TokenChanged)
+            await SaveAndPublishMessageAsync(smapInfo, SmapInfoMessage.SmapInfoChangeEnum.Installed)
                 .ConfigureAwait(false);
         }
 
@@ -146,7 +146,7 @@ namespace GardeLor.App.Core.Services.Queue.SmapLifeCycle
             }
 
             // The loading flag is set on the record and announced with the default
-            // SmapStateChanged kind.
+            // Default kind.
             smapInfo.IsLoading = true;
 
             PublishMessage(smapInfo);
@@ -194,7 +194,7 @@ namespace GardeLor.App.Core.Services.Queue.SmapLifeCycle
         }
 
         public async Task EndUpdateDownloadAsync(
-            [NotNull] SmapPackage smapPackage)
+            [NotNull] JalrefenPackage smapPackage)
         {
             if (smapPackage == null)
             {
@@ -225,12 +225,12 @@ namespace GardeLor.App.Core.Services.Queue.SmapLifeCycle
             if (smapInfo.ActiveToken == null &&
                 smapInfo.UpdateToken == null)
             {
-                message = SmapInfoMessage.SmapInfoChangeEnum.TokenChanged;
+                message = SmapInfoMessage.SmapInfoChangeEnum.Installed;
                 smapInfo.ActiveToken = smapPackage.Token;
             }
             else
             {
-                message = SmapInfoMessage.SmapInfoChangeEnum.UpdateDownloaded;
+                message = SmapInfoMessage.SmapInfoChangeEnum.UpdateAvailable;
                 smapInfo.UpdateToken = smapPackage.Token;
             }
 
@@ -272,7 +272,7 @@ namespace GardeLor.App.Core.Services.Queue.SmapLifeCycle
                 smapInfo.AppAuthor = smapPackage.Definition.Manifest.Author;
             }
 
-            await SaveAndPublishMessageAsync(smapInfo, SmapInfoMessage.SmapInfoChangeEnum.UpdateExecuted)
+            await SaveAndPublishMessageAsync(smapInfo, SmapInfoMessage.SmapInfoChangeEnum.Updated)
                 .ConfigureAwait(false);
 
             return true;
@@ -323,7 +323,7 @@ namespace GardeLor.App.Core.Services.Queue.SmapLifeCycle
             {
                 smapInfo.Reset();
                 
-                await SaveAndPublishMessageAsync(smapInfo, SmapInfoMessage.SmapInfoChangeEnum.Reset)
+                await SaveAndPublishMessageAsync(smapInfo, SmapInfoMessage.SmapInfoChangeEnum.Installing)
                     .ConfigureAwait(false);
                 
                 return;
@@ -344,15 +344,15 @@ namespace GardeLor.App.Core.Services.Queue.SmapLifeCycle
                 .AddAsync(smapInfo)
                 .ConfigureAwait(false);
 
-            PublishMessage(smapInfo, SmapInfoMessage.SmapInfoChangeEnum.Reset);
+            PublishMessage(smapInfo, SmapInfoMessage.SmapInfoChangeEnum.Installing);
         }
 
         /// <summary>
-        /// Publishes without saving; the kind defaults to SmapStateChanged.
+        /// Publishes without saving; the kind defaults to Default.
         /// </summary>
         private void PublishMessage(
             SmapInfo smapInfo,
-            SmapInfoMessage.SmapInfoChangeEnum smapInfoChange = SmapInfoMessage.SmapInfoChangeEnum.SmapStateChanged)
+            SmapInfoMessage.SmapInfoChangeEnum smapInfoChange = SmapInfoMessage.SmapInfoChangeEnum.Default)
         {
             messenger.Publish(
                 new SmapInfoMessage(
@@ -366,7 +366,7 @@ namespace GardeLor.App.Core.Services.Queue.SmapLifeCycle
         /// </summary>
         private async Task SaveAndPublishMessageAsync(
             SmapInfo smapInfo,
-            SmapInfoMessage.SmapInfoChangeEnum smapInfoChange = SmapInfoMessage.SmapInfoChangeEnum.SmapStateChanged)
+            SmapInfoMessage.SmapInfoChangeEnum smapInfoChange = SmapInfoMessage.SmapInfoChangeEnum.Default)
         {
             await smapInfoRepo.SaveAsync()
                 .ConfigureAwait(false);
@@ -375,7 +375,7 @@ namespace GardeLor.App.Core.Services.Queue.SmapLifeCycle
         }
 
         /// <summary>
-        /// Any error type is reported with the DefinitionError kind, whatever its concrete type.
+        /// Any error type is reported with the ErrorOccured kind, whatever its concrete type.
         /// </summary>
         public async Task SetErrorAsync<TError>(Guid tokenId, TError error) where TError : AbstractSmapError
         {
@@ -391,12 +391,12 @@ namespace GardeLor.App.Core.Services.Queue.SmapLifeCycle
 
             await SaveAndPublishMessageAsync(
                 smapInfo,
-                SmapInfoMessage.SmapInfoChangeEnum.DefinitionError)
+                SmapInfoMessage.SmapInfoChangeEnum.ErrorOccured)
                 .ConfigureAwait(false);
         }
 
         /// <summary>
-        /// Only errors of the given type are cleared; the change goes out as SmapStateChanged.
+        /// Only errors of the given type are cleared; the change goes out as Default.
         /// </summary>
         public async Task UnSetErrorAsync<TError>(Guid tokenId) where TError : AbstractSmapError
         {
@@ -424,7 +424,7 @@ namespace GardeLor.App.Core.Services.Queue.SmapLifeCycle
                 return;
             }
 
-            // Clears every recorded error and announces it as SmapStateChanged.
+            // Clears every recorded error and announces it as Default.
             smapInfo.ResetErrors();
 
             await SaveAndPublishMessageAsync(smapInfo)

@@ -9,6 +9,11 @@ namespace GardeLor.App.Core.Model.Data.DataRecord
     /// </summary>
     public class DataRecordCommitRequest : IDataRecordChangeRequest
     {
+        public DataRecordCommitRequest(int revision)
+        {
+            Revision = revision;
+        }
+
         public Instant SendDate { get; set; }
 
         public int Revision { get; set; }

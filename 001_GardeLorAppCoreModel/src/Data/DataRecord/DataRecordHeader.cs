@@ -17,6 +17,12 @@ namespace GardeLor.App.Core.Model.Data.DataRecord
         public bool IsDraft => RecordType == RecordTypeEnum.Record;
         [JsonIgnore]
         public bool IsTask => RecordType == RecordTypeEnum.Task;
+        /// <summary>
+        /// A record handed to one recipient whose hand-off is not done yet: the upload assigns it
+        /// to that user before the commit.
+        /// </summary>
+        [JsonIgnore]
+        public bool IsSingleUserTask => SubmissionRequest != null && SubmissionRequest.SubmissionCompletedDate == null;
         [JsonIgnore]
         public bool IsDeleted => DeletedOn.HasValue;
         [JsonIgnore]

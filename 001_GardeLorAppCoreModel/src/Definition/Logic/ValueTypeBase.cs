@@ -81,14 +81,14 @@ namespace GardeLor.App.Core.Model.Definition.Logic
 
                 if (valueWatcher.GetTypeInfo().IsGenericTypeDefinition)
                 {
-                    yield return new ServiceAttribute(typeof(IValueWatcher<>), InstanceName, Scope: Scope)
+                    yield return new ServiceAttribute(typeof(IValueWatcher<>), InstanceName, scope: Scope)
                     {
                         RegisterTo = valueWatcher
                     };
                 }
                 else
                 {
-                    yield return new ServiceAttribute(typeof(IValueWatcher), InstanceName, Scope: Scope)
+                    yield return new ServiceAttribute(typeof(IValueWatcher), InstanceName, scope: Scope)
                     {
                         RegisterTo = valueWatcher
                     };

@@ -5,6 +5,7 @@ using System.IO;
 using System.Threading.Tasks;
 using MvvmCross.Plugin.File;
 using GardeLor.App.Core.Model.SmapToken;
+using GardeLor.App.Core.Platform.Contract;
 using GardeLor.App.Core.Repo.Storage.Services;
 using GardeLor.App.Core.Shared;
 using GardeLor.App.Core.Shared.IoC;
@@ -15,11 +16,13 @@ using GardeLor.App.Core.Shared.Logging;
 namespace GardeLor.App.Core.Repo.Storage.Repo.DataRecord
 {
     /// <summary>
-    /// Registered as a single global instance, so every caller shares one repo and the per-file
-    /// locking it takes in SaveAssetFileAsync.
+    /// Registered as a single global instance for each of its two interfaces (the repo and the
+    /// platform's IRecordAttachmentFileService); the per-file locking it takes in SaveAssetFileAsync
+    /// is keyed globally, so both instances share it.
     /// </summary>
     [Service(typeof(IDataRecordAssetRepo), ServiceBehaviour.Singleton, ServiceScope.Every)]
-    public class DataRecordAssetRepo : AbstractIoRepoBase, IDataRecordAssetRepo
+    [Service(typeof(IRecordAttachmentFileService), ServiceBehaviour.Singleton, ServiceScope.Every)]
+    public class DataRecordAssetRepo : AbstractIoRepoBase, IDataRecordAssetRepo, IRecordAttachmentFileService
     {
         public DataRecordAssetRepo(IMvxFileStore fileStorage, IMvxFileStoreAsync fileStorageAsync, IJSONFileValidator jsonFileValidator, ILogService logService) : base(fileStorage, fileStorageAsync, jsonFileValidator, logService)
         {
@@ -44,6 +47,14 @@ namespace GardeLor.App.Core.Repo.Storage.Repo.DataRecord
                 // until that write completes.
                 return await WriteBinaryAsync(filePath, stream).ConfigureAwait(false);
             }
+        }
+
+        /// <summary>
+        /// IRecordAttachmentFileService's name for SaveAssetFileAsync; returns the checksum.
+        /// </summary>
+        public Task<String> SaveAsync(TokenDescriptor token, Guid dataRecordId, Guid fileId, Stream stream)
+        {
+            return SaveAssetFileAsync(token, dataRecordId, fileId, stream);
         }
 
         /// <summary>

@@ -138,14 +138,14 @@ public class
     /// </summary>
     public async Task<Result> AttachAsync()
     {
-        this.messenger.Publish(new BrickSubPageRequestMessage(this, BrickId));
+        this.messenger.Publish(new BrickSubPageRequestMessage(this, BrickId, false));
         var result =
             await this.attachmentPicker.PickAsync(this.allowedFileContentTypes);
         this.messenger.Publish(new BrickSubPageRequestMessage(this, BrickId, true));
 
         if (result.IsFailed)
         {
-            return result;
+            return result.ToResult();
         }
 
         // This method owns the picked stream and disposes it after saving, whether or not the save

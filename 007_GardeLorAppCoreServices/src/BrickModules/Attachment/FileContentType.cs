@@ -18,10 +18,10 @@ public record FileContentType(
     string HumanReadableName)
 {
     public static FileContentType PDF { get; } =
-        new("application/pdf", "pdf", "com.adobe.pdf", ContentTypeIconEnum.PDFIcon, "Adobe PDF");
+        new("application/pdf", "pdf", "com.adobe.pdf", ContentTypeIconEnum.PDF, "Adobe PDF");
 
     public static FileContentType DOC { get; } = new("application/msword", "doc", "com.microsoft.word.doc",
-        ContentTypeIconEnum.WordIcon,
+        ContentTypeIconEnum.DOC,
         "Word 97");
 
     public static FileContentType DOCX { get; } =
@@ -29,15 +29,15 @@ public record FileContentType(
             "application/vnd.openxmlformats-officedocument.wordprocessingml.document",
             "docx",
             "org.openxmlformats.wordprocessingml.document",
-            ContentTypeIconEnum.WordIcon, "Word");
+            ContentTypeIconEnum.DOC, "Word");
 
     public static FileContentType ODT { get; } = new("application/vnd.oasis.opendocument.text",
         "odt", "org.oasis-open.opendocument.text",
-        ContentTypeIconEnum.WordIcon,
+        ContentTypeIconEnum.DOC,
         "OpenDocument Text");
 
     public static FileContentType XLS { get; } = new("application/vnd.ms-excel", "xls", "com.microsoft.excel.xls",
-        ContentTypeIconEnum.ExcelIcon,
+        ContentTypeIconEnum.XLS,
         "Excel 97");
 
     public static FileContentType XLSX { get; } =
@@ -45,16 +45,16 @@ public record FileContentType(
             "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet",
             "xlsx",
             "org.openxmlformats.spreadsheetml.sheet",
-            ContentTypeIconEnum.ExcelIcon, "Excel");
+            ContentTypeIconEnum.XLS, "Excel");
 
     public static FileContentType ODS { get; } = new("application/vnd.oasis.opendocument.spreadsheet",
         "ods", "org.oasis-open.opendocument.spreadsheet",
-        ContentTypeIconEnum.ExcelIcon,
+        ContentTypeIconEnum.XLS,
         "OpenDocument Spreadsheet");
 
     public static FileContentType PPT { get; } = new("application/vnd.ms-powerpoint",
         "ppt", "com.microsoft.powerpoint.ppt",
-        ContentTypeIconEnum.PowerPointIcon,
+        ContentTypeIconEnum.PPT,
         "PowerPoint 97");
 
     public static FileContentType PPTX { get; } =
@@ -62,18 +62,18 @@ public record FileContentType(
             "application/vnd.openxmlformats-officedocument.presentationml.presentation",
             "pptx",
             "org.openxmlformats.presentationml.presentation",
-            ContentTypeIconEnum.PowerPointIcon, "PowerPoint");
+            ContentTypeIconEnum.PPT, "PowerPoint");
 
     public static FileContentType ODP { get; } = new("application/vnd.oasis.opendocument.presentation",
         "odp", "org.oasis-open.opendocument.presentation",
-        ContentTypeIconEnum.PowerPointIcon,
+        ContentTypeIconEnum.PPT,
         "OpenDocument Presentation");
 
     /// <summary>
     /// Returned for null or unmatched input instead of null, so callers can compare against it.
     /// </summary>
     public static FileContentType Unknown { get; } =
-        new(string.Empty, string.Empty, string.Empty, ContentTypeIconEnum.UnknownIcon, string.Empty);
+        new(string.Empty, string.Empty, string.Empty, ContentTypeIconEnum.Unknown, string.Empty);
 
     /// <summary>
     /// A new type must be added here as well, or conversions will never return it.

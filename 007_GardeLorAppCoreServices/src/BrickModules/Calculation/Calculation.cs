@@ -76,7 +76,7 @@ namespace GardeLor.App.Core.Services.BrickModules.Calculation
             this.valueWatcher.ValueChanged += ValueWatcherOnValueChanged;
             // Starts active for a new field or one last saved as automatic, so a value the user
             // typed is not overwritten on reload.
-            this.IsActive = this.brickModule.DataField == null || this.brickModule.DataField.Meta.EditState == Model.Data.MetaData.FieldMetaData.EditEnum.Auto;
+            this.IsActive = this.brickModule.DataField == null || this.brickModule.DataField.Meta.EditState == Model.Data.MetaData.FieldMetaData.EditEnum.Calculated;
             // Writes the result again even if the IsActive setter already did, so an active brick
             // always starts with a current field.
             ValueWatcherOnValueChanged();

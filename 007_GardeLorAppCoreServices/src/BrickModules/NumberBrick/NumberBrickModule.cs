@@ -111,8 +111,8 @@ namespace GardeLor.App.Core.Services.BrickModules.NumberBrick
             IDataField dataField = this.numberDataFieldHelper.CreateDataField();
             // The edit state is stored so that on reload the calculation knows whether to resume.
             dataField.Meta.EditState = Calculation.IsActive
-                ? FieldMetaData.EditEnum.Auto
-                : FieldMetaData.EditEnum.Manual;
+                ? FieldMetaData.EditEnum.Calculated
+                : FieldMetaData.EditEnum.UserEdited;
 
             this.DataField = dataField;
         }
@@ -146,7 +146,7 @@ namespace GardeLor.App.Core.Services.BrickModules.NumberBrick
                 case NumberTypeEnum.Integer:
                     return new IntegerHelper(this);
 
-                case NumberTypeEnum.Double:
+                case NumberTypeEnum.Decimal:
                     return new DoubleHelper(this);
 
                 default:

@@ -32,7 +32,7 @@ namespace GardeLor.App.Core.Model.Definition.Logic.Conditions {
     /// <inheritdoc />
     public class OrWatcher : IValueWatcher<bool?> {
         private bool? value;
-        private IList<IValueWatcher<bool?>>? childWatchers;
+        private IList<IValueWatcher>? childWatchers;
         private readonly ILogicFactory logicFactory;
 
         /// <inheritdoc />
@@ -64,15 +64,23 @@ namespace GardeLor.App.Core.Model.Definition.Logic.Conditions {
             var notCondition = (OrCondition) condition;
 
             // ToArray creates and subscribes all child watchers once, here; a lazy sequence would
-            // create new watchers on every enumeration.
+            // create new watchers on every enumeration. A child with no condition watcher
+            // registered is watched as a value of type List<bool?> instead (as in AndWatcher).
             childWatchers = EnsureNotNull
-                .ForArgumentMember(() => notCondition.V).Select(vtb => {
-                    var watcher = logicFactory.CreateConditionWatcher( 
-                        vtb,
-                        targetModule);
+                .ForArgumentMember(() => notCondition.V).Select<ValueTypeBase, IValueWatcher>(vtb => {
+                    try {
+                        var watcher = logicFactory.CreateConditionWatcher( 
+                            vtb,
+                            targetModule);
 
-                    watcher.ValueChanged += () => ChildChanged();
-                    return watcher;
+                        watcher.ValueChanged += () => ChildChanged();
+                        return watcher;
+                    }
+                    catch (Autofac.Core.Registration.ComponentNotRegisteredException) {
+                        var watcher = logicFactory.CreateValueWatcher<List<bool?>>(vtb, targetModule);
+                        watcher.ValueChanged += () => ChildChanged();
+                        return watcher;
+                    }
                 }).ToArray();
             
             Value = CalcValue();
@@ -83,7 +91,7 @@ namespace GardeLor.App.Core.Model.Definition.Logic.Conditions {
             // not matter. For example, [null, false] gives false, [null, true] gives true and
             // [null, null] gives null.
             var res = EnsureNotNull.For(() => childWatchers)
-                .Select(cw => cw.Value)
+                .GetValues<bool?>()
                 .Aggregate(ConditionChainState.Initial, (cs, val) => {
                     return
                         cs == ConditionChainState.Found || val == true ? ConditionChainState.Found :

@@ -6,6 +6,8 @@ namespace System.Runtime.CompilerServices;
 [AttributeUsage( AttributeTargets.Class | AttributeTargets.Event | AttributeTargets.Field | AttributeTargets.GenericParameter | AttributeTargets.Parameter | AttributeTargets.Property | AttributeTargets.ReturnValue, AllowMultiple = false, Inherited = false )]
 internal sealed partial class NullableAttribute : Attribute
 {
+    public readonly byte[] NullableFlags;
+
     /// <summary>
     /// A single byte applies one nullability flag to the whole type.
     /// </summary>
@@ -23,6 +25,8 @@ internal sealed partial class NullableAttribute : Attribute
 [AttributeUsage( AttributeTargets.Class | AttributeTargets.Delegate | AttributeTargets.Interface | AttributeTargets.Method | AttributeTargets.Struct, AllowMultiple = false, Inherited = false )]
 internal sealed partial class NullableContextAttribute : Attribute
 {
+    public readonly byte Flag;
+
     /// <summary>
     /// Sets the default nullability for members of the annotated type or method.
     /// </summary>

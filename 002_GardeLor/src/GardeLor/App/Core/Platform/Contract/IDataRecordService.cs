@@ -7,6 +7,7 @@ namespace GardeLor.App.Core.Platform.Contract
     using System.Threading.Tasks;
     using EventArgs;
     using NodaTime;
+    using Model;
     using Model.Data;
     using Model.Data.DataRecord;
     using Model.Data.DataRecord.Error;
@@ -42,6 +43,13 @@ namespace GardeLor.App.Core.Platform.Contract
         /// Task with a DataRecord as the result. null, if no record with the given id was found.
         /// </returns>
         Task<DataRecord> GetAsync(TokenDescriptor token, Guid recordId);
+
+        /// <summary>
+        /// Gets the record with the given recordId to be changed (the uploader reads the record it
+        /// uploads through it, with forUpload true).
+        /// </summary>
+        /// <returns>null, if no record with the given id was found.</returns>
+        Task<DataRecord> GetEditableDataRecordAsync(TokenDescriptor token, Guid recordId, bool forUpload);
 
 
         /// <summary>

@@ -16,7 +16,7 @@ public interface ISmapPackageLoader
     /// </summary>
     /// <param name="job">The license</param>
     /// <returns></returns>
-    Task<SmapPackage> DownloadSmapPackageAsync(ITokenRelevantJob job);
+    Task<JalrefenPackage> DownloadSmapPackageAsync(ITokenRelevantJob job);
 
     /// <summary>
     /// Uninstalls the specified smap
@@ -30,5 +30,5 @@ public interface ISmapPackageLoader
     /// </summary>
     /// <param name="package">The package.</param>
     /// <returns></returns>
-    Task<bool> DownloadAssetsAsync(SmapPackage package);
+    Task<bool> DownloadAssetsAsync(JalrefenPackage package);
 }

@@ -25,7 +25,7 @@ namespace GardeLor.App.Core.Repo.Transfer.Services
     /// semaphores and refresh flag are static and shared by every instance, but each instance has
     /// its own HttpClient.
     /// </summary>
-    [Service(typeof(HttpsCommunicator),scope: ServiceScope.Undefined)]
+    [Service(typeof(HttpsCommunicator),scope: ServiceScope.Every)]
     public class HttpsCommunicator : IDisposable
     {
         private static readonly SemaphoreSlim clientSemaphore = new (1, 1);

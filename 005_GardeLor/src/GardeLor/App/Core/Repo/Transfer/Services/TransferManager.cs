@@ -14,9 +14,8 @@ using GardeLor.App.Core.Model.Parameter;
 using GardeLor.App.Core.Model.Runtime;
 using GardeLor.App.Core.Model.Subscription;
 using GardeLor.App.Core.Model.SmapToken;
-using GardeLor.App.Core.Platform.IO;
 using GardeLor.App.Core.Repo.Transfer.Config;
-using GardeLor.App.Core.Repo.Transfer.Interfaces;
+using AssignTaskRequest = GardeLor.App.Core.Repo.Transfer.Model.AssignTaskRequest;
 using GardeLor.App.Core.Repo.Transfer.Model;
 using GardeLor.App.Core.Shared;
 using GardeLor.App.Core.Shared.Ensure;
@@ -29,7 +28,7 @@ namespace GardeLor.App.Core.Repo.Transfer.Services
     /// Registered as a single instance for all scopes, so it must stay stateless apart from the
     /// shared communicator.
     /// </summary>
-    [Service(typeof(ITransferManager), ServiceBehaviour.SingleInstance, ServiceScope.All)]
+    [Service(typeof(ITransferManager), ServiceBehaviour.Singleton, ServiceScope.Every)]
     public class TransferManager : ITransferManager
     {
         private readonly HttpsCommunicator httpsCommunicator;

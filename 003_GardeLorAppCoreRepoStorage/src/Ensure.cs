@@ -1,0 +1,18 @@
+using System;
+
+namespace GardeLor.App.Core.Repo.Storage
+{
+    /// <summary>
+    /// Argument guard used by the asset and info repos.
+    /// </summary>
+    internal static class Ensure
+    {
+        public static void IsNotNull(object value, string argumentName)
+        {
+            if (value == null)
+            {
+                throw new ArgumentNullException(argumentName);
+            }
+        }
+    }
+}

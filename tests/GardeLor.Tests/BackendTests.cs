@@ -1,0 +1,298 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading.Tasks;
+using GardeLor.App.Core.Model;
+using GardeLor.App.Core.Model.Data;
+using GardeLor.App.Core.Model.Data.DataRecord;
+using GardeLor.App.Core.Model.Data.MetaData;
+using GardeLor.App.Core.Model.Runtime;
+using GardeLor.App.Core.Platform.Contract;
+using GardeLor.App.Core.Repo.Transfer.Services;
+using GardeLor.App.Core.Shared;
+using GardeLor.App.Core.Shared.Contract.Impl;
+using GardeLor.App.Core.Shared.Exception;
+using GardeLor.App.Core.Shared.Logging;
+using GardeLor.Backend.Stub;
+using Microsoft.AspNetCore.Builder;
+using Newtonsoft.Json.Linq;
+using NodaTime;
+using Xunit;
+
+namespace GardeLor.Tests
+{
+    /// <summary>
+    /// The client's own TransferManager and HttpsCommunicator (005) against the backend stand-in
+    /// (stubs/Backend) started in-process on a free loopback port. The client finds the stand-in
+    /// through AppConfiguration's GARDELOR_BACKEND_URL override.
+    /// </summary>
+    [Collection(nameof(BackendTests))]
+    public class BackendTests : IAsyncLifetime
+    {
+        private static readonly Guid GardenToken = new("6f1c2d3e-0000-4000-8000-000000000001");
+        private static readonly Guid DemoToken = new("6f1c2d3e-0000-4000-8000-000000000002");
+        private static readonly Guid PreviewToken = new("6f1c2d3e-0000-4000-8000-000000000003");
+        private const string GardenSecurityId = "gi-7Q2xK9mP";
+        private static readonly VersionInfo GardenVersion = new(1, 1);
+
+        private WebApplication backend;
+        private readonly List<IDisposable> disposables = new();
+
+        public async Task InitializeAsync()
+        {
+            var (app, baseAddress) = await BackendHost.StartAsync();
+            backend = app;
+            Environment.SetEnvironmentVariable(AppConfiguration.BackendUrlEnvironmentVariable, BackendHost.ApiEndpoint(baseAddress));
+        }
+
+        public async Task DisposeAsync()
+        {
+            foreach (var d in disposables) d.Dispose();
+            Environment.SetEnvironmentVariable(AppConfiguration.BackendUrlEnvironmentVariable, null);
+            await backend.StopAsync();
+            await backend.DisposeAsync();
+        }
+
+        private (TransferManager Transfer, FakeRuntimeInitializer Runtime, RecordingLog Log) NewClient()
+        {
+            var runtime = new FakeRuntimeInitializer(Guid.NewGuid());
+            var log = new RecordingLog();
+            var communicator = new HttpsCommunicator(runtime, new AppConfiguration(), new SmapExceptionService(log),
+                                                     new PlainHttpHandlerFactory(), log);
+            disposables.Add(communicator);
+            return (new TransferManager(communicator), runtime, log);
+        }
+
+        /// <summary>Hello ping (with the key exchange), account link and registration of the garden form.</summary>
+        private static async Task<HelloPing> ConnectAsync(TransferManager transfer, FakeRuntimeInitializer runtime)
+        {
+            var ping = await transfer.HelloPingAsync(runtime.Instance);
+            await transfer.StartRegisterUserAsync("anna@example.com");
+            await transfer.RegisterTokenAsync(GardenToken, GardenSecurityId);
+            return ping;
+        }
+
+        private static ServerDataRecord NewRecord(string plot, Guid fileId)
+        {
+            var now = SystemClock.Instance.GetCurrentInstant();
+            return new ServerDataRecord
+            {
+                ClientCreatedDate = now,
+                ClientModifiedDate = now,
+                Title = "Plot " + plot,
+                Revision = 0,
+                Meta = new RecordMetaData(),
+                Data = new List<IDataField>
+                {
+                    new StringDataField("plot") { Value = plot },
+                    new SingleFileDataField("damage-photo")
+                    {
+                        FileId = fileId, FileName = "damage.jpg", ContentType = "image/jpeg", CheckSum = "",
+                        Size = 5, Timestamp = now,
+                    },
+                },
+            };
+        }
+
+        [Fact]
+        public async Task KeyExchangeHappensOnceAndThePingListsTheRegisteredForm()
+        {
+            var (transfer, runtime, _) = NewClient();
+
+            var first = await transfer.HelloPingAsync(runtime.Instance);
+            await transfer.StartRegisterUserAsync("anna@example.com");
+            await transfer.RegisterTokenAsync(GardenToken, "");
+            var second = await transfer.HelloPingAsync(runtime.Instance);
+
+            Assert.Equal(1, runtime.StaticKeyResets);
+            Assert.NotNull(first.DynamicKeyExchange?.DynamicKey);
+            Assert.Empty(first.ActiveToken);
+            var token = Assert.Single(second.ActiveToken);
+            Assert.Equal(GardenToken, token.TokenId);
+            Assert.Equal(GardenVersion, token.Version);
+            Assert.Equal("anna@example.com", token.UserEmail);
+            Assert.Equal(1, token.OpenTasksCount); // the seeded task held by no device
+            Assert.True(token.FeaturePermissions.Tasks.CanForward);
+            Assert.Contains(second.UserLinks, l => l.Email == "anna@example.com" && !l.IsPending);
+
+            var wrongCode = await Assert.ThrowsAsync<InvalidSecurityCodeException>(() => transfer.RegisterTokenAsync(DemoToken, "wrong"));
+            Assert.NotNull(wrongCode);
+            await Assert.ThrowsAsync<InvalidTokenException>(() => transfer.RegisterTokenAsync(Guid.NewGuid(), "x"));
+        }
+
+        [Fact]
+        public async Task RecordIsCreatedItsFileUploadedAndCommitted()
+        {
+            var (transfer, runtime, log) = NewClient();
+            await ConnectAsync(transfer, runtime);
+            var fileId = Guid.NewGuid();
+            var fileBytes = Encoding.ASCII.GetBytes("photo");
+
+            var created = await transfer.CreateRecordAsync(NewRecord("A-1", fileId), GardenToken, GardenVersion);
+            Assert.Equal(runtime.Instance.RuntimeInstanceId, created.RuntimeInstanceId);
+            Assert.Equal(1, created.Revision);
+            Assert.Equal(GardenVersion, created.Version);
+            Assert.Null(created.CompletedDate);
+            Assert.Equal(new[] { fileId }, created.MissingFiles);
+            Assert.Equal(RecordHistoryItem.ActionEnum.Created, Assert.Single(created.History).Action);
+
+            await transfer.SendDataRecordFileAsync(GardenToken, GardenVersion, created.RecordId, fileId, new MemoryStream(fileBytes));
+            var state = await transfer.GetDataRecordTransferStateAsync(GardenToken, GardenVersion, created.RecordId);
+            Assert.Empty(state.MissingFiles);
+
+            var committed = await transfer.CommitDataRecordAsync(GardenToken, GardenVersion, created.RecordId,
+                                                                 new DataRecordCommitRequest(state.Revision));
+            Assert.NotNull(committed.CompletedDate);
+            Assert.True(committed.Revision > state.Revision);
+            Assert.Contains(committed.History, h => h.Action == RecordHistoryItem.ActionEnum.Completed);
+
+            using (var stored = await transfer.GetDataRecordFileAsync(GardenToken, GardenVersion, created.RecordId, fileId))
+            using (var copy = new MemoryStream())
+            {
+                await stored.CopyToAsync(copy);
+                Assert.Equal(fileBytes, copy.ToArray());
+            }
+
+            using var pdf = await transfer.GetPdfReportAsync(GardenToken, GardenVersion, created.RecordId);
+            Assert.Equal("Plot_A_1.pdf", pdf.FileName);
+            using var pdfBytes = new MemoryStream();
+            await pdf.Stream.CopyToAsync(pdfBytes);
+            var text = Encoding.Latin1.GetString(pdfBytes.ToArray());
+            Assert.StartsWith("%PDF-1.4", text);
+            Assert.Contains("(Plot: A-1)", text);
+            Assert.EndsWith("%%EOF\n", text);
+
+            var listed = await transfer.GetDataRecordsForTokenIdAsync(GardenToken);
+            Assert.Contains(listed, r => r.RecordId == created.RecordId && r.CompletedDate != null);
+            Assert.Empty(log.Errors); // no response the client failed to parse
+        }
+
+        [Fact]
+        public async Task StaleRevisionOrOtherDeviceIsRefusedWithDataRecordOperationForbidden()
+        {
+            var (transfer, runtime, _) = NewClient();
+            await ConnectAsync(transfer, runtime);
+            var created = await transfer.CreateRecordAsync(NewRecord("B-7", Guid.NewGuid()), GardenToken, GardenVersion);
+
+            var stale = NewRecord("B-7", Guid.NewGuid());
+            stale.Revision = created.Revision - 1;
+            var error = await Assert.ThrowsAsync<DataRecordOperationForbiddenException>(
+                () => transfer.UpdateRecordAsync(stale, GardenToken, GardenVersion, created.RecordId));
+            Assert.Equal(DataRecordOperationForbiddenException.StateEnum.WrongRevision, error.State);
+
+            var current = NewRecord("B-8", Guid.NewGuid());
+            current.Revision = created.Revision;
+            var updated = await transfer.UpdateRecordAsync(current, GardenToken, GardenVersion, created.RecordId);
+            Assert.Equal(created.Revision + 1, updated.Revision);
+
+            var (other, otherRuntime, _) = NewClient();
+            await ConnectAsync(other, otherRuntime);
+            current.Revision = updated.Revision;
+            var wrongDevice = await Assert.ThrowsAsync<DataRecordOperationForbiddenException>(
+                () => other.UpdateRecordAsync(current, GardenToken, GardenVersion, created.RecordId));
+            Assert.Equal(DataRecordOperationForbiddenException.StateEnum.WrongRuntime, wrongDevice.State);
+
+            await Assert.ThrowsAsync<ServerDataRecordNotFoundException>(
+                () => transfer.GetDataRecordTransferStateAsync(GardenToken, GardenVersion, Guid.NewGuid()));
+        }
+
+        [Fact]
+        public async Task SeededFormsUseEveryBrickTypeAndServeTheirAssets()
+        {
+            var (transfer, runtime, _) = NewClient();
+            await ConnectAsync(transfer, runtime);
+            await transfer.RegisterTokenAsync(DemoToken, "demo-plantcare");
+            await transfer.RegisterTokenAsync(PreviewToken, "");
+
+            var types = new HashSet<string>();
+            var assets = new List<(Guid Token, JObject Asset)>();
+            foreach (var tokenId in new[] { GardenToken, DemoToken, PreviewToken })
+            {
+                var package = await transfer.LoadSmapForTokenAsync(tokenId);
+                Assert.Equal(tokenId, package["Token"]!.Value<string>("TokenId") is { } id ? Guid.Parse(id) : Guid.Empty);
+                foreach (var node in ((JObject)package["Definition"]).DescendantsAndSelf().OfType<JObject>())
+                {
+                    if (node["BrickId"] != null && node["Type"] != null) types.Add(node.Value<string>("Type"));
+                    if (node["AssetId"] != null) assets.Add((tokenId, node));
+                }
+            }
+
+            var known = typeof(BrickModuleTypes).GetFields(BindingFlags.Public | BindingFlags.Static)
+                                                .Where(f => f.IsLiteral).Select(f => (string)f.GetRawConstantValue());
+            Assert.Empty(known.Except(types));
+
+            Assert.NotEmpty(assets);
+            foreach (var (tokenId, asset) in assets)
+            {
+                using var stream = await transfer.LoadAssetAsync(tokenId, Guid.Parse(asset.Value<string>("AssetId")));
+                using var copy = new MemoryStream();
+                await stream.CopyToAsync(copy);
+                Assert.Equal(asset.Value<long>("Size"), copy.Length);
+                Assert.Equal(asset.Value<string>("CheckSum"), Convert.ToHexString(MD5.HashData(copy.ToArray())).ToLowerInvariant());
+            }
+
+            var older = await transfer.LoadSmapForTokenAndVersionAsync(GardenToken, new VersionInfo(1, 0));
+            Assert.Equal("1.0", older["Token"]!.Value<string>("Version"));
+            await Assert.ThrowsAsync<SmapVersionIsDeletedException>(() => transfer.LoadSmapForTokenAndVersionAsync(GardenToken, new VersionInfo(9, 9)));
+        }
+
+        // ------------------------------------------------------------------ client-side fakes
+
+        /// <summary>Keeps the runtime keys in memory the way 008 RuntimeInitializer does.</summary>
+        private sealed class FakeRuntimeInitializer : IRuntimeInitializer
+        {
+            private string staticKey;
+
+            public FakeRuntimeInitializer(Guid id)
+            {
+                Instance = new RuntimeInstance(id) { Version = new Version(1, 0, 0, 0), Language = "en", DeviceType = "test" };
+            }
+
+            public RuntimeInstance Instance { get; }
+            public int StaticKeyResets { get; private set; }
+
+            public Task<Guid> GetOrCreateRuntimeIdAsync() => Task.FromResult(Instance.RuntimeInstanceId);
+            public Task<RuntimeInstance> GetOrCreateInstanceAsync(bool forceRecentInformations = false) => Task.FromResult(Instance);
+
+            public Task<string> GetSecurityKeyAsync()
+            {
+                Instance.GenerateSecurityId(staticKey ?? "");
+                return Task.FromResult(Instance.SecurityId);
+            }
+
+            public Task<string> ResetStaticKeyAsync()
+            {
+                StaticKeyResets++;
+                staticKey = Convert.ToBase64String(RandomNumberGenerator.GetBytes(200));
+                return Task.FromResult(staticKey);
+            }
+
+            public void SetDynamicKey(DynamicCommunicationKeyExchange keyExchange)
+            {
+                if (!string.IsNullOrEmpty(keyExchange?.DynamicKey)) Instance.DynamicKey = keyExchange.DynamicKey;
+            }
+
+            public Task<string> GetStaticSecurityKeyAsync() => Task.FromResult(staticKey);
+        }
+
+        private sealed class PlainHttpHandlerFactory : IHttpHandlerFactory
+        {
+            public HttpMessageHandler GetConfiguredHttpClientHandler() => new HttpClientHandler();
+        }
+
+        private sealed class RecordingLog : ILogService
+        {
+            public List<string> Errors { get; } = new();
+            public void Error(string developerMessage, IDictionary<string, string> extraData = default, int callerLineNumber = default, string callerFilePath = default, string callerMemberName = default) => Errors.Add(developerMessage);
+            public void Error(System.Exception exception, IDictionary<string, string> extraData = default, int callerLineNumber = default, string callerFilePath = default, string callerMemberName = default) => Errors.Add(exception.Message);
+            public void Error(string developerMessage, System.Exception exception, IDictionary<string, string> extraData = default, int callerLineNumber = default, string callerFilePath = default, string callerMemberName = default) => Errors.Add(developerMessage + ": " + exception.Message);
+            public void Info(string developerMessage, IDictionary<string, string> extraData = default) { }
+            public void Warning(string developerMessage = default, IDictionary<string, string> extraData = default, int callerLineNumber = default, string callerFilePath = default, string callerMemberName = default) { }
+        }
+    }
+}
