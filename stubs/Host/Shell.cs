@@ -157,7 +157,7 @@ namespace GardeLor.Host
                 }
             }
             foreach (var step in steps) presenter.SubscribeInteractions(step.Item);
-            Out.Line(ViewText.Render(current, string.Join(" > ", stack) + "  [" + ViewText.TypeName(current) + "]"));
+            Out.Line(ViewText.Render(current, string.Join(" > ", stack) + (steps.Count > 0 ? "  [" + ViewText.TypeName(current) + "]" : string.Empty)));
         }
 
         /// <summary>Waits until the app is still: the task done (or the view changed), no dialog waiting, the view loaded, nothing new for a moment.</summary>

@@ -43,6 +43,16 @@ namespace GardeLor.Tests
 
         public ServicesTests()
         {
+            container = BuildContainer(root, token, serverRecords);
+        }
+
+        /// <summary>
+        /// Builds the container on a file store in root and makes it IocContainer.Current; extra
+        /// adds stand-ins a test needs beyond the shared ones (a later registration wins).
+        /// </summary>
+        internal static IContainer BuildContainer(string root, BackendTokenDescriptor token, List<ServerDataRecordState> serverRecords,
+            Action<ContainerBuilder>? extra = null)
+        {
             var store = new MvxFileStore(root);
             var smapInfo = new SmapInfo { TokenId = token.TokenId, ActiveToken = token };
             var runtimeId = Guid.NewGuid();
@@ -63,10 +73,12 @@ namespace GardeLor.Tests
             builder.RegisterInstance(Fake.Of<IRuntimeInitializer>(("GetOrCreateRuntimeIdAsync", _ => Task.FromResult(runtimeId)))).As<IRuntimeInitializer>();
             builder.RegisterInstance(Fake.Of<ISmapInfoService>(("GetAsync", _ => Task.FromResult(smapInfo)))).As<ISmapInfoService>();
             builder.RegisterInstance(Fake.Of<ITransferManager>(("GetDataRecordsForTokenIdAsync", _ => Task.FromResult(serverRecords)))).As<ITransferManager>();
-            container = builder.Build();
+            extra?.Invoke(builder);
+            var container = builder.Build();
             // The brick and value converters of the package JSON resolve through the current container.
             IocContainer.Current = (IocContainer)Activator.CreateInstance(typeof(IocContainer),
                 BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { container }, null)!;
+            return container;
         }
 
         public void Dispose()

@@ -47,7 +47,7 @@ namespace GardeLor.App.Core.Runtime.BrickViewModelCollection {
 
             this.mainThreadDispatcher = mainThreadDispatcher;
             this.brickSpaceCalculator = brickSpaceCalculator;
-            brickViewModels = platform == PlatformEnum.Ios
+            brickViewModels = platform == PlatformEnum.iOS
                 ? new UpdateableObservableCollectionForIos<IBrickViewModel>()
                 : new UpdateableObservableCollection<IBrickViewModel>();
             // Copied once so the order used for inserts stays fixed; the contexts are built lazily

@@ -94,11 +94,7 @@ namespace GardeLor.App.Core.Runtime.Services
 
                     DataRecordPdf pdf = await DownloadAsync(recordEntry).ConfigureAwait(true);
                     NodaTime.Instant timeStamp = CalculateTimeStamp(recordEntry);
-                    nativeNativeFileDisplay.ShowFile(
-                        recordEntry.SmapToken.TokenId.ToString(),
-                        timeStamp.ToDateTimeUtc(),
-                        pdf.Content,
-                        pdf.FileName);
+                    await nativeNativeFileDisplay.ShowPdfOnDeviceAsync(pdf, timeStamp).ConfigureAwait(true);
                 }
                 catch(BaseJalrefenException ex)
                 {

@@ -74,7 +74,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel
         /// </summary>
         private void SyncStateChangedHandler(RecordEntryCacheSyncStateChangedMessage msg)
             => IsLoadingRoamingRecords =
-                msg.SyncState == RecordEntryCacheSyncStateChangedMessage.SyncStateEnum.SyncingStart;
+                msg.SyncState == RecordEntryCacheSyncStateChangedMessage.SyncStateEnum.Syncing;
 
         #endregion EventHandler
     }

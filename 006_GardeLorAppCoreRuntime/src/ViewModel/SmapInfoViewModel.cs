@@ -89,12 +89,12 @@ namespace GardeLor.App.Core.Runtime.ViewModel
             // change recounts failed records for this form.
             this.recordChangedMsgToken = messenger.SubscribeOnMainThread<RecordEntryCacheChangedMessage>(m =>
             {
-                _ = Async.Run(UpdateFailedRecordsCountAsync());
+                Async.Run(UpdateFailedRecordsCountAsync());
             });
 
             // Fire-and-forget initial count; FailedDataRecordsCount stays 0 until the lookup
             // completes.
-            _ = Async.Run(UpdateFailedRecordsCountAsync());
+            Async.Run(UpdateFailedRecordsCountAsync());
         }
 
         /// <summary>

@@ -65,7 +65,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.Account
             Accounts = new MvxObservableCollection<AccountItemViewModel>();
             ToggleText = new ToggleTextViewModel(
                 AppResources.AccountManagementPage_AccountList_Explanation_Text,
-                maximumNumberOfCharaktersInCollapsedSection: 2
+                shortTextMaxLineCount: 2
             );
             this.accountManagementService = accountManagementService;
             this.userDialogs = userDialogs;

@@ -72,8 +72,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel
         }
 
         /// <summary>
-        /// Order matters: the module must be assigned before the loaded hooks run, and its loader
-        /// is started last without being awaited, so the page does not wait for field content.
+        /// Order matters: the module must be assigned before the loaded hooks run.
         /// </summary>
         private async Task LoadBrickModuleAsync()
         {
@@ -83,11 +82,10 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel
                 var rootDescriptor = GetBrickModuleDescriptor();
                 // A missing module or one of the wrong type both end here as ItemNotFoundWarning,
                 // logged as a warning rather than an error.
-                BrickModule = smap.GetBrickModule(rootDescriptor) as TBrickModule ??
-                              throw new ItemNotFoundWarning($"The requested module with id {ModuleDescriptor.ModuleId} was not found");
+                BrickModule = smap.GetBrickModule<TBrickModule>(rootDescriptor) ??
+                              throw new ItemNotFoundWarning($"The requested module with id {rootDescriptor?.BrickId} was not found");
                 BrickModuleLoaded();
                 await BrickModuleLoadedAsync();
-                BrickModule.Loader.Load().ConfigureAwait(false);
             }
             catch(ItemNotFoundWarning e)
             {
@@ -96,14 +94,27 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel
             }
             catch (BaseJalrefenException baseSmapException)
             {
-                logService.Error(baseSmapException, baseSmapException.Message);
+                logService.Error(baseSmapException.Message, baseSmapException);
                 await CloseWithErrorDialog();
             }
             catch (Exception e)
             {
-                logService.Error(e, e.Message);
+                logService.Error(e.Message, e);
                 await NavigationService.Close(this);
             }
+        }
+
+        /// <summary>
+        /// Tells the user why the page cannot open, where the page names a reason, then closes it.
+        /// </summary>
+        private async Task CloseWithErrorDialog()
+        {
+            if (LoadingErrorDialogMessage != null)
+            {
+                await userDialogs.AlertAsync(LoadingErrorDialogMessage);
+            }
+
+            await NavigationService.Close(this);
         }
 
         protected void RaiseAllPropertiesChangedWithoutWait()

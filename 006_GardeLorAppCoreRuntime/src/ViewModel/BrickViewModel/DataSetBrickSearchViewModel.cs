@@ -338,7 +338,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel
         private async Task ScanCodeAsync()
         {
             // A blank scan result leaves the current search unchanged.
-            var result = await barcodeScannerService.ScanTextAsync(AppResources.Brick_DataSet_Search_ScanCode_Text).ConfigureAwait(true);
+            var result = await barcodeScannerService.ScanTextAsync(AppResources.Brick_DataSet_Search_ScanCode_Text, null).ConfigureAwait(true);
             if (result.IsNullOrWhiteSpace())
             {
                 return;

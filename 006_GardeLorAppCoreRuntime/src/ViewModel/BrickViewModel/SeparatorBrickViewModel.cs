@@ -25,6 +25,6 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel
         /// </summary>
         public bool IsLine => Brick.Appearance == SeparatorBrick.AppearanceEnum.Line;
 
-        public bool IsDashedLine => Brick.Appearance == SeparatorBrick.AppearanceEnum.Dashed;
+        public bool IsDashedLine => Brick.Appearance == SeparatorBrick.AppearanceEnum.DashedLine;
     }
 }

@@ -48,7 +48,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel
         /// <summary>
         /// With no asset the icon falls back to Generic, so the view always has an icon.
         /// </summary>
-        public ContentTypeIconEnum ContentTypeIcon => Brick.Asset?.ContentTypeIcon ?? ContentTypeIconEnum.Generic;
+        public ContentTypeIconEnum ContentTypeIcon => Brick.Asset?.ContentTypeIcon ?? ContentTypeIconEnum.Unknown;
 
         public string FileName => Brick.Asset?.Description;
         

@@ -129,14 +129,14 @@ namespace GardeLor.App.Core.Runtime.ViewModel.RecordEntry
 					TokenId = this.RecordEntry.SmapToken.TokenId
 				};
 
-			// Only Datasets and Tasks have a list to return to. Any other record type throws after
+			// Only records and tasks have a list to return to. Any other record type throws after
 			// the record has already been converted for edit.
 			switch (updatedRecord.RecordType)
 			{
-				case RecordTypeEnum.Datasets:
+				case RecordTypeEnum.Record:
 					await this.navigationService.Navigate<SmapDraftsViewModel, SmapNavigationObject>(navObject);
 					break;
-				case RecordTypeEnum.Tasks:
+				case RecordTypeEnum.Task:
 					await this.navigationService.Navigate<SmapTasksViewModel, SmapNavigationObject>(navObject);
 					break;
 				default:

@@ -38,8 +38,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.RecordEntry
 		{
 			// Starts with the online text so the field is never null, then is immediately replaced
 			// by the real connectivity state.
-			toggleText = new(AppResources.TasksPage_Online_StatusHint_Text,
-				SmapModelCollectionSource.LocalTasks);
+			toggleText = new(AppResources.TasksPage_Online_StatusHint_Text);
 			this.connectivity = connectivity;
 
 			UpdateToggleText();
@@ -61,8 +60,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.RecordEntry
 			// notification.
 			ToggleText = new(connectivity.IsConnected
 				? AppResources.TasksPage_Online_StatusHint_Text
-				: AppResources.TasksPage_Offline_StatusHint_Text,
-				SmapModelCollectionSource.LocalTasks);
+				: AppResources.TasksPage_Offline_StatusHint_Text);
 		}
 
 		public string NoDataHint => AppResources.TasksPage_NoDataHint_Text;

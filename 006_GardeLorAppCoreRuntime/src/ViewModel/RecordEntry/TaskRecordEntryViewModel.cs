@@ -116,14 +116,14 @@ namespace GardeLor.App.Core.Runtime.ViewModel.RecordEntry
             {
                 RecordEntry.IsToNewForRuntime = true;
             }
-            catch (DataRecordOperationForbiddenException exc) when (exc.State == DataRecordOperationForbiddenException.StateEnum.ActionNotAllowed ||
-                                                                    exc.State == DataRecordOperationForbiddenException.StateEnum.AssignedToOtherUser ||
-                                                                    exc.State == DataRecordOperationForbiddenException.StateEnum.Updating ||
-                                                                    exc.State == DataRecordOperationForbiddenException.StateEnum.NotAssigned)
+            catch (DataRecordOperationForbiddenException exc) when (exc.State == DataRecordOperationForbiddenException.StateEnum.Readonly ||
+                                                                    exc.State == DataRecordOperationForbiddenException.StateEnum.WrongRuntime ||
+                                                                    exc.State == DataRecordOperationForbiddenException.StateEnum.WrongRevision ||
+                                                                    exc.State == DataRecordOperationForbiddenException.StateEnum.WrongToken)
             {
                 RecordEntry.IsServerStateObsolete = true;
             }
-            catch (DataRecordOperationForbiddenException exc) when (exc.State == DataRecordOperationForbiddenException.StateEnum.Incomplete)
+            catch (DataRecordOperationForbiddenException exc) when (exc.State == DataRecordOperationForbiddenException.StateEnum.RecordIncomplete)
             {
                 RecordEntry.IsServerRecordIncomplete = true;
             }
@@ -210,7 +210,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.RecordEntry
                                               !IsUpdating;
 
         [DependsOn(nameof(IsUpdating))]
-        public bool IsLocalObsoleteButReassignable => RecordEntry.Error == DataRecordEntryErrorEnum.LocalStateObsoleteButStillReassignable &&
+        public bool IsLocalObsoleteButReassignable => RecordEntry.Error == DataRecordEntryErrorEnum.LocalObsoleteButReassignable &&
                                                      !IsUpdating;
 
         [DependsOn(nameof(IsUpdating))]
@@ -289,7 +289,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.RecordEntry
 
             switch (RecordEntry.Error)
             {
-                case DataRecordEntryErrorEnum.ServerStateObsolete:
+                case DataRecordEntryErrorEnum.ServerStateIsObsolete:
                     {
                         await userDialogs.AlertAsync(
                             AppResources.Dialog_DataRecord_ServerStateIsObsolete_Message,
@@ -301,7 +301,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.RecordEntry
                         RecordEntry.IsServerStateObsolete = false;
                         return true;
                     }
-                case DataRecordEntryErrorEnum.IsToNewForRuntime:
+                case DataRecordEntryErrorEnum.ToNewForRuntime:
                     {
                         await userDialogs.AlertAsync(
                             AppResources.Dialog_DataRecord_ToNewForRuntime_Message,
@@ -311,7 +311,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.RecordEntry
                         RecordEntry.IsToNewForRuntime = false;
                         return true;
                     }
-                case DataRecordEntryErrorEnum.LocalStateObsolete:
+                case DataRecordEntryErrorEnum.LocalObsolete:
                     {
                         var resetLocalState = await userDialogs.ConfirmAsync(
                         AppResources.Dialog_DataRecord_LocalObsolete_Message,
@@ -325,7 +325,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.RecordEntry
                             await dataRecordService.DeleteAsync(SmapToken, LocalRecordId ?? throw new InvalidOperationException());
                         return true;
                     }
-                case DataRecordEntryErrorEnum.LocalStateObsoleteButStillReassignable:
+                case DataRecordEntryErrorEnum.LocalObsoleteButReassignable:
                     {
                         var continueEditingLocalState = await userDialogs.ConfirmAsync(
                             AppResources.Confirm_DataRecord_LocalObsoleteButReassignable_Message,
@@ -353,11 +353,11 @@ namespace GardeLor.App.Core.Runtime.ViewModel.RecordEntry
 
                         return true;
                     }
-                case DataRecordEntryErrorEnum.ServerStateRemoved:
+                case DataRecordEntryErrorEnum.RemovedFromServer:
                     {
                         // A removed draft only gets an alert. A removed task offers to delete the
                         // local copy.
-                        if (RecordType == RecordTypeEnum.Draft)
+                        if (RecordType == RecordTypeEnum.Record)
                         {
                             await userDialogs.AlertAsync(
                                     AppResources.Dialog_DataRecord_Draft_RemovedFromServer_Message,

@@ -118,8 +118,8 @@ namespace GardeLor.App.Core.Runtime.ViewModel.TaskSubmission {
         [DependsOn(nameof(RecordEntry))]
         public string HelpText =>
             this.RecordEntry?.RecordType switch {
-                RecordTypeEnum.TaskCreation => AppResources.TaskSubmission_HintText_TaskCreation,
-                RecordTypeEnum.TaskForwarding => AppResources.TaskSubmission_HintText_TaskForwarding,
+                RecordTypeEnum.Record => AppResources.TaskSubmission_HintText_TaskCreation,
+                RecordTypeEnum.Task => AppResources.TaskSubmission_HintText_TaskForwarding,
                 _ => string.Empty,
             };
         

@@ -22,7 +22,7 @@ namespace GardeLor.App.Core.Runtime.BrickViewModelCollection.BrickViewModelVisib
             new Dictionary<string, Func<IBrickViewModel, bool>>
             {
                 {"Abschnitt/Seite", x => x == null || x is SectionBrickViewModel || x is SectionDividerBrickViewModel},
-                {"Gruppentitel", x => x is TextBrickViewModel y && y.Layout == TextLayoutEnum.Header},
+                {"Gruppentitel", x => x is TextBrickViewModel y && y.Layout == TextLayoutEnum.GroupLabel},
                 {"Gruppenende", x => x is GroupEndBrickViewModel},
                 {"Gruppenanfang", x => x is GroupStartBrickViewModel},
                 {
@@ -36,7 +36,7 @@ namespace GardeLor.App.Core.Runtime.BrickViewModelCollection.BrickViewModelVisib
                                             || x is SignatureBrickViewModel || x is SketchBrickViewModel
                                             || x is TimestampBrickViewModel || x is AttachmentBrickViewModel
                 },
-                {"Fließtexte", x => x is TextBrickViewModel y && y.Layout != TextLayoutEnum.Header},
+                {"Fließtexte", x => x is TextBrickViewModel y && y.Layout != TextLayoutEnum.GroupLabel},
                 {"Bild (mit Titel)", x => x is StaticImageBrickViewModel img && img.HasHeader},
                 {"Bild (ohne Titel)", x => x is StaticImageBrickViewModel img && img.HasHeader == false},
                 {"Bild (mit Beschr.)", x => x is StaticImageBrickViewModel img && img.HasCaption},

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Acr.UserDialogs;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
+using GardeLor.App.Core.Shared.Localization;
 using GardeLor.App.Core.Model.Data;
 using GardeLor.App.Core.Runtime.Attributes.DependsOn;
 using GardeLor.App.Core.Services.BrickModules;
@@ -42,7 +43,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel.InputBrick
     /// <summary>
     /// False until the module loads, so the editor starts single-line.
     /// </summary>
-    public bool AllowLineBreaks => BrickModule != null && Model.Definition.InputBrick.LineBreakModeEnum.MultiLine == BrickModule.Brick.LineBreakMode;
+    public bool AllowLineBreaks => BrickModule != null && Model.Definition.InputBrick.LineBreakModeEnum.AllowLineBreaks == BrickModule.Brick.LineBreakMode;
     public string BrickHeader => BrickModule?.Brick.Label ?? string.Empty;
     /// <summary>
     /// Zero when the module is not loaded or the brick sets no limit.

@@ -47,7 +47,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel.InputBrick
       UnsetVirgin();
     }
 
-    public bool AllowLineBreaks => Brick.LineBreakMode == Model.Definition.InputBrick.LineBreakModeEnum.MultiLine;
+    public bool AllowLineBreaks => Brick.LineBreakMode == Model.Definition.InputBrick.LineBreakModeEnum.AllowLineBreaks;
 
     public InputBrickModule.Selection CurrentSelection
     {

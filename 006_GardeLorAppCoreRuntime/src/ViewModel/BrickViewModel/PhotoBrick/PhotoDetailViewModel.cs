@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Acr.UserDialogs;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
+using GardeLor.App.Core.Shared.Localization;
 using GardeLor.App.Core.Model.BrickModules.ModuleDescriptor;
 using GardeLor.App.Core.Services.BrickModules;
 using GardeLor.App.Core.Services.SmapContext;

@@ -40,7 +40,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.Smap.SmapDefinition.SmapPageInfo
         public string Subtitle =>
             RecordType switch
             {
-                RecordTypeEnum.Draft => AppResources.LastModifiedDataRecordInfoViewModel_Subtitle_Draft,
+                RecordTypeEnum.Record => AppResources.LastModifiedDataRecordInfoViewModel_Subtitle_Draft,
                 RecordTypeEnum.Task => AppResources.LastModifiedDataRecordInfoViewModel_Subtitle_Task,
                 _ => string.Empty,
             };
@@ -49,7 +49,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.Smap.SmapDefinition.SmapPageInfo
 
         public bool IsTask => lastModifiedDataRecord.RecordType == RecordTypeEnum.Task;
 
-        public bool IsDraft => lastModifiedDataRecord.RecordType == RecordTypeEnum.Draft;
+        public bool IsDraft => lastModifiedDataRecord.RecordType == RecordTypeEnum.Record;
 
         public AsyncCommand OpenCommand { get; }
 
