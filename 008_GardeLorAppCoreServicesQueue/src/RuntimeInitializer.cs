@@ -10,7 +10,7 @@ using GardeLor.App.Core.Shared.IoC;
 
 namespace GardeLor.App.Core.Services.Queue
 {
-    [Service(typeof(IRuntimeInitializer))]
+    [Service(typeof(IRuntimeInitializer), ServiceBehaviour.Singleton)]
     public class RuntimeInitializer : IRuntimeInitializer
     {
         private readonly IDeviceInformationService deviceInformationService;

@@ -2,8 +2,9 @@
 """Makes the C# Resource constants from Resources/ and AndroidManifest.xml with Debian's aapt.
 
 What Xamarin.Android's build does for Resource.designer.cs, in its plainest form:
- 1. copies Resources/ into the work folder, lower-casing the names of file resources
-    (aapt takes only [a-z0-9_.] there; the C# constants keep the case written in Resources/),
+ 1. copies Resources/ into the work folder, lower-casing the names of file resources and the
+    references to them (aapt takes only [a-z0-9_.] there; the C# constants keep the case written
+    in Resources/),
  2. runs `aapt package -m` there, which writes R.java,
  3. turns R.java into `partial class Resource` (namespace and class names as Xamarin names them),
     leaving out every constant the checked-in designer files already declare, so that they merge.
@@ -28,8 +29,13 @@ switch this throw true try typeof uint ulong unchecked unsafe ushort using virtu
 while""".split())
 
 
+# references to file resources inside resource XML (@layout/Brick_Text), lower-cased like their files
+FILE_REF = re.compile(rb"@(?:layout|menu|drawable|mipmap|anim|animator|xml|raw|font|interpolator|transition)/[A-Za-z0-9_.]+")
+
+
 def copy_resources(src, dst):
-    """Copies src to dst; file resources get lower-case names. Returns {(type, lower): Original}."""
+    """Copies src to dst; file resources get lower-case names, and so do the references to them.
+    Returns {(type, lower): Original}."""
     names = {}
     if os.path.isdir(dst):
         shutil.rmtree(dst)
@@ -42,7 +48,12 @@ def copy_resources(src, dst):
             target = name if rtype == "values" else name.lower()
             if os.path.exists(os.path.join(dst, folder, target)):
                 sys.exit(f"resgen: {folder}/{name}: another file has the same lower-case name")
-            shutil.copyfile(os.path.join(src, folder, name), os.path.join(dst, folder, target))
+            with open(os.path.join(src, folder, name), "rb") as f:
+                data = f.read()
+            if name.endswith(".xml"):
+                data = FILE_REF.sub(lambda m: m.group(0).lower(), data)
+            with open(os.path.join(dst, folder, target), "wb") as f:
+                f.write(data)
             if rtype != "values":
                 stem = name.split(".")[0]
                 names[(rtype, stem.lower())] = stem

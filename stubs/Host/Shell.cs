@@ -265,7 +265,9 @@ namespace GardeLor.Host
             {
                 argument = TryItem(current, argText, out var item)
                     ? item
-                    : ViewText.Parse(argText, ViewText.CommandParameterType(command) ?? typeof(string));
+                    : IsItemReference(argText)
+                        ? throw new ArgumentException("no item " + argText)
+                        : ViewText.Parse(argText, ViewText.CommandParameterType(command) ?? typeof(string));
             }
 
             bool canRun;
@@ -320,7 +322,11 @@ namespace GardeLor.Host
                            ?? throw new ArgumentException("no property " + name + " on " + ViewText.TypeName(current));
             if (property.SetMethod?.IsPublic != true)
                 throw new ArgumentException(property.Name + " cannot be set");
-            var value = TryItem(current, valueText, out var item) ? item : ViewText.Parse(valueText, property.PropertyType);
+            var value = TryItem(current, valueText, out var item)
+                ? item
+                : IsItemReference(valueText) && !ViewText.IsSimple(property.PropertyType)
+                    ? throw new ArgumentException("no item " + valueText)
+                    : ViewText.Parse(valueText, property.PropertyType);
             try
             {
                 property.SetValue(current, value);
@@ -402,6 +408,13 @@ namespace GardeLor.Host
             if (items == null || n > items.Count) return false;
             item = items[n - 1];
             return true;
+        }
+
+        /// <summary>"#n" or "List#n".</summary>
+        private static bool IsItemReference(string text)
+        {
+            var hash = text.IndexOf('#');
+            return hash >= 0 && !text.Substring(0, hash).Contains(' ') && int.TryParse(text.Substring(hash + 1), out _);
         }
 
         private static string FirstListName(object owner)
