@@ -83,6 +83,7 @@ namespace Android.Content
         public const string ExtraText = "android.intent.extra.TEXT";
         public const string CategoryOpenable = "android.intent.category.OPENABLE";
         public const string CategoryDefault = "android.intent.category.DEFAULT";
+        public const string CategoryBrowsable = "android.intent.category.BROWSABLE";
         public Intent() { }
         public Intent(string action) { }
         public Intent(string action, Android.Net.Uri uri) { }

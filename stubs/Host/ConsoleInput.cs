@@ -31,6 +31,19 @@ namespace GardeLor.Host
         /// <summary>Counts lines handed to dialogs (the host's "something happened" measure).</summary>
         public static int DialogAnswers { get; private set; }
 
+        /// <summary>Starts reading anew, for a new session on a new input (a test runs several).</summary>
+        public static void Reset()
+        {
+            lock (Gate)
+            {
+                endOfInput = false;
+                reader = null;
+                DialogWaiters.Clear();
+                CommandWaiters.Clear();
+                while (Demand.CurrentCount > 0) Demand.Wait();
+            }
+        }
+
         /// <summary>The next command line, or null at the end of the input.</summary>
         public static Task<string?> ReadCommandAsync() => Request(false);
 

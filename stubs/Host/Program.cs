@@ -38,6 +38,15 @@ Commands are read from the console or a pipe (the end of the input quits); type 
 
         public static int Main(string[] args)
         {
+            var code = Run(args);
+            Environment.Exit(code);
+            return code;
+        }
+
+        /// <summary>One session: the start, then commands until quit or the end of the input; gives the exit code.</summary>
+        public static int Run(string[] args)
+        {
+            ConsoleInput.Reset();
             string? data = Environment.GetEnvironmentVariable(HostEnvironment.DataFolderEnvironmentVariable);
             string? backend = null;
             for (var i = 0; i < args.Length; i++)
@@ -82,7 +91,6 @@ Commands are read from the console or a pipe (the end of the input quits); type 
             };
             var code = mainThread.Run(RunAsync);
             Console.Out.Flush();
-            Environment.Exit(code);
             return code;
         }
 
@@ -95,6 +103,20 @@ Commands are read from the console or a pipe (the end of the input quits); type 
             return await shell.RunAsync();
         }
 
+        /// <summary>Setup.InitializeIoC: the core assemblies and the app's (here: the host's) assembly.</summary>
+        public static IMvxIoCProvider InitializeIoC()
+        {
+            IocBootstrapper.InitializeIoC(typeof(Program).Assembly);
+            var provider = IocContainer.Current.IoCProvider!;
+            Mvx.IoCProvider = provider;
+
+            // MvxApp registers UserDialogs.Instance and CrossConnectivity.Current as late singletons;
+            // they are set to the container's instances first, so every path gives the same objects.
+            UserDialogs.Instance = provider.Resolve<IUserDialogs>();
+            CrossConnectivity.Current = provider.Resolve<IConnectivity>();
+            return provider;
+        }
+
         /// <summary>Setup's work (InitializeIoC, CreateApp, InitializeLastChance), then the app start.</summary>
         private static async Task<Shell?> StartAsync()
         {
@@ -105,15 +127,7 @@ Commands are read from the console or a pipe (the end of the input quits); type 
             TextPresenter presenter;
             try
             {
-                // Setup.InitializeIoC: the core assemblies and the app's (here: the host's) assembly.
-                IocBootstrapper.InitializeIoC(typeof(Program).Assembly);
-                provider = IocContainer.Current.IoCProvider!;
-                Mvx.IoCProvider = provider;
-
-                // MvxApp registers UserDialogs.Instance and CrossConnectivity.Current as late singletons;
-                // they are set to the container's instances first, so every path gives the same objects.
-                UserDialogs.Instance = provider.Resolve<IUserDialogs>();
-                CrossConnectivity.Current = provider.Resolve<IConnectivity>();
+                provider = InitializeIoC();
 
                 var navigation = (MvxNavigationService)provider.Resolve<IMvxNavigationService>();
                 presenter = new TextPresenter(navigation);

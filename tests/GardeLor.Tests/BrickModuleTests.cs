@@ -55,9 +55,7 @@ namespace GardeLor.Tests
                 builder.RegisterInstance(Fake.Of<IAudioService>()).As<IAudioService>();
                 builder.RegisterInstance(Fake.Of<IUserDialogs>()).As<IUserDialogs>();
                 builder.RegisterInstance(Fake.Of<GardeLor.App.Core.Services.BrickWorker.Location.ILocationWatcher>()).As<GardeLor.App.Core.Services.BrickWorker.Location.ILocationWatcher>();
-                builder.RegisterInstance(Fake.Of<GardeLor.App.Core.Shared.Logging.ILogService>(("Error", a => { System.IO.File.AppendAllText("/tmp/bmt.log", a[0] + "\n"); return null!; }))).As<GardeLor.App.Core.Shared.Logging.ILogService>(); //DEBUG
             });
-            var dbgLog = Fake.Of<GardeLor.App.Core.Shared.Logging.ILogService>(("Error", a => { System.IO.File.AppendAllText("/tmp/bmt.log", a[0] + "\n"); return null!; })); MvvmCross.Mvx.IoCProvider = Fake.Of<MvvmCross.IoC.IMvxIoCProvider>(("Resolve", _ => dbgLog)); //DEBUG
         }
 
         public void Dispose()
@@ -74,11 +72,7 @@ namespace GardeLor.Tests
             // Dates stay strings, as the app's NodaTime converters expect them.
             using var reader = new Newtonsoft.Json.JsonTextReader(new StreamReader(stream)) { DateParseHandling = Newtonsoft.Json.DateParseHandling.None };
             var seed = JObject.Load(reader);
-            var definition = (JObject)seed["Versions"]!.Single(v => (string?)v["Version"] == "1.1")["Definition"]!;
-            // The attachment module accepts only the document types it knows; the seed's "image/*" is none of them.
-            foreach (var types in definition.Descendants().OfType<JProperty>().Where(p => p.Name == "AllowedMimeTypes").ToList())
-                types.Value = new JArray("application/pdf");
-            return definition;
+            return (JObject)seed["Versions"]!.Single(v => (string?)v["Version"] == "1.1")["Definition"]!;
         }
 
         /// <summary>A form page with one section holding the given bricks.</summary>
@@ -120,7 +114,7 @@ namespace GardeLor.Tests
             Module<RepeatGroupBrickModule>(smap, "beds").AddEmptyIteration();
 
             var pageTypes = new[] { "Page", "ContentPage", "AboutPage", "PrivacyPage" };
-            var bricks = definition.Descendants().OfType<JObject>().Where(b => b["BrickId"] != null && !pageTypes.Contains((string?)b["Type"])).ToList();
+            var bricks = definition.Descendants().OfType<JObject>().Where(b => b["BrickId"] != null && b["Type"] != null && !pageTypes.Contains((string?)b["Type"])).ToList();
             var modules = AllModules(smap).Where(m => !m.Brick.BrickId.Contains('.')).ToList(); // without the groups' label bricks
             var moduleTypeByBrickType = new Dictionary<string, Type>
             {

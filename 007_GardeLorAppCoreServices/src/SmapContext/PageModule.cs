@@ -50,11 +50,15 @@ namespace GardeLor.App.Core.Services.SmapContext
             // finds its token and record through its parents' descriptors.
             ModuleDescriptor = new PageModuleDescriptor(PageId, smapToken, dataRecordId);
 
-            // Materialised once: the factory builds new modules on every enumeration.
+            // Materialised once: the factory builds new modules on every enumeration. Each section
+            // is added as soon as it is built, so the rules of later sections can find the bricks
+            // of the earlier ones through this page.
             var sectionBricks = (page.Sections ?? new List<Section>()).Cast<AbstractBrick>().ToList();
-            sections = brickModuleFactory.CreateBrickModules(sectionBricks, this, dataFields)
-                .Cast<ISectionBrickModule>()
-                .ToList();
+            sections = new List<ISectionBrickModule>();
+            foreach (var section in brickModuleFactory.CreateBrickModules(sectionBricks, this, dataFields))
+            {
+                sections.Add((ISectionBrickModule)section);
+            }
         }
 
         public string PageId { get; }

@@ -3,7 +3,7 @@ using Android.App;
 using Android.Views.InputMethods;
 using MvvmCross.Binding;
 using MvvmCross.Platforms.Android.Binding.Target;
-using GardeLor.App.Core.Services.BrickModules.InputBrickModule;
+using static GardeLor.App.Core.Services.BrickModules.InputBrickModule;
 using GardeLor.App.UI.Droid.Controls;
 
 namespace GardeLor.App.UI.Droid.Bindings;

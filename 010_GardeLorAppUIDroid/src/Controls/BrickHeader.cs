@@ -10,7 +10,6 @@ using MvvmCross.Base;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
 using GardeLor.App.Core.Runtime.ViewModel.BrickViewModel;
-using gardeLor.App.UI.Droid;
 using Exception = System.Exception;
 
 namespace GardeLor.App.UI.Droid.Controls

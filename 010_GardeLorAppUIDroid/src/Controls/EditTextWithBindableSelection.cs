@@ -3,7 +3,7 @@ using Android.Content;
 using Android.Runtime;
 using Android.Util;
 using Android.Widget;
-using GardeLor.App.Core.Services.BrickModules.InputBrickModule;
+using static GardeLor.App.Core.Services.BrickModules.InputBrickModule;
 
 namespace GardeLor.App.UI.Droid.Controls
 {

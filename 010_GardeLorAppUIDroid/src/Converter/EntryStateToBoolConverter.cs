@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 using MvvmCross.Converters;
-using GardeLor.App.Core.Runtime.ViewModel.BrickViewModel.DataSet;
+using static GardeLor.App.Core.Runtime.ViewModel.BrickViewModel.DataSet;
 
 namespace GardeLor.App.UI.Droid.Converter
 {

@@ -5,7 +5,7 @@ using GardeLor.App.Core.Shared.Logging;
 
 namespace GardeLor.App.UI.Droid.Services
 {
-    [Service(typeof(ILogService), ServiceBehaviour.Singleton, ServiceScope.AsSingleton)]
+    [Service(typeof(ILogService), ServiceBehaviour.Singleton, ServiceScope.Every)]
     public class AppCenterLoggingService : AbstractLogService
     {
         /// <summary>

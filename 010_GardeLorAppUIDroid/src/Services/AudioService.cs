@@ -30,7 +30,7 @@ namespace GardeLor.App.UI.Droid.Services
     /// Singleton that records and plays one file at a time; SetCurrentRecordContext selects the
     /// brick id and file path every event is tagged with.
     /// </summary>
-    [Service(typeof(IAudioService), ServiceScope.Singleton)]
+    [Service(typeof(IAudioService), ServiceBehaviour.Singleton)]
     public sealed class AudioService : IAudioService
     {
         private MediaRecorder mediaRecorder;

@@ -13,6 +13,8 @@ using MvvmCross;
 using MvvmCross.Platforms.Android;
 using GardeLor.App.Core.Services.NativeDeviceServices;
 using GardeLor.App.Core.Shared.IoC;
+using ServiceAttribute = GardeLor.App.Core.Shared.IoC.ServiceAttribute;
+using Result = ZXing.Result;
 using GardeLor.App.UI.Droid.Views;
 using ZXing;
 using ZXing.Mobile;
@@ -23,7 +25,7 @@ namespace GardeLor.App.UI.Droid.Services
     /// Registered as a singleton, so all scans share scanResult and the wait handle; only one scan
     /// can be in progress at a time.
     /// </summary>
-    [Service(typeof(IBarcodeScannerService), ServiceBehaviour.Singleton, ServiceScope.Android)]
+    [Service(typeof(IBarcodeScannerService), ServiceBehaviour.Singleton, ServiceScope.Every)]
     public sealed class BarcodeScannerService : IBarcodeScannerService, IDisposable 
     {
         // result for zxing scanner view

@@ -19,7 +19,7 @@ using GardeLor.App.Core.Shared.IoC;
 
 namespace GardeLor.App.UI.Droid.Services
 {
-    [Service(typeof(IDeviceInformationService), ServiceBehaviour.Singleton, ServiceScope.AsSingleton)]
+    [Service(typeof(IDeviceInformationService), ServiceBehaviour.Singleton, ServiceScope.Every)]
     public class DeviceInformationService : IDeviceInformationService
     {
         private const string FcmRegistrationTokenKey = "FCMRegistrationToken";

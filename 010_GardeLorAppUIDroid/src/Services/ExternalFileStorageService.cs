@@ -11,11 +11,12 @@ using NodaTime;
 using GardeLor.App.Core.Platform.Contract;
 using GardeLor.App.Core.Shared;
 using GardeLor.App.Core.Shared.IoC;
+using ServiceAttribute = GardeLor.App.Core.Shared.IoC.ServiceAttribute;
 using GardeLor.App.UI.Droid.Helper;
 
 namespace GardeLor.App.UI.Droid.Services
 {
-    [Service(typeof(IExternalFileStorageService), ServiceBehaviour.Singleton, ServiceScope.AsSingleton)]
+    [Service(typeof(IExternalFileStorageService), ServiceBehaviour.Singleton, ServiceScope.Every)]
     public class ExternalFileStorageService : IExternalFileStorageService
     {
         private const string Prefix = "backups";

@@ -11,7 +11,7 @@ using GardeLor.App.Core.Shared.IoC;
 
 namespace GardeLor.App.UI.Droid.Services
 {
-    [Service(typeof(IFontService), ServiceBehaviour.Singleton, ServiceScope.AsSingleton)]
+    [Service(typeof(IFontService), ServiceBehaviour.Singleton, ServiceScope.Every)]
     public class FontService : IFontService
     {
         private readonly Dictionary<string, Typeface> cache = new Dictionary<string, Typeface>();

@@ -8,7 +8,7 @@ using Xamarin.Android.Net;
 
 namespace GardeLor.App.UI.Droid.Services
 {
-    [Service(typeof(IHttpHandlerFactory), ServiceBehaviour.Singleton, ServiceScope.AsSingleton)]
+    [Service(typeof(IHttpHandlerFactory), ServiceBehaviour.Singleton, ServiceScope.Every)]
     public class HttpHandlerFactory : IHttpHandlerFactory
     {
         public HttpMessageHandler GetConfiguredHttpClientHandler()

@@ -15,6 +15,7 @@ using MvvmCross.Platforms.Android;
 using MvvmCross.Platforms.Android.Views.Base;
 using MvvmCross.Plugin.Messenger;
 using GardeLor.App.Core.Shared.IoC;
+using ServiceAttribute = GardeLor.App.Core.Shared.IoC.ServiceAttribute;
 using GardeLor.App.Core.Shared.Messages;
 using Uri = Android.Net.Uri;
 

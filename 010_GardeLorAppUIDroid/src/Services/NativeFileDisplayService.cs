@@ -13,11 +13,12 @@ using GardeLor.App.Core.Model.Definition;
 using GardeLor.App.Core.Services.NativeDeviceServices;
 using GardeLor.App.Core.Shared;
 using GardeLor.App.Core.Shared.IoC;
+using ServiceAttribute = GardeLor.App.Core.Shared.IoC.ServiceAttribute;
 using GardeLor.App.UI.Droid.Helper;
 
 namespace GardeLor.App.UI.Droid.Services
 {
-    [Service(typeof(INativeFileDisplayService), ServiceBehaviour.Singleton, ServiceScope.AsSingleton)]
+    [Service(typeof(INativeFileDisplayService), ServiceBehaviour.Singleton, ServiceScope.Every)]
     public class NativeFileDisplayService : INativeFileDisplayService
     {
         private const string FolderPrefix = "pdfs";

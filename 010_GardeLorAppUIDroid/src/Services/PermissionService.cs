@@ -15,10 +15,11 @@ using MvvmCross.Logging;
 using MvvmCross.Platforms.Android;
 
 using GardeLor.App.Core.Shared.IoC;
+using ServiceAttribute = GardeLor.App.Core.Shared.IoC.ServiceAttribute;
 
 namespace GardeLor.App.UI.Droid.Services
 {
-    [Service(typeof(PermissionService), ServiceBehaviour.Singleton, ServiceScope.AsSingleton)]
+    [Service(typeof(PermissionService), ServiceBehaviour.Singleton, ServiceScope.Every)]
     public class PermissionService
     {
         /// <summary>

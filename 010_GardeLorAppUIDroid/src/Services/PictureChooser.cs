@@ -36,7 +36,7 @@ using Path = System.IO.Path;
 
 namespace GardeLor.App.UI.Droid.Services
 {
-    [Service(typeof(IPictureChooser), ServiceBehaviour.Singleton, ServiceScope.AsSingleton)]
+    [Service(typeof(IPictureChooser), ServiceBehaviour.Singleton, ServiceScope.Every)]
     [Preserve(AllMembers = true)]
     public class PictureChooser : MvxAndroidTask, IPictureChooser
     {

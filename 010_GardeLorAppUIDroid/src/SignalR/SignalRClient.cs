@@ -15,7 +15,7 @@ namespace GardeLor.App.UI.Droid.SignalR
     /// Registered as an app-wide singleton, so a single hub connection and a single set of event
     /// subscribers serve every caller.
     /// </summary>
-    [Service(typeof(ISignalRClient), ServiceBehaviour.Override, ServiceScope.Singleton)]
+    [Service(typeof(ISignalRClient), ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public sealed class SignalRClient : IDisposable, ISignalRClient
     {
         private readonly ILogService     logService;

@@ -10,7 +10,6 @@ using MvvmCross;
 using MvvmCross.Base;
 using MvvmCross.DroidX.RecyclerView;
 using MvvmCross.Plugin.Messenger;
-using gardeLor.App.UI.Droid.Helper;
 using GardeLor.App.Core.Services.BrickModules;
 using GardeLor.App.Core.Services.NativeDeviceServices;
 using GardeLor.App.Core.Model.Definition;

@@ -27,8 +27,6 @@ using GardeLor.App.Core.Model.BrickModules.ModuleDescriptor;
 using GardeLor.App.Core.Runtime.ViewModel;
 using GardeLor.App.Core.Runtime.ViewModel.BrickViewModel;
 using GardeLor.App.Core.Services.BrickModules;
-using GardeLor.App.Core.Services.Logging;
-using GardeLor.App.Core.Services.Platform;
 using GardeLor.App.UI.Droid.Services;
 using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
 using Debug = System.Diagnostics.Debug;

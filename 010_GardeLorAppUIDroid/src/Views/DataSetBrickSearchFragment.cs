@@ -4,7 +4,6 @@ using Android.Views;
 using AndroidX.RecyclerView.Widget;
 using MvvmCross.DroidX.RecyclerView;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
-using gardeLor.App.UI.Droid.Helper;
 using GardeLor.App.Core.Runtime;
 using GardeLor.App.Core.Runtime.ViewModel;
 using GardeLor.App.Core.Runtime.ViewModel.BrickViewModel;

@@ -12,7 +12,6 @@ using MvvmCross.Platforms.Android.Views;
 using GardeLor.App.Core.Runtime.ViewModel;
 using GardeLor.App.UI.Droid.HelperViewModels;
 using GardeLor.App.UI.Droid.Services;
-using GardeLor.App.UI.Droid.Singleton;
 using System;
 using Color = Android.Graphics.Color;
 

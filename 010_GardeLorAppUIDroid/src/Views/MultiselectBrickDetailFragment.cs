@@ -9,7 +9,6 @@ using MvvmCross.Platforms.Android.Presenters.Attributes;
 using MvvmCross.ViewModels;
 using GardeLor.App.Core.Runtime.ViewModel;
 using GardeLor.App.Core.Runtime.ViewModel.BrickViewModel;
-using GardeLor.App.Core.Runtime.ViewModel.BrickViewModel.Multiselect;
 using GardeLor.App.UI.Droid.Helper;
 
 namespace GardeLor.App.UI.Droid.Views

@@ -29,6 +29,7 @@ using AndroidX.Core.Content;
 using Android.Graphics.Drawables;
 using Android.OS;
 using ZXing;
+using Result = Android.App.Result;
 using Android;
 using ZXing.Mobile;
 

@@ -8,7 +8,6 @@ using MvvmCross.Platforms.Android.Presenters.Attributes;
 using MvvmCross.Platforms.Android.Views;
 using MvvmCross.ViewModels;
 using MvvmCross.WeakSubscription;
-using GardeLor.App.Core.Extensions;
 using GardeLor.App.Core.Runtime.Services;
 using GardeLor.App.Core.Runtime.ViewModel.BrickViewModel;
 using GardeLor.App.UI.Droid.Helper;

@@ -3,7 +3,6 @@ using MvvmCross.Platforms.Android.Presenters.Attributes;
 using GardeLor.App.Core.Runtime.ViewModel;
 using GardeLor.App.Core.Runtime.ViewModel.BrickViewModel;
 using GardeLor.App.Core.Services.BrickModules;
-using GardeLor.App.Core.Services.PlatformModules;
 
 namespace GardeLor.App.UI.Droid.Views
 {

@@ -3,7 +3,6 @@ using MvvmCross.Platforms.Android.Presenters.Attributes;
 using GardeLor.App.Core.Runtime.Services;
 using GardeLor.App.Core.Runtime.ViewModel;
 using GardeLor.App.Core.Runtime.ViewModel.RecordEntry;
-using GardeLor.App.UI.Droid.Singleton;
 
 namespace GardeLor.App.UI.Droid.Views
 {

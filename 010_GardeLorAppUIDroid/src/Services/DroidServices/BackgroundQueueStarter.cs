@@ -3,10 +3,11 @@ using Android.Content;
 using MvvmCross;
 using GardeLor.App.Core.Shared.Contract;
 using GardeLor.App.Core.Shared.IoC;
+using ServiceAttribute = GardeLor.App.Core.Shared.IoC.ServiceAttribute;
 
 namespace GardeLor.App.UI.Droid.Services.DroidServices
 {
-    [Service(typeof(IBackgroundQueueStarter), ServiceScope.Singleton)]
+    [Service(typeof(IBackgroundQueueStarter), ServiceBehaviour.Singleton)]
     public class BackgroundQueueStarter : IBackgroundQueueStarter
     {
         /// <summary>

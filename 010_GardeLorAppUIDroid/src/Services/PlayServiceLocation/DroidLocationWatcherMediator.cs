@@ -16,6 +16,7 @@ using MvvmCross.Plugin.Location.Fused;
 using MvvmCross.Plugin.Location.Platforms.Android;
 using GardeLor.App.Core.Services.BrickWorker.Location;
 using GardeLor.App.Core.Shared.IoC;
+using ServiceAttribute = GardeLor.App.Core.Shared.IoC.ServiceAttribute;
 using Application = Android.App.Application;
 using Color = System.Drawing.Color;
 using Resource = UI.Droid.Resource;
@@ -26,7 +27,7 @@ namespace GardeLor.App.UI.Droid.Services.PlayServiceLocation
     /// Replaces any ILocationWatcher already registered with this wrapper, which asks for
     /// permission before it starts.
     /// </summary>
-    [Service(typeof(ILocationWatcher), ServiceBehaviour.ReplaceExisting, ServiceScope.Singleton)]
+    [Service(typeof(ILocationWatcher), ServiceBehaviour.NewInstance, ServiceScope.Every)]
     public sealed class DroidLocationWatcherMediator : ILocationWatcher
     {
         /// <summary>
