@@ -73,7 +73,18 @@ namespace GardeLor.Host
             Touch();
             Out.Notice("shown " + ViewText.TypeName(viewModel));
             SubscribeInteractions(viewModel);
+            // As 010: ListOfSmapsViewModel is a fragment in MainActivity (LaunchMode SingleTask, no back stack), so showing
+            // it finishes every activity above MainActivity and replaces the list fragment shown before.
+            if (viewModel is ListOfSmapsViewModel)
+                return CloseBelowAsync(viewModel);
             return Task.FromResult(true);
+        }
+
+        private async Task<bool> CloseBelowAsync(IMvxViewModel viewModel)
+        {
+            foreach (var below in Navigation.Stack.Where(vm => !ReferenceEquals(vm, viewModel)).Reverse())
+                await Navigation.Close(below).ConfigureAwait(false);
+            return true;
         }
 
         public Task<bool> Close(IMvxViewModel viewModel)

@@ -12,7 +12,7 @@ using GardeLor.App.Core.Shared.Logging;
 
 namespace GardeLor.App.Core.Repo.Storage.Repo
 {
-    [Service(typeof(ISmapInfoRepo), ServiceBehaviour.NewInstance)]
+    [Service(typeof(ISmapInfoRepo), ServiceBehaviour.Singleton)]
     public class SmapInfoRepo : AbstractIoRepoBase, ISmapInfoRepo
     {
         private readonly object smapInfoListLock;

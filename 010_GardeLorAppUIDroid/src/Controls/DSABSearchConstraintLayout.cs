@@ -5,6 +5,7 @@ using AndroidX.ConstraintLayout.Widget;
 using MvvmCross.ViewModels;
 using MvvmCross.Views;
 using GardeLor.App.Core.Runtime.ViewModel;
+using BrickViewModel = GardeLor.App.Core.Runtime.ViewModel.BrickViewModel;
 
 namespace GardeLor.App.UI.Droid.Controls
 {
@@ -106,11 +107,11 @@ namespace GardeLor.App.UI.Droid.Controls
         {
             get
             {
-                // True for a Full or Empty entry when neither more columns nor hits outside the
+                // True for an All or TitleOnly entry when neither more columns nor hits outside the
                 // results are flagged.
-                return (DataSet?.EntryState == BrickViewModel.DataSet.EntryStateEnum.Full
+                return (DataSet?.EntryState == BrickViewModel.DataSet.EntryStateEnum.All
                         && (!DataSet.ShowMoreColumnsAvailable && !DataSet.HitsOutsideOfResults))
-                       || (DataSet?.EntryState == BrickViewModel.DataSet.EntryStateEnum.Empty
+                       || (DataSet?.EntryState == BrickViewModel.DataSet.EntryStateEnum.TitleOnly
                            && (!DataSet.ShowMoreColumnsAvailable && !DataSet.HitsOutsideOfResults));
             }
         }
@@ -119,8 +120,8 @@ namespace GardeLor.App.UI.Droid.Controls
         {
             get
             {
-                // Only Empty entries with more columns or outside hits count as four lines.
-                return DataSet?.EntryState == BrickViewModel.DataSet.EntryStateEnum.Empty
+                // Only TitleOnly entries with more columns or outside hits count as four lines.
+                return DataSet?.EntryState == BrickViewModel.DataSet.EntryStateEnum.TitleOnly
                        && (DataSet.ShowMoreColumnsAvailable || DataSet.HitsOutsideOfResults);
             }
         }

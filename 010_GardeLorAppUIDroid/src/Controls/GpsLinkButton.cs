@@ -1,5 +1,6 @@
 using Acr.UserDialogs;
 using Android.Content;
+using Android.Text.Method;
 using Android.Util;
 using Google.Android.Material.Button;
 using GardeLor.App.UI.Droid.Helper;

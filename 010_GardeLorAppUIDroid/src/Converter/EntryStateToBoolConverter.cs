@@ -19,11 +19,11 @@ namespace GardeLor.App.UI.Droid.Converter
             var position = (int) p;
             switch (value)
             {
-                case EntryStateEnum.CreatedButNew:
+                case EntryStateEnum.TitleOnly:
                     return position <= 1;
-                case EntryStateEnum.DataSet:
+                case EntryStateEnum.TitleAndSecond:
                     return position <= 2;
-                case EntryStateEnum.Deleted:
+                case EntryStateEnum.All:
                     return position <= 3;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(value), value, null);

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using MvvmCross.Converters;
 using GardeLor.App.Core.Model.Data;
+using DataRecord = GardeLor.App.Core.Model.Data.DataRecord;
 
 namespace GardeLor.App.UI.Droid.Converter
 {
@@ -15,9 +16,9 @@ namespace GardeLor.App.UI.Droid.Converter
         {
             switch (value)
             {
-                case DataRecord.RecordTypeEnum.CustomEntry:
+                case DataRecord.RecordTypeEnum.Task:
                     return 2131165396;
-                case DataRecord.RecordTypeEnum.DataRecord:
+                case DataRecord.RecordTypeEnum.Record:
                     return 2131165412;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(value), value, null);

@@ -17,6 +17,7 @@ using MvvmCross.Plugin.Messenger;
 using GardeLor.App.Core.Shared.IoC;
 using ServiceAttribute = GardeLor.App.Core.Shared.IoC.ServiceAttribute;
 using GardeLor.App.Core.Shared.Messages;
+using GardeLor.App.UI.Droid.Helper;
 using Uri = Android.Net.Uri;
 
 namespace GardeLor.App.UI.Droid.Services

@@ -43,7 +43,7 @@ namespace GardeLor.App.UI.Droid.Services
             return Task.CompletedTask;
         }
 
-        public Task ShowFileOnDeviceAsync(string filePath, SmapAsset smapAsset)
+        public Task ShowFileOnDeviceAsync(string filePath, JalrefenAsset smapAsset)
         {
             // Without a file name and a content type nothing can be stored or opened, so the call
             // becomes a no-op.

@@ -33,6 +33,7 @@ using GardeLor.App.UI.Droid.Helper;
 
 using File = Java.IO.File;
 using Path = System.IO.Path;
+using Stream = System.IO.Stream;
 
 namespace GardeLor.App.UI.Droid.Services
 {

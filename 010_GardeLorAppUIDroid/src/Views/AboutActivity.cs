@@ -15,7 +15,7 @@ using GardeLor.App.UI.Droid.Converter;
 using System;
 using Color = Android.Graphics.Color;
 using CharSequence = Java.Lang.ICharSequence;
-using SmapLinkMovementMethod = GardeLor.App.UI.Droid.Helper.LinkMovementMethod;
+using SmapLinkMovementMethod = Android.Text.Method.LinkMovementMethod;
 using StringBuilder = Android.Text.SpannableStringBuilder;
 
 namespace GardeLor.App.UI.Droid.Views

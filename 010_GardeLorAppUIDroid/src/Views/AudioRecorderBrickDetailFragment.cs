@@ -37,7 +37,7 @@ namespace GardeLor.App.UI.Droid.Views
     /// Audio recording and playback editor. It keeps the screen on during use, confirms before
     /// stopping a recording, and lets the user seek playback.
     /// </summary>
-    [MvxFragmentPresentation(typeof(SmapHostViewModel), Resource.Id.content_frame, true, popBackStack: MvxPopBackStack.ExactOne)]
+    [MvxFragmentPresentation(typeof(SmapHostViewModel), Resource.Id.content_frame, true, popBackStackImmediateFlag: PopBackStackImmediateFlag.None)]
     [MvxViewFor(typeof(AudioRecorderViewModel))]
     public class AudioRecorderBrickDetailFragment
         : BaseNoDrawerFragment<AudioRecorderViewModel>, View.IOnClickListener

@@ -14,7 +14,7 @@ namespace GardeLor.App.UI.Droid.Views
     /// <summary>
     /// Full-screen text input editor. Its remove item is enabled only while the value is non-empty.
     /// </summary>
-    [MvxFragmentPresentation(typeof(SmapHostViewModel), Resource.Id.content_frame, true, popBackStack: MvxPopBackStack.ExactOne)]
+    [MvxFragmentPresentation(typeof(SmapHostViewModel), Resource.Id.content_frame, true, popBackStackImmediateFlag: PopBackStackImmediateFlag.None)]
     public class InputBrickFullScreenFragment : BaseNoDrawerFragment<InputBrickFullScreenViewModel>, View.IOnClickListener
     {
         private IMenuItem removeMenuItem;

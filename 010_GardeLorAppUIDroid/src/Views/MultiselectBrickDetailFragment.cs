@@ -17,7 +17,7 @@ namespace GardeLor.App.UI.Droid.Views
     /// Full-screen multiple-choice editor. It uses the same presentation and menu as the
     /// single-choice editor.
     /// </summary>
-    [MvxFragmentPresentation(typeof(SmapHostViewModel), Resource.Id.content_frame, true, popBackStack: MvxPopBackStack.ExactOne)]
+    [MvxFragmentPresentation(typeof(SmapHostViewModel), Resource.Id.content_frame, true, popBackStackImmediateFlag: PopBackStackImmediateFlag.None)]
     [MvxViewFor(typeof(MultiSelectBrickFullScreenViewModel))]
     public class MultiselectBrickDetailFragment : BaseNoDrawerFragment<MultiSelectBrickFullScreenViewModel>, View.IOnClickListener
     {

@@ -18,8 +18,12 @@ namespace GardeLor.App.UI.Droid.Views
     [MvxActivityPresentation]
     [Activity(Label = @"PhotoAnnotationActivity", Theme = @"@style/Theme.AppTheme.NoTitleBar.Fullscreen",
         ScreenOrientation = ScreenOrientation.UserLandscape)]
-    internal class PhotoAnnotationActivity : AbstractDrawingPadActivity<PhotoDetailAnnotateViewModel>
+    internal class PhotoAnnotationActivity : AbstractSimpleDrawingPadActivity<PhotoDetailAnnotateViewModel>
     {
+        protected override int? SaveButtonId => Resource.Id.button_save;
+        protected override int? CancelButtonId => Resource.Id.button_cancel;
+        protected override int? DeleteButtonId => Resource.Id.button_delete;
+
         protected override void OnViewModelSet()
         {
             base.OnViewModelSet();

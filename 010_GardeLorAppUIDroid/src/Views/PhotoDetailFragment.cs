@@ -12,7 +12,7 @@ namespace GardeLor.App.UI.Droid.Views
     /// Photo editor. All of its behaviour comes from AbstractImageDetailFragment, typed to the
     /// photo view model and module.
     /// </summary>
-    [MvxFragmentPresentation(typeof(SmapHostViewModel), Resource.Id.content_frame, true, popBackStack: MvxPopBackStack.ExactOne)]
+    [MvxFragmentPresentation(typeof(SmapHostViewModel), Resource.Id.content_frame, true, popBackStackImmediateFlag: PopBackStackImmediateFlag.None)]
     public class PhotoDetailFragment : AbstractImageDetailFragment<PhotoDetailViewModel, PhotoBrickModule>
     {
 

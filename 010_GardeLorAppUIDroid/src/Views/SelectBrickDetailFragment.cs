@@ -18,7 +18,7 @@ namespace GardeLor.App.UI.Droid.Views
     /// Full-screen single-choice editor. It is shown in the host's content frame, and back pops
     /// exactly one entry off the back stack.
     /// </summary>
-    [MvxFragmentPresentation(typeof(SmapHostViewModel), Resource.Id.content_frame, true, popBackStack: MvxPopBackStack.ExactOne)]
+    [MvxFragmentPresentation(typeof(SmapHostViewModel), Resource.Id.content_frame, true, popBackStackImmediateFlag: PopBackStackImmediateFlag.None)]
     [MvxViewFor(typeof(SelectBrickFullScreenViewModel))]
     public class SelectBrickDetailFragment : BaseNoDrawerFragment<SelectBrickFullScreenViewModel>, View.IOnClickListener
     {

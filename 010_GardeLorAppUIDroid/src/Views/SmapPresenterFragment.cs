@@ -28,7 +28,7 @@ using MvvmCross.WeakSubscription;
 
 namespace GardeLor.App.UI.Droid.Views
 {
-	[MvxFragmentPresentation(typeof(SmapHostViewModel), Resource.Id.NavigationFrame, true, int.MinValue, int.MinValue, int.MinValue, int.MinValue, int.MinValue, null, false, "smapPresenterFragment", "", MvxPopBackStack.Inclusive, false)]
+	[MvxFragmentPresentation(typeof(SmapHostViewModel), Resource.Id.NavigationFrame, true, int.MinValue, int.MinValue, int.MinValue, int.MinValue, int.MinValue, null, false, "smapPresenterFragment", "", PopBackStackImmediateFlag.Inclusive, false)]
 	[Register("gardelor.app.ui.droid.views.SmapPresenterFragment")]
 	public class SmapPresenterFragment : AbstractBrickListPresenterFragment<SmapPresenterViewModel>
 	{

@@ -19,7 +19,7 @@ using GardeLor.App.Core.Shared.IoC;
 using ServiceAttribute = GardeLor.App.Core.Shared.IoC.ServiceAttribute;
 using Application = Android.App.Application;
 using Color = System.Drawing.Color;
-using Resource = UI.Droid.Resource;
+using Resource = GardeLor.App.UI.Droid.Resource;
 
 namespace GardeLor.App.UI.Droid.Services.PlayServiceLocation
 {
