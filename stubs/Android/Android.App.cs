@@ -188,6 +188,27 @@ namespace Android.App
     {
         protected AlertDialog(Context context) : base(context) { }
         public virtual Android.Widget.Button GetButton(int whichButton) => throw new NotSupportedException();
+
+        public class Builder : Java.Lang.Object
+        {
+            public Builder(Context context) { }
+            public Builder(Context context, int themeResId) { }
+            public virtual Context Context => throw new NotSupportedException();
+            public virtual Builder SetTitle(string title) => this;
+            public virtual Builder SetTitle(int titleId) => this;
+            public virtual Builder SetMessage(string message) => this;
+            public virtual Builder SetMessage(int messageId) => this;
+            public virtual Builder SetView(View view) => this;
+            public virtual Builder SetView(int layoutResId) => this;
+            public virtual Builder SetCancelable(bool cancelable) => this;
+            public virtual Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => this;
+            public virtual Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => this;
+            public virtual Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => this;
+            public virtual Builder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler) => this;
+            public virtual Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => this;
+            public virtual AlertDialog Create() => throw new NotSupportedException();
+            public virtual AlertDialog Show() => throw new NotSupportedException();
+        }
     }
 
     public enum DialogFragmentStyle { Normal = 0, NoTitle = 1, NoFrame = 2, NoInput = 3 }
@@ -240,6 +261,12 @@ namespace Android.App
 namespace Android.OS
 {
     public interface IParcelable : IJavaObject { }
+
+    public sealed class LocaleList : Java.Lang.Object
+    {
+        public Java.Util.Locale Get(int index) => throw new NotSupportedException();
+        public int Size() => 0;
+    }
     public interface IBinder : IJavaObject { }
 
     public class Binder : Java.Lang.Object, IBinder

@@ -210,7 +210,14 @@ namespace Android.Content.Res
         }
     }
 
-    public sealed class Configuration : Java.Lang.Object { public int Orientation; public int ScreenWidthDp; public int ScreenHeightDp; }
+    public sealed class Configuration : Java.Lang.Object
+    {
+        public int Orientation;
+        public int ScreenWidthDp;
+        public int ScreenHeightDp;
+        public Java.Util.Locale Locale { get; set; }
+        public Android.OS.LocaleList Locales => throw new NotSupportedException();
+    }
 
     public class AssetManager : Java.Lang.Object
     {
@@ -221,7 +228,7 @@ namespace Android.Content.Res
     public class TypedArray : Java.Lang.Object
     {
         public virtual bool GetBoolean(int index, bool defValue) => defValue;
-        public virtual int GetColor(int index, int defValue) => defValue;
+        public virtual Color GetColor(int index, int defValue) => new Color(defValue);
         public virtual ColorStateList GetColorStateList(int index) => null;
         public virtual int GetDimensionPixelSize(int index, int defValue) => defValue;
         public virtual float GetDimension(int index, float defValue) => defValue;
@@ -260,7 +267,7 @@ namespace Android.Database
 
 namespace Android.Net
 {
-    public abstract class Uri : Java.Lang.Object
+    public abstract class Uri : Java.Lang.Object, Android.OS.IParcelable
     {
         public static Uri Parse(string uriString) => throw new NotSupportedException();
         public static Uri FromFile(Java.IO.File file) => throw new NotSupportedException();

@@ -260,6 +260,14 @@ namespace Android.Text.Style
         public ImageSpan(Context context, int resourceId) { }
         public ImageSpan(Context context, int resourceId, SpanAlign verticalAlignment) : base(verticalAlignment) { }
         public ImageSpan(Context context, Bitmap bitmap) { }
+        public ImageSpan(Context context, Bitmap bitmap, SpanAlign verticalAlignment) : base(verticalAlignment) { }
+        public ImageSpan(Context context, Android.Net.Uri uri) { }
+        public ImageSpan(Context context, Android.Net.Uri uri, SpanAlign verticalAlignment) : base(verticalAlignment) { }
+        public ImageSpan(Drawable drawable, string source) { }
+        public ImageSpan(Drawable drawable, string source, SpanAlign verticalAlignment) : base(verticalAlignment) { }
+        public ImageSpan(Bitmap b) { }
+        public ImageSpan(Bitmap b, SpanAlign verticalAlignment) : base(verticalAlignment) { }
+        public virtual string Source => null;
         protected ImageSpan(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public override Drawable Drawable => null;
     }

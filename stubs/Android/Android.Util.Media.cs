@@ -60,6 +60,7 @@ namespace Android.Media
     public enum AudioSource { Default = 0, Mic = 1, VoiceCommunication = 7 }
     public enum OutputFormat { Default = 0, ThreeGpp = 1, Mpeg4 = 2, AacAdts = 6, Ogg = 11 }
     public enum Stream { VoiceCall = 0, System = 1, Ring = 2, Music = 3, Alarm = 4, Notification = 5 }
+    public enum Orientation { Undefined = 0, Normal = 1, FlipHorizontal = 2, Rotate180 = 3, FlipVertical = 4, Transpose = 5, Rotate90 = 6, Transverse = 7, Rotate270 = 8 }
     public enum MediaRecorderInfo { Unknown = 1, MaxDurationReached = 800, MaxFilesizeReached = 801 }
 
     public sealed class AudioAttributes : Java.Lang.Object

@@ -55,6 +55,7 @@ namespace Android.Views
         IMenuItem Add(int groupId, int itemId, int order, int titleRes);
         IMenuItem Add(string title);
         void SetGroupVisible(int group, bool visible);
+        bool HasVisibleItems { get; }
     }
 
     public interface IMenuItem : IJavaObject
@@ -419,6 +420,5 @@ namespace Android.Views.InputMethods
         public bool ShowSoftInput(View view, ShowFlags flags) => false;
         public void ToggleSoftInput(ShowFlags showFlags, HideSoftInputFlags hideFlags) { }
     }
-    public enum InputMethod { FromFocusable = 0, Needed = 1, NotNeeded = 2 }
     [Flags] public enum ImeAction { None = 1, Go = 2, Search = 3, Send = 4, Next = 5, Done = 6 }
 }

@@ -15,6 +15,7 @@ using Java.Lang;
 namespace Android.Widget
 {
     public enum ToastLength { Short = 0, Long = 1 }
+    public enum InputMethod { FromFocusable = 0, Needed = 1, NotNeeded = 2 }
 
     public class Toast : Java.Lang.Object
     {
@@ -333,6 +334,7 @@ namespace Android.Widget
         public RatingBar(Context context) : base(context) { }
         public RatingBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public RatingBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        public RatingBar(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr) { }
         protected RatingBar(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public virtual float Rating { get; set; }
         public virtual int NumStars { get; set; }
@@ -473,7 +475,7 @@ namespace Android.Widget
         public virtual float Elevation { get; set; }
         public virtual bool Focusable { get; set; }
         public virtual bool OutsideTouchable { get; set; }
-        public virtual Android.Views.InputMethods.InputMethod InputMethodMode { get; set; }
+        public virtual InputMethod InputMethodMode { get; set; }
         public virtual bool IsShowing => false;
         public virtual int Width { get; set; }
         public virtual int Height { get; set; }

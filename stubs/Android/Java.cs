@@ -107,6 +107,17 @@ namespace Java.Util.Regex
     {
         public static Pattern Compile(string regex) => new Pattern();
         public static Pattern Compile(string regex, RegexOptions flags) => new Pattern();
+        public Matcher Matcher(Java.Lang.ICharSequence input) => new Matcher();
+        public Matcher Matcher(string input) => new Matcher();
+    }
+    public sealed class Matcher : Java.Lang.Object
+    {
+        public bool Find() => false;
+        public int Start() => -1;
+        public int End() => -1;
+        public string Group() => null;
+        public string Group(int group) => null;
+        public bool Matches() => false;
     }
 }
 

@@ -193,6 +193,13 @@ namespace MvvmCross.Platforms.Android.Views
 {
     public interface IMvxAndroidView : IMvxView, IMvxBindingContextOwner { }
 
+    public interface IMvxMultipleViewModelCache
+    {
+        void Cache(IMvxViewModel toCache, string viewModelTag = "VIEWMODEL_TAG");
+        IMvxViewModel GetAndClear(Type viewModelType, string viewModelTag = "VIEWMODEL_TAG");
+        T GetAndClear<T>(string viewModelTag = "VIEWMODEL_TAG") where T : IMvxViewModel;
+    }
+
     public class MvxActivity : MvvmCross.Platforms.Android.Views.Base.MvxEventSourceAppCompatActivity, IMvxAndroidView
     {
         protected MvxActivity() { }
@@ -319,7 +326,10 @@ namespace MvvmCross.Platforms.Android.Views.Fragments
 
 namespace MvvmCross.Platforms.Android.WeakSubscription
 {
-    public static class MvxAndroidWeakSubscriptionExtensions { }
+    public static class MvxAndroidWeakSubscriptionExtensions
+    {
+        public static IDisposable WeakSubscribe<TSource>(this TSource source, string eventName, EventHandler eventHandler) where TSource : Java.Lang.Object => throw new NotSupportedException();
+    }
 }
 
 namespace MvvmCross.Platforms.Android.Binding
@@ -409,8 +419,8 @@ namespace MvvmCross.Platforms.Android.Binding.BindingContext
 
     public static class MvxBindingContextOwnerExtensions
     {
-        public static View BindingInflate(this IMvxAndroidBindingContextOwner owner, int resourceId, ViewGroup viewGroup) => throw new NotSupportedException();
-        public static View BindingInflate(this IMvxAndroidBindingContextOwner owner, int resourceId, ViewGroup viewGroup, bool attachToRoot) => throw new NotSupportedException();
+        public static View BindingInflate(this IMvxBindingContextOwner owner, int resourceId, ViewGroup viewGroup) => throw new NotSupportedException();
+        public static View BindingInflate(this IMvxBindingContextOwner owner, int resourceId, ViewGroup viewGroup, bool attachToRoot) => throw new NotSupportedException();
     }
 }
 

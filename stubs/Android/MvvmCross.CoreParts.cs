@@ -66,6 +66,14 @@ namespace MvvmCross.ViewModels
     }
 }
 
+namespace MvvmCross.Exceptions
+{
+    public static class MvxExceptionExtensions
+    {
+        public static string ToLongString(this Exception exception) => exception?.ToString() ?? string.Empty;
+    }
+}
+
 namespace MvvmCross.Core
 {
     public abstract class MvxSetup
@@ -153,11 +161,6 @@ namespace MvvmCross.Plugin.Location
         public bool Started => false;
     }
 
-    public class MvxLocationException : Exception
-    {
-        public MvxLocationException(MvxLocationError error) { Error = error; }
-        public MvxLocationError Error { get; }
-    }
 }
 
 namespace MvvmCross.Plugin.Location.Fused

@@ -35,6 +35,7 @@ namespace GardeLor.Host
   back                      step back out of an item (at the top: the back button, as close)
   close                     close the current view model or dialog (the back button / cancel)
   link <uri>                open a link as Android hands one to the app (IPlatformLinkHandler.ExecuteUriAsync)
+  menu                      open a smap page's drawer menu (IHaveSmapMenuViewModel.InitializeMenuAsync)
   wait [seconds]            wait the seconds, or until the background queue and the view are idle
   quit                      end the host (exit code 0; so does the end of the input)";
 
@@ -119,6 +120,11 @@ namespace GardeLor.Host
                             break;
                         case "wait":
                             await WaitAsync(rest);
+                            break;
+                        case "menu":
+                            // As 010's BaseDrawerFragment: the drawer shows SmapMenuViewModel, loaded through the page.
+                            var page = Navigation.Top as IHaveSmapMenuViewModel ?? throw new InvalidOperationException("no drawer menu here");
+                            await SettleAsync(page.InitializeMenuAsync(), "menu");
                             break;
                         default:
                             Out.Line("unknown command '" + verb + "'; type help");

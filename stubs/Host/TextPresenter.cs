@@ -73,10 +73,17 @@ namespace GardeLor.Host
             Touch();
             Out.Notice("shown " + ViewText.TypeName(viewModel));
             SubscribeInteractions(viewModel);
+            // As 010's SmapPresenterFragment: a section chosen from the headings scrolls the brick list to it.
+            if (viewModel is SmapPresenterViewModel presenterViewModel)
+                presenterViewModel.RequestScrollToSection += (_, e) => Out.Notice("scrolled to Bricks#" + (e.SectionIndex + 1));
             // As 010: ListOfSmapsViewModel is a fragment in MainActivity (LaunchMode SingleTask, no back stack), so showing
             // it finishes every activity above MainActivity and replaces the list fragment shown before.
             if (viewModel is ListOfSmapsViewModel)
                 return CloseBelowAsync(viewModel);
+            // The drawer (SmapMenuFragment) closes when one of its entries opens a page.
+            var stack = Navigation.Stack;
+            if (stack.Count > 1 && stack[stack.Count - 2] is SmapMenuViewModel menu && viewModel is not SmapMenuViewModel)
+                return Navigation.Close(menu);
             return Task.FromResult(true);
         }
 

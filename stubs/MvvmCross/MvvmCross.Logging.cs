@@ -19,6 +19,8 @@ namespace MvvmCross.Logging
     {
         public static void Error(this IMvxLog log, Exception exception, string message, params object[] args)
             => log.ErrorException(args == null || args.Length == 0 ? message : SafeFormat(message, args), exception);
+        public static void Trace(this IMvxLog log, string message, params object[] args)
+            => log.Trace(args == null || args.Length == 0 ? message : SafeFormat(message, args));
         private static string SafeFormat(string message, object[] args)
         {
             try { return string.Format(System.Globalization.CultureInfo.InvariantCulture, message, args); }

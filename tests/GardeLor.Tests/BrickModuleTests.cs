@@ -49,7 +49,7 @@ namespace GardeLor.Tests
         {
             // Number text is parsed in the current culture.
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-            container = ServicesTests.BuildContainer(root, token, new List<ServerDataRecordState>(), builder =>
+            container = ServicesTests.BuildContainer(root, token, builder =>
             {
                 builder.RegisterInstance(Fake.Of<IBarcodeScannerService>()).As<IBarcodeScannerService>();
                 builder.RegisterInstance(Fake.Of<IAudioService>()).As<IAudioService>();

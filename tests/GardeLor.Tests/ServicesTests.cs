@@ -17,9 +17,11 @@ using GardeLor.App.Core.Services.DataRecords;
 using GardeLor.App.Core.Services.Factories;
 using GardeLor.App.Core.Services.Queue.Scheduler;
 using GardeLor.App.Core.Shared;
+using GardeLor.App.Core.Shared.Contract.Impl;
 using GardeLor.App.Core.Shared.IoC;
 using GardeLor.App.Core.Shared.Logging;
 using GardeLor.App.Core.Shared.Messages;
+using GardeLor.Backend.Stub;
 using MvvmCross.Plugin.File;
 using MvvmCross.Plugin.Messenger;
 using Newtonsoft.Json.Linq;
@@ -30,39 +32,38 @@ using Fake = GardeLor.Tests.QueueTests.Fake;
 namespace GardeLor.Tests
 {
     /// <summary>
-    /// The 007 services as the app builds them from the [Service] attributes of 001, 003, 007 and
-    /// 008, on a file store in a fresh temp folder; the device and backend contracts are fakes.
+    /// The 007 services as the app builds them from the [Service] attributes of 001, 003, 005, 007 and
+    /// 008, on a file store in a fresh temp folder, with the console host's device stand-ins; the smap
+    /// info and the log are fakes. The server is the backend stand-in, started by the test that needs it.
     /// </summary>
     [Collection("IocContainer.Current")]
     public class ServicesTests : IDisposable
     {
         private readonly string root = Path.Combine(Path.GetTempPath(), "gardelor-services-" + Guid.NewGuid().ToString("N"));
-        private readonly BackendTokenDescriptor token = new() { TokenId = Guid.NewGuid(), Version = new VersionInfo(2, 0), Name = "Plant care" };
-        private readonly List<ServerDataRecordState> serverRecords = new();
+        /// <summary>The Garden Inspection form of the backend stand-in's seed.</summary>
+        private readonly BackendTokenDescriptor token = new() { TokenId = new Guid("6f1c2d3e-0000-4000-8000-000000000001"), Version = new VersionInfo(1, 1), Name = "Garden Inspection" };
         private readonly IContainer container;
 
         public ServicesTests()
         {
-            container = BuildContainer(root, token, serverRecords);
+            container = BuildContainer(root, token);
         }
 
         /// <summary>
         /// Builds the container on a file store in root and makes it IocContainer.Current; extra
         /// adds stand-ins a test needs beyond the shared ones (a later registration wins).
         /// </summary>
-        internal static IContainer BuildContainer(string root, BackendTokenDescriptor token, List<ServerDataRecordState> serverRecords,
-            Action<ContainerBuilder>? extra = null)
+        internal static IContainer BuildContainer(string root, BackendTokenDescriptor token, Action<ContainerBuilder>? extra = null)
         {
             var store = new MvxFileStore(root);
             var smapInfo = new SmapInfo { TokenId = token.TokenId, ActiveToken = token };
-            var runtimeId = Guid.NewGuid();
             // The registrations of the [Service] attributes, with the stand-ins added after them
             // (IocContainer's own hook for that is internal).
             var builder = (ContainerBuilder)typeof(IocContainer)
                 .GetMethod("CreateContainerBuilderAndRegisterService", BindingFlags.NonPublic | BindingFlags.Static)!
                 .Invoke(null, new object[]
                 {
-                    new[] { typeof(IocContainer).Assembly, typeof(LogicFactory).Assembly, typeof(SmapPackageRepo).Assembly, typeof(Queue).Assembly, typeof(SmapLoader).Assembly },
+                    new[] { typeof(IocContainer).Assembly, typeof(LogicFactory).Assembly, typeof(SmapPackageRepo).Assembly, typeof(TransferManager).Assembly, typeof(Queue).Assembly, typeof(SmapLoader).Assembly },
                     ServiceScope.Runtime
                 })!;
             builder.RegisterInstance(store).As<IMvxFileStore>().As<IMvxFileStoreAsync>();
@@ -70,9 +71,9 @@ namespace GardeLor.Tests
             builder.RegisterInstance(SystemClock.Instance).As<IClock>();
             builder.RegisterInstance(DateTimeZoneProviders.Tzdb).As<IDateTimeZoneProvider>();
             builder.RegisterInstance(Fake.Of<ILogService>()).As<ILogService>();
-            builder.RegisterInstance(Fake.Of<IRuntimeInitializer>(("GetOrCreateRuntimeIdAsync", _ => Task.FromResult(runtimeId)))).As<IRuntimeInitializer>();
+            builder.RegisterType<GardeLor.Host.Device.DeviceInformationService>().As<IDeviceInformationService>();
+            builder.RegisterType<GardeLor.Host.Device.HttpHandlerFactory>().As<IHttpHandlerFactory>();
             builder.RegisterInstance(Fake.Of<ISmapInfoService>(("GetAsync", _ => Task.FromResult(smapInfo)))).As<ISmapInfoService>();
-            builder.RegisterInstance(Fake.Of<ITransferManager>(("GetDataRecordsForTokenIdAsync", _ => Task.FromResult(serverRecords)))).As<ITransferManager>();
             extra?.Invoke(builder);
             var container = builder.Build();
             // The brick and value converters of the package JSON resolve through the current container.
@@ -84,6 +85,7 @@ namespace GardeLor.Tests
         public void Dispose()
         {
             container.Dispose();
+            Environment.SetEnvironmentVariable(AppConfiguration.BackendUrlEnvironmentVariable, null);
             if (Directory.Exists(root)) Directory.Delete(root, true);
         }
 
@@ -91,7 +93,7 @@ namespace GardeLor.Tests
         public async Task StoredSmapPackageOpensAsModuleWithTheBricksOfItsPagesAndANewDraft()
         {
             await container.Resolve<ISmapPackageRepo>().WriteAsync(JObject.Parse(
-                "{\"Token\":{\"TokenId\":\"" + token.TokenId + "\",\"Version\":\"2.0\",\"Name\":\"Plant care\"}," +
+                "{\"Token\":{\"TokenId\":\"" + token.TokenId + "\",\"Version\":\"1.1\",\"Name\":\"Garden Inspection\"}," +
                 "\"Definition\":{\"FormatVersion\":1,\"Pages\":[" +
                 "{\"Type\":\"Page\",\"BrickId\":\"page-care\",\"Label\":\"Care log\",\"Sections\":[" +
                 "{\"Type\":\"Section\",\"BrickId\":\"sec-plant\",\"Bricks\":[" +
@@ -126,13 +128,21 @@ namespace GardeLor.Tests
         [Fact]
         public async Task RecordEntryCacheListsLocalDraftAndServerOnlyRecordAndASentRecordOnce()
         {
+            var (backend, baseAddress) = await BackendHost.StartAsync();
+            await using var _ = backend;
+            Environment.SetEnvironmentVariable(AppConfiguration.BackendUrlEnvironmentVariable, BackendHost.ApiEndpoint(baseAddress));
+            // The device links anna's account and registers her form, so it sees her seeded task that no device holds.
+            var transfer = container.Resolve<ITransferManager>();
+            await transfer.HelloPingAsync(await container.Resolve<IRuntimeInitializer>().GetOrCreateInstanceAsync());
+            await transfer.StartRegisterUserAsync("anna@example.com");
+            await transfer.RegisterTokenAsync(token.TokenId, "gi-7Q2xK9mP");
+            var serverOnlyId = new Guid("7ec00000-0000-4000-8000-000000000001");
             var records = container.Resolve<IDataRecordService>();
             var draftId = await records.CreateDraftAsync(token);
             var sentId = await records.CreateDraftAsync(token);
-            var sent = ServerState(Guid.NewGuid(), "Sent from here");
+            var sent = await transfer.CreateRecordAsync(ServerDataRecord.Create(await records.GetEditableDataRecordAsync(token, sentId, true)),
+                token.TokenId, token.Version);
             await records.UpdateAfterUploadAsync(token, sentId, sent);
-            var serverOnly = ServerState(Guid.NewGuid(), "From another device");
-            serverRecords.AddRange(new[] { sent, serverOnly });
             var entries = container.Resolve<IRecordEntryService>();
             var changes = new List<RecordEntryCacheChangedMessage>();
             using var subscription = container.Resolve<IMvxMessenger>().Subscribe<RecordEntryCacheChangedMessage>(changes.Add);
@@ -146,8 +156,8 @@ namespace GardeLor.Tests
             Assert.Equal(3, all.Count);
             Assert.True(RecordFilter.IsDraft(all.Single(e => e.LocalRecordId == draftId)));
             Assert.Equal(sentId, Assert.Single(all, e => e.ServerRecordId == sent.RecordId).LocalRecordId);
-            var serverEntry = Assert.IsType<ServerRecordEntry>(Assert.Single(all, e => e.ServerRecordId == serverOnly.RecordId));
-            Assert.Equal("From another device", serverEntry.Title);
+            var serverEntry = Assert.IsType<ServerRecordEntry>(Assert.Single(all, e => e.ServerRecordId == serverOnlyId));
+            Assert.Equal("Check plot B-12", serverEntry.Title);
             Assert.Contains(changes, m => m.SmapTokenId == token.TokenId && m.RecordId == null);
 
             // A change of a local record reaches the cache without a refresh.
@@ -155,17 +165,5 @@ namespace GardeLor.Tests
             Assert.NotNull(await entries.GetLocalOnlyEntryAsync(token.TokenId, newDraftId));
             Assert.Contains(changes, m => m.RecordId == newDraftId);
         }
-
-        private ServerDataRecordState ServerState(Guid recordId, string title) => new()
-        {
-            RecordId = recordId,
-            Title = title,
-            Revision = 1,
-            RecordType = RecordTypeEnum.Record,
-            Version = token.Version,
-            ClientCreatedDate = SystemClock.Instance.GetCurrentInstant(),
-            ClientModifiedDate = SystemClock.Instance.GetCurrentInstant(),
-            ReceivedDate = SystemClock.Instance.GetCurrentInstant()
-        };
     }
 }

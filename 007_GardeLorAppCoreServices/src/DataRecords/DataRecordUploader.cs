@@ -105,6 +105,12 @@ namespace GardeLor.App.Core.Services.DataRecords
                     {
                         submittedRecord = await SubmitAsync(dataRecord, token, localRecordId).ConfigureAwait(false);
                     }
+                    // A record neither sent nor submitted (uploaded to change device or for a
+                    // report, or a task forwarded to oneself) stays open: it is not committed.
+                    if ((submittedRecord ?? dataRecord) is { SendDate: null, SubmissionRequest: null } openRecord)
+                    {
+                        return openRecord;
+                    }
                     // Commit is the last step; the server must report a CompletedDate or the whole
                     // upload fails. It refers to the revision of the last server reply.
                     return await CommitAsync(localRecordId, dataRecord, smapVersionDescriptor,

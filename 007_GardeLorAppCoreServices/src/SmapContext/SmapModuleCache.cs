@@ -15,7 +15,7 @@ namespace GardeLor.App.Core.Services.SmapContext
     /// <summary>
     /// Keeps at most one owned form module; a new load replaces and disposes the previous one.
     /// </summary>
-    [Service(typeof(ISmapModuleCache), ServiceBehaviour.NewInstance)]
+    [Service(typeof(ISmapModuleCache), ServiceBehaviour.Singleton)]
     public class SmapModuleCache : ISmapModuleCache
     {
         private readonly ISmapLoader smapLoader;

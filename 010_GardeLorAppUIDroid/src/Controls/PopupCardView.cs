@@ -128,7 +128,7 @@ namespace GardeLor.App.UI.Droid.Controls
             if (((IMvxDataConsumer)BindingContext).DataContext is Core.Runtime.ViewModel.BrickViewModel.AudioRecordBrickViewModel audioRecordVm
                 && item.ItemId == Resource.Id.AudioRecordPopupEntry_Delete)
             {
-                audioRecordVm.ResetBrickCommand.Execute();
+                audioRecordVm.ResetCommand.Execute();
                 return true;
             }
 

@@ -17,7 +17,7 @@ namespace GardeLor.App.UI.Droid.Converter
         {
             switch (value)
             {
-                case ContentTypeIconEnum.Document:
+                case ContentTypeIconEnum.DOC:
                     return 2131165352;
                 case ContentTypeIconEnum.Image:
                     return 2131165354;

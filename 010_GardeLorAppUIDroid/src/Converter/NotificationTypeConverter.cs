@@ -33,20 +33,20 @@ namespace GardeLor.App.UI.Droid.Converter
 
             switch (value)
             {
-                case NotificationTypeEnum.Reminder:
+                case NotificationTypeEnum.TaskAvailable:
                     return resources.GetString(GardeLor.App.UI.Droid.Resource.String.ic_reminder_notification);
-                case NotificationTypeEnum.Note:
+                case NotificationTypeEnum.LoadingUpdate:
                     return resources.GetString(GardeLor.App.UI.Droid.Resource.String.ic_note_notification);
-                case NotificationTypeEnum.Information:
+                case NotificationTypeEnum.UpdateSuccessful:
                     return resources.GetString(GardeLor.App.UI.Droid.Resource.String.ic_information_notification);
-                case NotificationTypeEnum.ReportingIssue:
+                case NotificationTypeEnum.PendingData:
                     return resources.GetString(GardeLor.App.UI.Droid.Resource.String.ic_comment_notification);
-                case NotificationTypeEnum.Warning:
-                    // Warning uses the question icon.
+                case NotificationTypeEnum.DeliverySuccessful:
+                    // DeliverySuccessful uses the question icon.
                     return resources.GetString(GardeLor.App.UI.Droid.Resource.String.ic_question);
-                case NotificationTypeEnum.UploadError:
+                case NotificationTypeEnum.SendingData:
                     return resources.GetString(GardeLor.App.UI.Droid.Resource.String.ic_client_upload_error);
-                case NotificationTypeEnum.UploadErrorTimedOut:
+                case NotificationTypeEnum.FailedData:
                     return resources.GetString(GardeLor.App.UI.Droid.Resource.String.ic_client_upload_error_timeout);
                 // A type added to the enum without a mapping here throws at bind time.
                 default:
@@ -67,13 +67,13 @@ namespace GardeLor.App.UI.Droid.Converter
 
             switch (value)
             {
-                case NotificationTypeEnum.Note:
-                case NotificationTypeEnum.ReportingIssue:
-                case NotificationTypeEnum.Reminder:
-                case NotificationTypeEnum.UploadError:
-                case NotificationTypeEnum.UploadErrorTimedOut:
-                case NotificationTypeEnum.Information:
-                case NotificationTypeEnum.Warning:
+                case NotificationTypeEnum.LoadingUpdate:
+                case NotificationTypeEnum.PendingData:
+                case NotificationTypeEnum.TaskAvailable:
+                case NotificationTypeEnum.SendingData:
+                case NotificationTypeEnum.FailedData:
+                case NotificationTypeEnum.UpdateSuccessful:
+                case NotificationTypeEnum.DeliverySuccessful:
                     // ContextCompat.GetColor returns a packed ARGB int, which FromArgb turns into
                     // a System.Drawing colour for the MvvmCross colour plugin.
                     return Color.FromArgb(ContextCompat.GetColor(mvxAndroidGlobals.ApplicationContext,
@@ -85,8 +85,8 @@ namespace GardeLor.App.UI.Droid.Converter
     }
 
     /// <summary>
-    /// Icon tint per type: Note gray; ReportingIssue, Reminder and UploadError blue; Information
-    /// valid; Warning error; UploadErrorTimedOut red.
+    /// Icon tint per type: LoadingUpdate gray; PendingData, TaskAvailable and SendingData blue;
+    /// UpdateSuccessful valid; DeliverySuccessful error; FailedData red.
     /// </summary>
     public class NotificationTypeToIconColorConverter : MvxColorValueConverter<NotificationTypeEnum>
     {
@@ -96,21 +96,21 @@ namespace GardeLor.App.UI.Droid.Converter
 
             switch (value)
             {
-                case NotificationTypeEnum.Note:
+                case NotificationTypeEnum.LoadingUpdate:
                     return Color.FromArgb(ContextCompat.GetColor(mvxAndroidGlobals.ApplicationContext,
                          GardeLor.App.UI.Droid.Resource.Color.background_darkgray));
-                case NotificationTypeEnum.ReportingIssue:
-                case NotificationTypeEnum.Reminder:
-                case NotificationTypeEnum.UploadError:
+                case NotificationTypeEnum.PendingData:
+                case NotificationTypeEnum.TaskAvailable:
+                case NotificationTypeEnum.SendingData:
                     return Color.FromArgb(ContextCompat.GetColor(mvxAndroidGlobals.ApplicationContext,
                         GardeLor.App.UI.Droid.Resource.Color.background_blue));
-                case NotificationTypeEnum.Information:
+                case NotificationTypeEnum.UpdateSuccessful:
                     return Color.FromArgb(ContextCompat.GetColor(mvxAndroidGlobals.ApplicationContext,
                         GardeLor.App.UI.Droid.Resource.Color.colorValid));
-                case NotificationTypeEnum.Warning:
+                case NotificationTypeEnum.DeliverySuccessful:
                     return Color.FromArgb(ContextCompat.GetColor(mvxAndroidGlobals.ApplicationContext,
                         GardeLor.App.UI.Droid.Resource.Color.colorError));
-                case NotificationTypeEnum.UploadErrorTimedOut:
+                case NotificationTypeEnum.FailedData:
                     return Color.FromArgb(ContextCompat.GetColor(mvxAndroidGlobals.ApplicationContext, GardeLor.App.UI.Droid.Resource.Color.background_red));
                 default:
                     throw new ArgumentOutOfRangeException(nameof(value), value, null);

@@ -24,31 +24,31 @@ namespace GardeLor.App.UI.Droid.Converter
                 return new Dictionary<InlineNotificationViewModel.NotificationTypeEnum, string>
                 {
                     {
-                        InlineNotificationViewModel.NotificationTypeEnum.DeviceCamera,
+                        InlineNotificationViewModel.NotificationTypeEnum.FailedData,
                         globals.ApplicationContext.GetString(2131689474)
                     },
                     {
-                        InlineNotificationViewModel.NotificationTypeEnum.DeviceLocation,
+                        InlineNotificationViewModel.NotificationTypeEnum.SendingData,
                         globals.ApplicationContext.GetString(2131689477)
                     },
                     {
-                        InlineNotificationViewModel.NotificationTypeEnum.InternetUnreachable,
+                        InlineNotificationViewModel.NotificationTypeEnum.PendingData,
                         globals.ApplicationContext.GetString(2131689476)
                     },
                     {
-                        InlineNotificationViewModel.NotificationTypeEnum.Warning,
+                        InlineNotificationViewModel.NotificationTypeEnum.DeliverySuccessful,
                         globals.ApplicationContext.GetString(2131689473)
                     },
                     {
-                        InlineNotificationViewModel.NotificationTypeEnum.Info,
+                        InlineNotificationViewModel.NotificationTypeEnum.LoadingUpdate,
                         globals.ApplicationContext.GetString(2131689475)
                     },
                     {
-                        InlineNotificationViewModel.NotificationTypeEnum.OutofSync,
+                        InlineNotificationViewModel.NotificationTypeEnum.UpdateSuccessful,
                         globals.ApplicationContext.GetString(2131689479)
                     },
                     {
-                        InlineNotificationViewModel.NotificationTypeEnum.DynamicBrickData,
+                        InlineNotificationViewModel.NotificationTypeEnum.TaskAvailable,
                         globals.ApplicationContext.GetString(2131689478)
                     }
                 };

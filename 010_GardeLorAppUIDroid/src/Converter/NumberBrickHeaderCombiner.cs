@@ -54,8 +54,8 @@ namespace GardeLor.App.UI.Droid.Converter
 
             var headerTextColor = new Color(ContextCompat.GetColor(mvxAndroidGlobals.ApplicationContext,
                 Resource.Color.background_light_gray));
-            // Any type other than Plain shows the count label.
-            String plainTextValue = numberType.Value == NumberTypeEnum.Plain
+            // Any type other than Decimal shows the count label.
+            String plainTextValue = numberType.Value == NumberTypeEnum.Decimal
                                         ? mvxAndroidGlobals.ApplicationContext.GetString(Resource.String
                                             .number_type_plain_brick)
                                         : mvxAndroidGlobals.ApplicationContext.GetString(Resource.String

@@ -18,7 +18,7 @@ namespace GardeLor.App.UI.Droid.Converter
         {
             switch (value)
             {
-                case ContentTypeIconEnum.Document:
+                case ContentTypeIconEnum.DOC:
                     return 2131165356;
                 case ContentTypeIconEnum.Image:
                     return 2131165351;

@@ -14,7 +14,7 @@ namespace GardeLor.App.UI.Droid.Converter
     {
         protected override Int32 Convert(TextLayoutEnum? value, Type targetType, Object parameter, CultureInfo culture)
         {
-            var checkedValue = value ?? TextLayoutEnum.NormalText;
+            var checkedValue = value ?? TextLayoutEnum.Normal;
 
             IMvxAndroidGlobals mvxAndroidGlobals = MvvmCross.Mvx.IoCProvider.Resolve<IMvxAndroidGlobals>();
 
@@ -22,13 +22,13 @@ namespace GardeLor.App.UI.Droid.Converter
 
             switch (checkedValue)
             {
-                case TextLayoutEnum.NormalText:
+                case TextLayoutEnum.Normal:
                     resourceName = "TextBrickNormalStyle";
                     break;
-                case TextLayoutEnum.InformationText:
+                case TextLayoutEnum.Information:
                     resourceName = "TextBrickInformationStyle";
                     break;
-                case TextLayoutEnum.HighlightedText:
+                case TextLayoutEnum.Highlighted:
                     resourceName = "TextBrickHighlightedStyle";
                     break;
                 case TextLayoutEnum.GroupLabel:

@@ -46,7 +46,7 @@ namespace GardeLor.App.UI.Droid.Helper
                 return;
             }
 
-            _ = await UserDialogs.Instance.AlertAsync(CantOpenMapAlertConfig).ConfigureAwait(true);
+            await UserDialogs.Instance.AlertAsync(CantOpenMapAlertConfig).ConfigureAwait(true);
         }
 
         private bool StartBrowser()

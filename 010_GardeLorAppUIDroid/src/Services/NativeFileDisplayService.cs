@@ -72,8 +72,8 @@ namespace GardeLor.App.UI.Droid.Services
         {
             switch (smapAssetContentTypeIcon)
             {
-                case ContentTypeIconEnum.Document: return Resource.String.no_app_for_xml;
-                case ContentTypeIconEnum.DocumentPdf: return Resource.String.no_app_for_pdf;
+                case ContentTypeIconEnum.DOC: return Resource.String.no_app_for_xml;
+                case ContentTypeIconEnum.PDF: return Resource.String.no_app_for_pdf;
                 case ContentTypeIconEnum.TextFile: return Resource.String.no_app_for_txt;
                 case ContentTypeIconEnum.Image: return Resource.String.no_app_for_image;
                 default: return Resource.String.no_app_for_xml;

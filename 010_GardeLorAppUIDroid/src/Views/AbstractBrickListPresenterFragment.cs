@@ -91,7 +91,7 @@ namespace GardeLor.App.UI.Droid.Views
                 return view;
             }
 
-            smapsList.Adapter = new SmapPresenterAdapter(BindingContext, this);
+            smapsList.Adapter = new JalrefenPresenterAdapter((MvvmCross.Platforms.Android.Binding.BindingContext.IMvxAndroidBindingContext)BindingContext, this);
 
             return view;
         }

@@ -17,6 +17,7 @@ using MvvmCross.ViewModels;
 using Newtonsoft.Json;
 
 using GardeLor.App.UI.Droid.Controls;
+using Path = System.IO.Path;
 
 namespace GardeLor.App.UI.Droid.Views
 {

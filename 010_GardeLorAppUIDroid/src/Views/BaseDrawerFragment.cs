@@ -91,7 +91,7 @@ namespace GardeLor.App.UI.Droid.Views
                     // If the active smap is not fitting to the selected active smap... re-initialize ViewModel
                     ViewModel.SmapTokenId = viewModel.SmapTokenId;
                     // The task is not awaited; Run handles its completion under the given tag.
-                    _ = ViewModel.Initialize().Run("OnResume");
+                    Async.Run(ViewModel.Initialize(), "OnResume");
                 }
 
                 if (Activity.SupportFragmentManager.Fragments

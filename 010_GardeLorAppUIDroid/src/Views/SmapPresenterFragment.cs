@@ -68,7 +68,7 @@ namespace GardeLor.App.UI.Droid.Views
 			var view = base.OnCreateView(inflater, container, savedInstanceState);
 			// The adapter hears recycle events through a weak subscription, so the list does not
 			// keep the adapter alive.
-			if (smapsList?.Adapter is SmapPresenterAdapter smapPresenterAdapter) {
+			if (smapsList?.Adapter is JalrefenPresenterAdapter smapPresenterAdapter) {
 				smapsList.WeakSubscribe<MvxRecyclerView, RecyclerView.RecyclerEventArgs>("RecyclerEvent", smapPresenterAdapter.ViewRecycled);
 			}
 
@@ -238,7 +238,7 @@ namespace GardeLor.App.UI.Droid.Views
 		
 		private void ViewModelOnRequestScrollToSection(object sender, SmapPresenterViewModel.RequestScrollToSectionEventArgs requestScrollToSectionEventArgs)
 		{
-			var sma = smapsList?.GetAdapter() as SmapPresenterAdapter;
+			var sma = smapsList?.GetAdapter() as JalrefenPresenterAdapter;
 			if (sma == null) return;
 			var index = sma.GetIndexOfSection(requestScrollToSectionEventArgs.SectionIndex);
 			if (smapsList.GetLayoutManager() is LinearLayoutManager llm)

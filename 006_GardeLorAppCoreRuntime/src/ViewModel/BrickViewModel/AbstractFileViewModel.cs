@@ -27,6 +27,8 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel
 
         public string? FilePath => BrickModule.FilePath;
 
+        public MvxAsyncCommand ResetBrickCommand => resetBrickCommand ??= new MvxAsyncCommand(BrickModule.ResetBrickAsync);
+
         /// <summary>
         /// Rejects a null stream here instead of passing it on to the module; the caller keeps
         /// ownership of the stream.
