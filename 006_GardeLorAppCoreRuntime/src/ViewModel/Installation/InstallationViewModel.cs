@@ -1,5 +1,6 @@
 using System;
 using System.Reactive.Disposables;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using MvvmCross.Navigation;
@@ -12,6 +13,7 @@ using GardeLor.App.Core.Services;
 using GardeLor.App.Core.Services.NativeDeviceServices;
 using GardeLor.App.Core.Shared;
 using GardeLor.App.Core.Shared.Command;
+using GardeLor.App.Core.Shared.Contract;
 using GardeLor.App.Core.Shared.IoC;
 using GardeLor.App.Core.Shared.Localization;
 using GardeLor.App.Core.Shared.Logging;
@@ -29,6 +31,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.Installation
         private readonly IConnectivity connectivity;
         private readonly IPlatformLinkHandler platformLinkHandler;
         private readonly IUserDialogs userDialogs;
+        private readonly IAppConfiguration config;
         private AsyncCommand scanQRCommand;
         private readonly MvxSubscriptionToken errorMessageSubscriptionToken;
         private IDisposable weakSubscriptionForConnectivityChanged;
@@ -36,7 +39,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.Installation
         public InstallationViewModel(IMvxNavigationService navigationService, IMvxMessenger messenger,
             IUserDialogs userDialogs, IBarcodeScannerService barcodeScannerService, 
             IPlatformLinkHandler platformLinkHandler, IConnectivity connectivity, IUserSmapsListViewModel userSmapsList, 
-            IDemoSmapsListViewModel demoSmapsList) : base(navigationService)
+            IDemoSmapsListViewModel demoSmapsList, IAppConfiguration config) : base(navigationService)
         {
             if (navigationService == null) throw new ArgumentNullException(nameof(navigationService));
             if (messenger == null) throw new ArgumentNullException(nameof(messenger));
@@ -51,6 +54,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.Installation
             this.barcodeScannerService = barcodeScannerService;
             this.platformLinkHandler = platformLinkHandler;
             this.connectivity = connectivity;
+            this.config = config ?? throw new ArgumentNullException(nameof(config));
             UserSmapsList = userSmapsList;
             DemoSmapsList = demoSmapsList;
 
@@ -128,10 +132,10 @@ namespace GardeLor.App.Core.Runtime.ViewModel.Installation
         {
             var pattern = AppResources.InstallPage_ScanInstallQrCode_Text;
 
-            // The scanner is given a pattern for install and store device links on the forms
-            // portal; a cancelled scan yields null and does nothing.
+            // The scanner is given a pattern for install and store device links on the configured
+            // backend (the only host the link handler accepts); a cancelled scan yields null and does nothing.
             var qrCodeResult = await barcodeScannerService.ScanTextAsync(pattern,
-                "https://.+\\.forms-portal\\.example/(Install|Portal/StoreDevice)/", true, true).ConfigureAwait(true);
+                Regex.Escape(new Uri(config.BackendApiEndpoint).GetLeftPart(UriPartial.Authority)) + "/(Install|Portal/StoreDevice)/", true, true).ConfigureAwait(true);
             if (qrCodeResult == null)
                 return;
 
