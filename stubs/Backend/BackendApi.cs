@@ -134,6 +134,7 @@ public sealed class BackendApi
         // Helpers for manual testing.
         Route(app, "GET", "/_stub/state", Auth.None, c => Sync(() => StateSummary()));
         Route(app, "POST", $"/_stub/tokens/{tok}/touch", Auth.None, c => Sync(() => TouchToken(c)));
+        Route(app, "POST", $"/_stub/tokens/{tok}/revoke", Auth.None, c => Sync(() => RevokeToken(c)));
     }
 
     private void Route(IEndpointRouteBuilder builder, string method, string pattern, Auth auth, Func<Call, Task<IResult>> handler)
@@ -310,8 +311,8 @@ public sealed class BackendApi
 
     private IResult UninstallToken(Call call)
     {
-        var token = RegisteredToken(call);
-        call.Runtime.Tokens.Remove(token.TokenId);
+        // Idempotent: a token this device no longer holds (licence gone) is removed "anyway", as the app's dialog offers.
+        call.Runtime.Tokens.Remove(call.RouteGuid("tok"));
         return NoContent();
     }
 
@@ -706,7 +707,8 @@ public sealed class BackendApi
         var user = LinkedUser(call);
         return Json(new JObject
         {
-            ["Tokens"] = new JArray(store.Tokens.Values.Where(t => t.OwnerUserId == user.Id).OrderBy(t => t.Name)
+            // Installable forms only: a designer (preview) token has no Version and is installed through its preview link.
+            ["Tokens"] = new JArray(store.Tokens.Values.Where(t => t.OwnerUserId == user.Id && !t.IsDesigner).OrderBy(t => t.Name)
                                          .Select(t => TokenDescriptor(t, null))),
         });
     }
@@ -807,6 +809,14 @@ public sealed class BackendApi
     {
         var token = Token(call.RouteGuid("tok"));
         token.Current.LastUpdate = store.Now;
+        return Json(TokenDescriptor(token, null));
+    }
+
+    /// <summary>The licence ends: no device lists the token any more (the next ping reports it gone).</summary>
+    private IResult RevokeToken(Call call)
+    {
+        var token = Token(call.RouteGuid("tok"));
+        foreach (var runtime in store.Runtimes.Values) runtime.Tokens.Remove(token.TokenId);
         return Json(TokenDescriptor(token, null));
     }
 }

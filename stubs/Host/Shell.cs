@@ -34,6 +34,8 @@ namespace GardeLor.Host
                             step into a list item (a brick, an entry, a smap) or a property's object
   back                      step back out of an item (at the top: the back button, as close)
   close                     close the current view model or dialog (the back button / cancel)
+  draw <file>               on a drawing pad (signature, sketch, photo annotation): save the file as the
+                            drawing, as the pad's Save button does, and close the pad
   link <uri>                open a link as Android hands one to the app (IPlatformLinkHandler.ExecuteUriAsync)
   menu                      open a smap page's drawer menu (IHaveSmapMenuViewModel.InitializeMenuAsync)
   wait [seconds]            wait the seconds, or until the background queue and the view are idle
@@ -117,6 +119,9 @@ namespace GardeLor.Host
                             break;
                         case "link":
                             await LinkAsync(rest);
+                            break;
+                        case "draw":
+                            await DrawAsync(rest);
                             break;
                         case "wait":
                             await WaitAsync(rest);
@@ -472,6 +477,37 @@ namespace GardeLor.Host
                 task = Task.FromException(e);
             }
             await SettleAsync(task, "close " + ViewText.TypeName(top));
+        }
+
+        /// <summary>
+        /// As 010's drawing pads (AbstractSimpleDrawingPadActivity.OnSave): the drawing (here the file's bytes) goes to
+        /// the view model's Save…Async(Stream) (SaveSignatureAsync, SaveSketchAsync, SaveAnnotatedPictureAsync), then the pad finishes.
+        /// </summary>
+        private async Task DrawAsync(string rest)
+        {
+            var top = Navigation.Top ?? throw new InvalidOperationException("no view");
+            var path = rest.Trim('"');
+            if (path.Length == 0) throw new ArgumentException("draw <file>");
+            var save = top.GetType().GetMethods().FirstOrDefault(m => m.Name.StartsWith("Save", StringComparison.Ordinal)
+                           && m.Name.EndsWith("Async", StringComparison.Ordinal) && m.GetParameters().Length == 1
+                           && m.GetParameters()[0].ParameterType == typeof(System.IO.Stream))
+                       ?? throw new ArgumentException(ViewText.TypeName(top) + " is not a drawing pad");
+            async Task SaveAndFinishAsync()
+            {
+                await using var stream = new System.IO.MemoryStream(await System.IO.File.ReadAllBytesAsync(path));
+                await (Task)save.Invoke(top, new object[] { stream })!;
+                await Navigation.Close((IMvxViewModel)top);
+            }
+            Task task;
+            try
+            {
+                task = SaveAndFinishAsync();
+            }
+            catch (Exception e)
+            {
+                task = Task.FromException(e is TargetInvocationException { InnerException: { } inner } ? inner : e);
+            }
+            await SettleAsync(task, "draw");
         }
 
         private async Task LinkAsync(string rest)

@@ -17,9 +17,10 @@ namespace GardeLor.App.Core.Runtime.Services
 {
     /// <summary>
     /// Coordinates the in-app subscription flow: buying, restoring earlier purchases, and tying a
-    /// purchase to one of the device's accounts or registering it.
+    /// purchase to one of the device's accounts or registering it. One shared instance, so the
+    /// summary page sees the SubscribedUser that the overview or purchasing page set.
     /// </summary>
-    [Service(typeof(PurchaseService))]
+    [Service(typeof(PurchaseService), ServiceBehaviour.Singleton)]
     public class PurchaseService
     {
         private readonly IInAppPurchaseManager inAppPurchaseManager;

@@ -20,7 +20,7 @@ using System.Threading.Tasks;
 
 namespace GardeLor.App.Core.Services.DataRecords
 {
-    [Service(typeof(IDataRecordUploader), ServiceBehaviour.NewInstance, ServiceScope.Every)]
+    [Service(typeof(IDataRecordUploader), ServiceBehaviour.Singleton, ServiceScope.Every)]
     public class DataRecordUploader : IDataRecordUploader
     {
         private readonly IRuntimeInitializer runtimeInitializer;
@@ -85,7 +85,13 @@ namespace GardeLor.App.Core.Services.DataRecords
                 var smapVersionDescriptor = SmapVersionDescriptor.Create(token);
                 DataRecord? dataRecord = default;
                 var (tokenId, smapVersion, token2) = smapVersionDescriptor;
+                // The record being sent is shown as the active upload until it ends either way.
+                ActiveUpload = new DataRecordUpload(tokenId, localRecordId);
+                try
                 {
+                    // As the other server jobs do: the hello ping makes this runtime known first
+                    // (it may be the first call of the session), at most every 12 hours.
+                    await runtimeSyncService.SynchronizeAsync().ConfigureAwait(false);
                     dataRecord = await dataRecordService.GetEditableDataRecordAsync(token2, localRecordId, true).ConfigureAwait(false);
                     if (dataRecord == null)
                     {
@@ -115,6 +121,10 @@ namespace GardeLor.App.Core.Services.DataRecords
                     // upload fails. It refers to the revision of the last server reply.
                     return await CommitAsync(localRecordId, dataRecord, smapVersionDescriptor,
                         new DataRecordCommitRequest((submittedRecord ?? dataRecord).LocalRevision) { SendDate = clock.GetCurrentInstant() }).ConfigureAwait(false);
+                }
+                finally
+                {
+                    ActiveUpload = null;
                 }
             }
         }
@@ -162,8 +172,9 @@ namespace GardeLor.App.Core.Services.DataRecords
             int? openServerTasksCount = null;
 
             // The count is read before the commit so the decrement works from the value seen prior
-            // to this upload, e.g. 5 open tasks becomes 4.
-            if (dataRecord.IsTask)
+            // to this upload, e.g. 5 open tasks becomes 4. A task handed on was already counted
+            // (and reported complete) by SubmitAsync.
+            if (dataRecord.IsTask && !dataRecord.IsSingleUserTask)
             {
                 var smapInfo = await smapInfoService.GetAsync(token.TokenId).ConfigureAwait(false);
                 openServerTasksCount = smapInfo?.OpenServerTasksCount;
@@ -182,7 +193,7 @@ namespace GardeLor.App.Core.Services.DataRecords
 
             var updatedRecord = await dataRecordService.UpdateAfterUploadAsync(token, localRecordId, serverDataRecordState).ConfigureAwait(false);
 
-            OnDataRecordCompleted(token.TokenId);
+            if (!dataRecord.IsSingleUserTask) OnDataRecordCompleted(token.TokenId);
 
             // With no cached count (not a task, or no smap info), the counter is left alone rather
             // than set from a guess.

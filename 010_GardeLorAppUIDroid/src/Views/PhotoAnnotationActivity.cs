@@ -26,6 +26,8 @@ namespace GardeLor.App.UI.Droid.Views
 
         protected override void OnViewModelSet()
         {
+            // The pad's layout (drawing view and buttons) is set before the base looks up its views.
+            SetContentView(Resource.Layout.View_SketchBrickDrawingView);
             base.OnViewModelSet();
             // The file path is the image drawn on; the original path is what a reset restores.
             if (ViewModel.FilePath != null)

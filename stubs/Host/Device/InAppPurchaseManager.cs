@@ -1,12 +1,15 @@
 // Console host (issue 12): stands in for the platform store (IInAppPurchaseManager; Android has
 // none, iOS uses StoreKit). This store always answers unpaid: no payments can be made, buying and
-// restoring give no purchase, and there is no incomplete transaction. Only code can change that:
-// a test resolves this singleton and sets Purchase (no command, key, date or setting does).
+// restoring give no purchase, and there is no incomplete transaction. As StoreKit does when payments
+// are not allowed, a buy fails with a transaction error (SKErrorPaymentNotAllowed) rather than
+// giving nothing. Only code can change that: a test resolves this singleton and sets Purchase (no
+// command, key, date or setting does).
 #nullable enable annotations
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using GardeLor.App.Core.Model.Subscription;
 using GardeLor.App.Core.Platform.Contract;
+using GardeLor.App.Core.Shared.Exception;
 using GardeLor.App.Core.Shared.IoC;
 
 namespace GardeLor.Host.Device
@@ -20,7 +23,10 @@ namespace GardeLor.Host.Device
         /// <summary>Transaction ids the app finished (FinishProcess).</summary>
         public List<string> FinishedTransactions { get; } = new List<string>();
 
-        public Task<ApplePurchaseItem> BuySubscriptionAsync() => Task.FromResult(Purchase!);
+        public Task<ApplePurchaseItem> BuySubscriptionAsync() => Purchase != null
+            ? Task.FromResult(Purchase)
+            : Task.FromException<ApplePurchaseItem>(new PurchaseTransactionException(
+                "SKErrorDomain 2: payment not allowed", "Payments are not allowed on this device.", 2, false));
 
         public Task<ApplePurchaseItem> RestorePurchaseAsync() => Task.FromResult(Purchase!);
 
