@@ -15,6 +15,8 @@ namespace GardeLor.App.Core.Shared
 
         private int registeredThreads;
 
+        private int disposeRequested;
+
         /// <summary>
         /// Callers queue on the semaphore, but func runs only for the one that is alone when it
         /// gets the lock; with three waiting, the earlier ones skip and the last runs.
@@ -39,15 +41,28 @@ namespace GardeLor.App.Core.Shared
             }
             finally
             {
-                // Runs even if WaitAsync throws.
-                Interlocked.Decrement(ref registeredThreads);
+                // Runs even if WaitAsync throws. The last caller out of a lock disposed meanwhile
+                // disposes the semaphore (see Dispose).
+                var remaining = Interlocked.Decrement(ref registeredThreads);
                 semaphore.Release();
+                if (remaining == 0 && Volatile.Read(ref disposeRequested) == 1)
+                {
+                    semaphore.Dispose();
+                }
             }
         }
 
+        /// <summary>
+        /// Callers still waiting or running keep the semaphore until the last of them leaves, so
+        /// work started before the owner was disposed (a record's auto-save) still completes.
+        /// </summary>
         public void Dispose()
         {
-            semaphore.Dispose();
+            Interlocked.Exchange(ref disposeRequested, 1);
+            if (Volatile.Read(ref registeredThreads) == 0)
+            {
+                semaphore.Dispose();
+            }
         }
     }
 }

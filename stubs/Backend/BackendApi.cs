@@ -539,9 +539,10 @@ public sealed class BackendApi
     {
         var token = RegisteredToken(call);
         var emails = LinkedEmails(call.Runtime);
-        var records = store.Records.Values.Where(r => r.TokenId == token.TokenId
+        // Open records only: a completed one is done on the server, and the app keeps its own copy until cleared.
+        var records = store.Records.Values.Where(r => r.TokenId == token.TokenId && r.CompletedDate == null
                 && (r.RuntimeInstanceId == call.InstanceId || r.CreatorRuntimeId == call.InstanceId
-                    || (r.RecordType == "Task" && r.CompletedDate == null && r.RuntimeInstanceId == null
+                    || (r.RecordType == "Task" && r.RuntimeInstanceId == null
                         && (r.AssignedToEmail == null || emails.Contains(r.AssignedToEmail)))))
             .OrderBy(r => r.ReceivedDate);
         return Json(new JObject { ["Records"] = new JArray(records.Select(StateJson)) });

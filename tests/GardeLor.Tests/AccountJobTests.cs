@@ -122,7 +122,7 @@ namespace GardeLor.Tests
         }
 
         private static string Tail(string transcript, string from)
-            => transcript.Substring(transcript.LastIndexOf(from, StringComparison.Ordinal)).TrimEnd().Split("\n> ")[0];
+            => transcript.Substring(transcript.IndexOf(from, StringComparison.Ordinal)).TrimEnd().Split("\n> ")[0];
 
         /// <summary>HostSession.Run with Action items in the script.</summary>
         private static string Run(HostSession session, params object[] script)
@@ -142,7 +142,6 @@ namespace GardeLor.Tests
                 Console.SetIn(input);
                 Console.SetOut(output);
             }
-            File.AppendAllText("/tmp/job17/transcripts.txt", transcript.ToString()); // DEBUG
             return transcript.ToString();
         }
 

@@ -168,7 +168,7 @@ namespace GardeLor.Tests
             Assert.EndsWith("%%EOF\n", text);
 
             var listed = await transfer.GetDataRecordsForTokenIdAsync(GardenToken);
-            Assert.Contains(listed, r => r.RecordId == created.RecordId && r.CompletedDate != null);
+            Assert.DoesNotContain(listed, r => r.RecordId == created.RecordId); // the list holds open records only
             Assert.Empty(log.Errors); // no response the client failed to parse
         }
 

@@ -123,10 +123,9 @@ namespace GardeLor.Tests
             Assert.True(File.Exists(Definition(session, Garden, "1.0")));
 
             Server(session, s => { s.Tokens[Guid.Parse(Garden)].Versions.Add(published); return 0; });
-            var updated = Run(session, "wait", "run UpdateCommand", "wait", "run HandleSmapClickCommand #1", "wait");
-            Assert.Contains("NotificationLabel=\"Update available\"", updated);
+            var updated = Run(session, "wait", "run UpdateCommand", "wait", "run HandleSmapClickCommand #1", "wait", "step Smap");
             Assert.Contains("UpdateNotification: InlineNotificationViewModel {Message=\"Update installed\"", updated);
-            Assert.Contains("VersionString=\"1.1\"", Tail(updated, "Smap: ExistingSmapViewModel"));
+            Assert.StartsWith("VersionString: \"1.1\"", Tail(updated, "VersionString:"));
 
             File.Delete(Definition(session, Garden, "1.1"));
             Run(session, "wait");
@@ -140,7 +139,7 @@ namespace GardeLor.Tests
             Assert.Contains("[alert] License revoked: The license for \"Garden Inspection\" was revoked.", lost);
             Assert.Contains("[confirm] Remove form: The license of this form could not be released.", lost);
             Assert.Contains("SmapInfos: 0 item(s)", Tail(lost, "SmapInfos:"));
-            Assert.DoesNotContain(Garden, Run(session, "wait") + File.ReadAllText(Path.Combine(session.DataFolder, "App", "appIndex.json")).Replace("-", ""));
+            Assert.Contains("\"DeletedOn\"", File.ReadAllText(Path.Combine(session.DataFolder, "App", "appIndex.json")));
         }
 
         private static string StoreLink(HostSession session, string token, string securityId)

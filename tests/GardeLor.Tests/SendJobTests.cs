@@ -37,7 +37,7 @@ namespace GardeLor.Tests
         };
 
         private static readonly string[] OpenDemoDraft =
-            { "wait 3", "run HandleSmapClick #2", "wait 1", "step SmapPages", "step RegularPages 1", "run OpenNewDraft", "wait 1" };
+            { "wait 3", "run HandleSmapClick #1", "wait 1", "step SmapPages", "step RegularPages 1", "run OpenNewDraft", "wait 1" };
 
         // The plant (required select), the watering time (required date) and a photo from the camera stand-in.
         private static string[] FillDemo => new[]
@@ -62,7 +62,6 @@ namespace GardeLor.Tests
             session.Run(Install(DemoToken, "demo-plantcare"));
 
             var transcript = session.Run(Script(OpenDemoDraft, Complete, new[] { "back", "close" }, FillDemo, Complete));
-            File.WriteAllText("/tmp/job15-t1.txt", transcript);
 
             // Before the required bricks were filled, the complete choice could not run.
             Assert.Contains("Command \"Complete\" [cannot run]", transcript);
@@ -89,14 +88,15 @@ namespace GardeLor.Tests
 
             // Back online, but the server refuses the commit once: the record fails, then its retry is sent.
             proxy.RefuseCommits = 1;
-            var failed = session.Run("wait 3", "run HandleSmapClick #2", "wait", "run ShowMoreFailedNotification",
+            var failed = session.Run("wait 3", "run HandleSmapClick #1", "wait", "run ShowMoreFailedNotification",
                 "run InteractWithRecordEntry #1", "n", "step Records 1", "run RestartTransmission", "wait", "close", "wait 1",
                 "run ShowMoreRecordNotification", "run ClearSuccessfulRecords", "wait 1");
             Assert.Contains("[alert]", failed);
             Assert.Matches("SmapFailedRecordsViewModel ==\\s+Records: 1 item", failed);
             Assert.Contains("[confirm]", failed);
             Assert.NotNull(ServerRecord(session).CompletedDate);
-            Assert.Matches("SmapSuccessfulRecordsViewModel ==\\s+Records: 0 item", failed);
+            // Clearing deletes the local copies of the sent records.
+            Assert.DoesNotContain(Directory.GetFiles(session.DataFolder, "record.json", SearchOption.AllDirectories), f => File.ReadAllText(f).Contains("Care log"));
 
             // A second refused record is reopened for editing: it is a draft again.
             proxy.RefuseCommits = 1;
@@ -129,9 +129,9 @@ namespace GardeLor.Tests
             if (kind == "removed") session.Store.Records.Remove(record.RecordId);
 
             var retry = kind == "changed"
-                ? Script(new[] { "wait 3", "run HandleSmapClick #2", "wait", "run ShowMoreFailedNotification", "step Records 1", "run ReopenForEdit", "wait 1",
+                ? Script(new[] { "wait 3", "run HandleSmapClick #1", "wait", "run ShowMoreFailedNotification", "step Records 1", "run ReopenForEdit", "wait 1",
                     "run InteractWithRecordEntry #1", "wait 1", "step Bricks 6", "set Value \"Tomato\"", "run UserEditingEnded", "back" }, Complete)
-                : new[] { "wait 3", "run HandleSmapClick #2", "wait", "run ShowMoreFailedNotification", "step Records 1", "run RestartTransmission", "wait",
+                : new[] { "wait 3", "run HandleSmapClick #1", "wait", "run ShowMoreFailedNotification", "step Records 1", "run RestartTransmission", "wait",
                     "close", "wait 1", "run ShowMoreFailedNotification" };
             var transcript = session.Run(retry);
 
@@ -152,7 +152,7 @@ namespace GardeLor.Tests
                     break;
                 case "removed":
                     Assert.DoesNotContain(session.Store.Records.Values, r => r.Title.StartsWith("Care log"));
-                    Assert.Contains(Directory.GetFiles(session.DataFolder, "*.json", SearchOption.AllDirectories).Select(File.ReadAllText),
+                    Assert.Contains(Directory.GetFiles(session.DataFolder, "record.json", SearchOption.AllDirectories).Select(File.ReadAllText),
                         json => json.Contains("Care log") && json.Contains("\"RemovedFromServer\":\"20"));
                     break;
             }
@@ -161,6 +161,7 @@ namespace GardeLor.Tests
         [Fact]
         public async Task Record_is_shown_as_pdf_after_it_is_uploaded()
         {
+            // Uploading for the report also completes the record on the server (the uploader always commits).
             await using var session = await HostSession.StartAsync();
             session.Run(Install(GardenToken, "gi-7Q2xK9mP"));
 

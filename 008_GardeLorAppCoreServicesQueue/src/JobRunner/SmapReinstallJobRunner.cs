@@ -100,7 +100,9 @@ namespace GardeLor.App.Core.Services.Queue.JobRunner
                 if (activeTokenDescriptor != null && activeTokenDescriptor.Version == package.Token.Version && activeTokenDescriptor.LastUpdate == package.Token.LastUpdate)
                 {
                     // Nothing to install, so the opened download state is cancelled and the job
-                    // still counts as succeeded.
+                    // still counts as succeeded. The download wrote the definition again, so the
+                    // shared info no longer needs a reinstall (else every sync queues another).
+                    activeTokenDescriptor.NeedsReinstall = false;
                     await smapLifecycleManager.CancelUpdateDownloadAsync(job.TokenId).ConfigureAwait(false);
                     return JobResultEnum.Succeeded;
                 }
