@@ -95,7 +95,8 @@ namespace GardeLor.Tests
             Assert.Matches("SmapFailedRecordsViewModel ==\\s+Records: 1 item", failed);
             Assert.Contains("[confirm]", failed);
             Assert.NotNull(ServerRecord(session).CompletedDate);
-            // Clearing deletes the local copies of the sent records.
+            // Clearing empties the list and deletes the local copies of the sent records.
+            Assert.Matches("SmapSuccessfulRecordsViewModel ==\\s+Records: 0 item", failed.Substring(failed.LastIndexOf("run ClearSuccessfulRecords")));
             Assert.DoesNotContain(Directory.GetFiles(session.DataFolder, "record.json", SearchOption.AllDirectories), f => File.ReadAllText(f).Contains("Care log"));
 
             // A second refused record is reopened for editing: it is a draft again.
