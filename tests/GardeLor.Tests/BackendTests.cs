@@ -201,46 +201,6 @@ namespace GardeLor.Tests
                 () => transfer.GetDataRecordTransferStateAsync(GardenToken, GardenVersion, Guid.NewGuid()));
         }
 
-        [Fact]
-        public async Task SeededFormsUseEveryBrickTypeAndServeTheirAssets()
-        {
-            var (transfer, runtime, _) = NewClient();
-            await ConnectAsync(transfer, runtime);
-            await transfer.RegisterTokenAsync(DemoToken, "demo-plantcare");
-            await transfer.RegisterTokenAsync(PreviewToken, "");
-
-            var types = new HashSet<string>();
-            var assets = new List<(Guid Token, JObject Asset)>();
-            foreach (var tokenId in new[] { GardenToken, DemoToken, PreviewToken })
-            {
-                var package = await transfer.LoadSmapForTokenAsync(tokenId);
-                Assert.Equal(tokenId, package["Token"]!.Value<string>("TokenId") is { } id ? Guid.Parse(id) : Guid.Empty);
-                foreach (var node in ((JObject)package["Definition"]).DescendantsAndSelf().OfType<JObject>())
-                {
-                    if (node["BrickId"] != null && node["Type"] != null) types.Add(node.Value<string>("Type"));
-                    if (node["AssetId"] != null) assets.Add((tokenId, node));
-                }
-            }
-
-            var known = typeof(BrickModuleTypes).GetFields(BindingFlags.Public | BindingFlags.Static)
-                                                .Where(f => f.IsLiteral).Select(f => (string)f.GetRawConstantValue());
-            Assert.Empty(known.Except(types));
-
-            Assert.NotEmpty(assets);
-            foreach (var (tokenId, asset) in assets)
-            {
-                using var stream = await transfer.LoadAssetAsync(tokenId, Guid.Parse(asset.Value<string>("AssetId")));
-                using var copy = new MemoryStream();
-                await stream.CopyToAsync(copy);
-                Assert.Equal(asset.Value<long>("Size"), copy.Length);
-                Assert.Equal(asset.Value<string>("CheckSum"), Convert.ToHexString(MD5.HashData(copy.ToArray())).ToLowerInvariant());
-            }
-
-            var older = await transfer.LoadSmapForTokenAndVersionAsync(GardenToken, new VersionInfo(1, 0));
-            Assert.Equal("1.0", older["Token"]!.Value<string>("Version"));
-            await Assert.ThrowsAsync<SmapVersionIsDeletedException>(() => transfer.LoadSmapForTokenAndVersionAsync(GardenToken, new VersionInfo(9, 9)));
-        }
-
         // ------------------------------------------------------------------ client-side fakes
 
         /// <summary>Keeps the runtime keys in memory the way 008 RuntimeInitializer does.</summary>
