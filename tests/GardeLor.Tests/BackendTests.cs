@@ -1,17 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
-using System.Net.Http;
-using System.Reflection;
-using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
-using GardeLor.App.Core.Model;
+using Autofac;
 using GardeLor.App.Core.Model.Data;
 using GardeLor.App.Core.Model.Data.DataRecord;
 using GardeLor.App.Core.Model.Data.MetaData;
 using GardeLor.App.Core.Model.Runtime;
+using GardeLor.App.Core.Model.SmapToken;
 using GardeLor.App.Core.Platform.Contract;
 using GardeLor.App.Core.Repo.Transfer.Services;
 using GardeLor.App.Core.Shared;
@@ -20,28 +17,30 @@ using GardeLor.App.Core.Shared.Exception;
 using GardeLor.App.Core.Shared.Logging;
 using GardeLor.Backend.Stub;
 using Microsoft.AspNetCore.Builder;
-using Newtonsoft.Json.Linq;
 using NodaTime;
+using Plugin.Settings;
 using Xunit;
+using Fake = GardeLor.Tests.QueueTests.Fake;
 
 namespace GardeLor.Tests
 {
     /// <summary>
-    /// The client's own TransferManager and HttpsCommunicator (005) against the backend stand-in
-    /// (stubs/Backend) started in-process on a free loopback port. The client finds the stand-in
-    /// through AppConfiguration's GARDELOR_BACKEND_URL override.
+    /// The client as the app builds it (ServicesTests.BuildContainer: 005's TransferManager and
+    /// HttpsCommunicator, 008's RuntimeInitializer over 003's RuntimeRepo on a temp-folder file store,
+    /// the console host's device stand-ins) against the backend stand-in (stubs/Backend) started
+    /// in-process on a free loopback port, found through AppConfiguration's GARDELOR_BACKEND_URL override.
     /// </summary>
-    [Collection(nameof(BackendTests))]
+    [Collection("IocContainer.Current")]
     public class BackendTests : IAsyncLifetime
     {
         private static readonly Guid GardenToken = new("6f1c2d3e-0000-4000-8000-000000000001");
         private static readonly Guid DemoToken = new("6f1c2d3e-0000-4000-8000-000000000002");
-        private static readonly Guid PreviewToken = new("6f1c2d3e-0000-4000-8000-000000000003");
         private const string GardenSecurityId = "gi-7Q2xK9mP";
         private static readonly VersionInfo GardenVersion = new(1, 1);
 
         private WebApplication backend;
-        private readonly List<IDisposable> disposables = new();
+        private readonly Plugin.Settings.Abstractions.ISettings settings = CrossSettings.Current;
+        private readonly List<(IContainer Container, string Root)> clients = new();
 
         public async Task InitializeAsync()
         {
@@ -52,26 +51,34 @@ namespace GardeLor.Tests
 
         public async Task DisposeAsync()
         {
-            foreach (var d in disposables) d.Dispose();
+            foreach (var (container, root) in clients)
+            {
+                container.Dispose();
+                if (Directory.Exists(root)) Directory.Delete(root, true);
+            }
+            CrossSettings.Current = settings;
             Environment.SetEnvironmentVariable(AppConfiguration.BackendUrlEnvironmentVariable, null);
             await backend.StopAsync();
             await backend.DisposeAsync();
         }
 
-        private (TransferManager Transfer, FakeRuntimeInitializer Runtime, RecordingLog Log) NewClient()
+        /// <summary>A new device: its own data folder and settings; the log keeps errors and warnings.</summary>
+        private (ITransferManager Transfer, IRuntimeInitializer Runtime, (List<object> Errors, List<object> Warnings) Log) NewClient()
         {
-            var runtime = new FakeRuntimeInitializer(Guid.NewGuid());
-            var log = new RecordingLog();
-            var communicator = new HttpsCommunicator(runtime, new AppConfiguration(), new SmapExceptionService(log),
-                                                     new PlainHttpHandlerFactory(), log);
-            disposables.Add(communicator);
-            return (new TransferManager(communicator), runtime, log);
+            var root = Path.Combine(Path.GetTempPath(), "gardelor-backend-" + Guid.NewGuid().ToString("N"));
+            CrossSettings.Current = new JsonFileSettings(Path.Combine(root, "settings.json"));
+            var log = (Errors: new List<object>(), Warnings: new List<object>());
+            var token = new BackendTokenDescriptor { TokenId = GardenToken, Version = GardenVersion };
+            var container = ServicesTests.BuildContainer(root, token, builder => builder.RegisterInstance(Fake.Of<ILogService>(
+                ("Error", a => { log.Errors.Add(a[0]); return null; }), ("Warning", a => { log.Warnings.Add(a[0]); return null; }))).As<ILogService>());
+            clients.Add((container, root));
+            return (container.Resolve<ITransferManager>(), container.Resolve<IRuntimeInitializer>(), log);
         }
 
         /// <summary>Hello ping (with the key exchange), account link and registration of the garden form.</summary>
-        private static async Task<HelloPing> ConnectAsync(TransferManager transfer, FakeRuntimeInitializer runtime)
+        private static async Task<HelloPing> ConnectAsync(ITransferManager transfer, IRuntimeInitializer runtime)
         {
-            var ping = await transfer.HelloPingAsync(runtime.Instance);
+            var ping = await transfer.HelloPingAsync(await runtime.GetOrCreateInstanceAsync());
             await transfer.StartRegisterUserAsync("anna@example.com");
             await transfer.RegisterTokenAsync(GardenToken, GardenSecurityId);
             return ping;
@@ -102,14 +109,14 @@ namespace GardeLor.Tests
         [Fact]
         public async Task KeyExchangeHappensOnceAndThePingListsTheRegisteredForm()
         {
-            var (transfer, runtime, _) = NewClient();
+            var (transfer, runtime, log) = NewClient();
 
-            var first = await transfer.HelloPingAsync(runtime.Instance);
+            var first = await transfer.HelloPingAsync(await runtime.GetOrCreateInstanceAsync());
             await transfer.StartRegisterUserAsync("anna@example.com");
             await transfer.RegisterTokenAsync(GardenToken, "");
-            var second = await transfer.HelloPingAsync(runtime.Instance);
+            var second = await transfer.HelloPingAsync(await runtime.GetOrCreateInstanceAsync());
 
-            Assert.Equal(1, runtime.StaticKeyResets);
+            Assert.Single(log.Warnings, "StaticSecurityKey deleted"); // 003 Settings' notice of RuntimeRepo's key reset
             Assert.NotNull(first.DynamicKeyExchange?.DynamicKey);
             Assert.Empty(first.ActiveToken);
             var token = Assert.Single(second.ActiveToken);
@@ -134,7 +141,7 @@ namespace GardeLor.Tests
             var fileBytes = Encoding.ASCII.GetBytes("photo");
 
             var created = await transfer.CreateRecordAsync(NewRecord("A-1", fileId), GardenToken, GardenVersion);
-            Assert.Equal(runtime.Instance.RuntimeInstanceId, created.RuntimeInstanceId);
+            Assert.Equal(await runtime.GetOrCreateRuntimeIdAsync(), created.RuntimeInstanceId);
             Assert.Equal(1, created.Revision);
             Assert.Equal(GardenVersion, created.Version);
             Assert.Null(created.CompletedDate);
@@ -199,60 +206,6 @@ namespace GardeLor.Tests
 
             await Assert.ThrowsAsync<ServerDataRecordNotFoundException>(
                 () => transfer.GetDataRecordTransferStateAsync(GardenToken, GardenVersion, Guid.NewGuid()));
-        }
-
-        // ------------------------------------------------------------------ client-side fakes
-
-        /// <summary>Keeps the runtime keys in memory the way 008 RuntimeInitializer does.</summary>
-        private sealed class FakeRuntimeInitializer : IRuntimeInitializer
-        {
-            private string staticKey;
-
-            public FakeRuntimeInitializer(Guid id)
-            {
-                Instance = new RuntimeInstance(id) { Version = new Version(1, 0, 0, 0), Language = "en", DeviceType = "test" };
-            }
-
-            public RuntimeInstance Instance { get; }
-            public int StaticKeyResets { get; private set; }
-
-            public Task<Guid> GetOrCreateRuntimeIdAsync() => Task.FromResult(Instance.RuntimeInstanceId);
-            public Task<RuntimeInstance> GetOrCreateInstanceAsync(bool forceRecentInformations = false) => Task.FromResult(Instance);
-
-            public Task<string> GetSecurityKeyAsync()
-            {
-                Instance.GenerateSecurityId(staticKey ?? "");
-                return Task.FromResult(Instance.SecurityId);
-            }
-
-            public Task<string> ResetStaticKeyAsync()
-            {
-                StaticKeyResets++;
-                staticKey = Convert.ToBase64String(RandomNumberGenerator.GetBytes(200));
-                return Task.FromResult(staticKey);
-            }
-
-            public void SetDynamicKey(DynamicCommunicationKeyExchange keyExchange)
-            {
-                if (!string.IsNullOrEmpty(keyExchange?.DynamicKey)) Instance.DynamicKey = keyExchange.DynamicKey;
-            }
-
-            public Task<string> GetStaticSecurityKeyAsync() => Task.FromResult(staticKey);
-        }
-
-        private sealed class PlainHttpHandlerFactory : IHttpHandlerFactory
-        {
-            public HttpMessageHandler GetConfiguredHttpClientHandler() => new HttpClientHandler();
-        }
-
-        private sealed class RecordingLog : ILogService
-        {
-            public List<string> Errors { get; } = new();
-            public void Error(string developerMessage, IDictionary<string, string> extraData = default, int callerLineNumber = default, string callerFilePath = default, string callerMemberName = default) => Errors.Add(developerMessage);
-            public void Error(System.Exception exception, IDictionary<string, string> extraData = default, int callerLineNumber = default, string callerFilePath = default, string callerMemberName = default) => Errors.Add(exception.Message);
-            public void Error(string developerMessage, System.Exception exception, IDictionary<string, string> extraData = default, int callerLineNumber = default, string callerFilePath = default, string callerMemberName = default) => Errors.Add(developerMessage + ": " + exception.Message);
-            public void Info(string developerMessage, IDictionary<string, string> extraData = default) { }
-            public void Warning(string developerMessage = default, IDictionary<string, string> extraData = default, int callerLineNumber = default, string callerFilePath = default, string callerMemberName = default) { }
         }
     }
 }
