@@ -1,5 +1,5 @@
-using System;
 using System.Runtime.CompilerServices;
+using GardeLor.App.Core.Shared;
 
 namespace GardeLor.App.Core.Model
 {
@@ -9,14 +9,9 @@ namespace GardeLor.App.Core.Model
     public static class EnsureArgumentExtension
     {
         public static void EnsureArgumentNotNull<T>(this T argument, [CallerArgumentExpression(nameof(argument))] string argumentName = null)
-        {
-            if (argument == null) throw new ArgumentNullException(argumentName);
-        }
+            => argument.ThrowIfNull(argumentName);
 
         public static T EnsureArgumentNotNullAndReturn<T>(this T argument, [CallerArgumentExpression(nameof(argument))] string argumentName = null)
-        {
-            if (argument == null) throw new ArgumentNullException(argumentName);
-            return argument;
-        }
+            => argument.EnsureNotNull(argumentName);
     }
 }

@@ -1,4 +1,4 @@
-using System;
+using GardeLor.App.Core.Shared;
 
 namespace GardeLor.App.Core.Repo.Storage
 {
@@ -7,12 +7,6 @@ namespace GardeLor.App.Core.Repo.Storage
     /// </summary>
     internal static class Ensure
     {
-        public static void IsNotNull(object value, string argumentName)
-        {
-            if (value == null)
-            {
-                throw new ArgumentNullException(argumentName);
-            }
-        }
+        public static void IsNotNull(object value, string argumentName) => value.ThrowIfNull(argumentName);
     }
 }

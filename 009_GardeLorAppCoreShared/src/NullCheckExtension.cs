@@ -8,12 +8,12 @@ namespace GardeLor.App.Core.Shared
     /// </summary>
     public static class NullCheckExtension
     {
-        public static void ThrowIfNull<T>(this T value, [CallerArgumentExpression(nameof(value))] string name = null) where T : class
+        public static void ThrowIfNull<T>(this T value, [CallerArgumentExpression(nameof(value))] string name = null)
         {
             if (value == null) throw new ArgumentNullException(name);
         }
 
-        public static T EnsureNotNull<T>(this T value, [CallerArgumentExpression(nameof(value))] string name = null) where T : class
+        public static T EnsureNotNull<T>(this T value, [CallerArgumentExpression(nameof(value))] string name = null)
         {
             value.ThrowIfNull(name);
             return value;
