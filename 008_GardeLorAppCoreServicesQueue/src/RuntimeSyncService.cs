@@ -230,8 +230,8 @@ namespace GardeLor.App.Core.Services.Queue {
       var unsetErrorTasks = smapsWithReactivation.Select(smap => smapLifecycleManager.UnSetErrorAsync<LicenceSmapError>(smap.TokenId));
       var unsetClientOutDatedErrorTasks = smapsWithClientOutDatedError.Select(smap => smapLifecycleManager.UnSetErrorAsync<ClientOutDatedSmapError>(smap.TokenId));
       var reinstallSmapTasks = tokensToReinstall.Select(tokenId => smapInstallService.InstallAsync(tokenId));
-      // Forms waiting to install without a security ID are skipped here; they only receive a
-      // no-connection error if a later sync fails.
+      // Forms waiting to install without a security ID (null) are skipped here; they only receive a
+      // no-connection error if a later sync fails. An account form's empty ID registers by its owner's link.
       var readyToInstallTasks = readyToInstallSmaps
         .Where(smap => smap.SecurityId != null)
         .Select(smap => smapInstallService.InstallAsync(smap.TokenId, smap.SecurityId));

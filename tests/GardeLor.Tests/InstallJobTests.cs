@@ -62,6 +62,23 @@ namespace GardeLor.Tests
         }
 
         [Fact]
+        public async Task Demo_install_that_failed_offline_is_retried_once_with_its_security_id_and_ends_installed()
+        {
+            await using var session = await HostSession.StartAsync();
+            Server(session, s => { s.SystemMessages.Clear(); return 0; });
+            await using var proxy = await SendJobTests.RefusingProxy.StartAsync(session);
+
+            var transcript = Run(session, "wait", "run NavigateToInstallation", "wait", "step DemoSmapsList", "step InstallableSmaps 1",
+                (Action)(() => proxy.Down = true), "run InstallCommand", "wait",
+                (Action)(() => proxy.Down = false), "run HandleSmapClickCommand #1", "y", "wait 3", "show");
+
+            Assert.Contains("[confirm] " + AppResources.Dialog_ConnectionErrorWhileInstalling_Title, transcript);
+            Assert.DoesNotContain("[alert]", transcript);
+            Assert.True(File.Exists(Definition(session, Demo, "2.0")));
+            Assert.Contains(Guid.Parse(Demo), Server(session, s => s.Runtimes.Values.Single().Tokens));
+        }
+
+        [Fact]
         public async Task Scanned_store_page_and_app_link_install_with_a_valid_security_id_and_refuse_a_wrong_one()
         {
             await using var session = await HostSession.StartAsync();

@@ -193,9 +193,10 @@ namespace GardeLor.Tests
 
         /// <summary>
         /// Stands between the app and the backend stand-in: it forwards every call, answers none while offline, and
-        /// refuses the next commits with 10324 (as the server does for a record it will not complete).
+        /// refuses the next commits with 10324 (as the server does for a record it will not complete). While Down, it
+        /// drops every call, as when the backend stops during a run.
         /// </summary>
-        private sealed class RefusingProxy : IAsyncDisposable
+        internal sealed class RefusingProxy : IAsyncDisposable
         {
             private readonly WebApplication app;
             private readonly HttpClient client;
@@ -210,6 +211,8 @@ namespace GardeLor.Tests
             }
 
             public int RefuseCommits { set => Volatile.Write(ref refuseCommits, value); }
+
+            public volatile bool Down;
 
             public static async Task<RefusingProxy> StartAsync(HostSession session)
             {
@@ -235,6 +238,11 @@ namespace GardeLor.Tests
 
             private async Task ForwardAsync(HttpContext context)
             {
+                if (Down)
+                {
+                    context.Abort();
+                    return;
+                }
                 var path = context.Request.Path.Value!.TrimStart('/');
                 if (context.Request.Method == "POST" && path.EndsWith("/Commit", StringComparison.Ordinal) && Interlocked.Decrement(ref refuseCommits) >= 0)
                 {

@@ -12,7 +12,7 @@ namespace GardeLor.App.Core.Services.Queue.SmapLifeCycle
     /// </summary>
     public interface ISmapLifecycleManager
     {
-        Task BeginInstallationAsync(IDescribeSmap token);
+        Task BeginInstallationAsync(IDescribeSmap token, string securityId = "");
         Task BeginInstallationAsync(StorePageResult storePageResult);
         /// <summary>
         /// BeginUpdateDownloadAsync must be followed by either CancelUpdateDownloadAsync or

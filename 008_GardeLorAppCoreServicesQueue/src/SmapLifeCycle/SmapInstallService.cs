@@ -72,7 +72,7 @@ namespace GardeLor.App.Core.Services.Queue.SmapLifeCycle
 
             // The lifecycle manager is told about the installation before the job is queued, so
             // state changes from the job find the item already known.
-            await this.smapLifecycleManager.BeginInstallationAsync(token).ConfigureAwait(false);
+            await this.smapLifecycleManager.BeginInstallationAsync(token, securityId).ConfigureAwait(false);
             await this.InstallAsync(token.TokenId, securityId).ConfigureAwait(false);
         }
 

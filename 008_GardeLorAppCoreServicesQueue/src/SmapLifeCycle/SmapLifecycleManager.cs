@@ -39,7 +39,8 @@ namespace GardeLor.App.Core.Services.Queue.SmapLifeCycle
         }
 
         public async Task BeginInstallationAsync(
-            [NotNull] IDescribeSmap token)
+            [NotNull] IDescribeSmap token,
+            string securityId = "")
         {
             if (token == null)
             {
@@ -58,7 +59,8 @@ namespace GardeLor.App.Core.Services.Queue.SmapLifeCycle
                 token.TokenId,
                 token.Name,
                 token.Author,
-                token.IsDesignerToken)
+                token.IsDesignerToken,
+                securityId)
                 .ConfigureAwait(false);
         }
 
@@ -71,7 +73,7 @@ namespace GardeLor.App.Core.Services.Queue.SmapLifeCycle
             }
 
             // The store path also requires a security id, which is stored on the new record; the
-            // token path leaves the default.
+            // token path stores the one it is given, empty by default.
             if (storePageResult.SmapName == null ||
                 storePageResult.Publisher == null ||
                 storePageResult.SecurityId == null)
