@@ -175,6 +175,25 @@ namespace GardeLor.Tests
         }
 
         [Fact]
+        public async Task Sent_record_is_shown_as_pdf_from_the_report_of_the_backend()
+        {
+            await using var session = await HostSession.StartAsync();
+            session.Run(Install(GardenToken, "gi-7Q2xK9mP"));
+
+            // The required bricks: plot, inspection date, condition, plants counted, main plant and signature.
+            var transcript = session.Run(Script(new[] { "wait 3", "run HandleSmapClick #1", "wait 1", "step SmapPages", "step RegularPages 1",
+                "run OpenNewDraft", "wait 1", "step Bricks 6", "set Value \"B-12\"", "run UserEditingEnded", "back",
+                "step Bricks 10", "set Date 2024-06-01", "back", "step Bricks 16", "step Entries 2", "set IsSelected true", "back", "back",
+                "step Bricks 42", "set DisplayValue 12", "back", "step Bricks 56", "run Search", "set SearchString basil",
+                "run NavigateToDetail SearchResults#1", "run Accept", "step Bricks 65", "run TakeSignature", "draw " + Photo }, Complete,
+                new[] { "wait 1", "menu", "run OpenSuccessfulRecords", "step Records 1", "run ShowAsPdf", "wait" }));
+
+            Assert.NotNull(ServerRecord(session, "Inspection").CompletedDate);
+            var shown = transcript.Split('\n').Single(l => l.StartsWith("[file shown] application/pdf ")).Substring(29).Trim();
+            Assert.Contains("(Plot: B-12)", File.ReadAllText(shown));
+        }
+
+        [Fact]
         public async Task Sending_shows_the_summary_of_the_report_mail()
         {
             await using var session = await HostSession.StartAsync();

@@ -134,13 +134,14 @@ namespace GardeLor.App.Core.Runtime.Services
 
         private async Task InternalUploadAsync(IDataRecordEntry recordEntry)
         {
-            // A record held only on the server is refreshed from the backend; a local one is
-            // uploaded first so the report can be generated from it.
+            // A record held only on the server is refreshed from the backend; a local one not yet
+            // completed is uploaded first so the report can be generated from it. A completed one
+            // is already on the server.
             if (!recordEntry.IsLocalAvailable)
             {
                 await this.recordEntryService.RefreshCachesAsync(recordEntry.SmapToken.TokenId).ConfigureAwait(true);
             }
-            else
+            else if (recordEntry.CompletedDate == null)
             {
                 if (recordEntry.LocalRecordId == null) throw new InvalidOperationException("local dataRecord must have a LocalRecordId");
 
