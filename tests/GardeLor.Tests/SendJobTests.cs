@@ -246,13 +246,12 @@ namespace GardeLor.Tests
                 return proxy;
             }
 
-            /// <summary>Runs the app against a backend that does not answer (a closed port).</summary>
+            /// <summary>Runs the app against a backend that does not answer (every call dropped).</summary>
             public string Offline(Func<string> run)
             {
-                var online = Environment.GetEnvironmentVariable(AppConfiguration.BackendUrlEnvironmentVariable);
-                Environment.SetEnvironmentVariable(AppConfiguration.BackendUrlEnvironmentVariable, "http://127.0.0.1:9/backend/v1/");
+                Down = true;
                 try { return run(); }
-                finally { Environment.SetEnvironmentVariable(AppConfiguration.BackendUrlEnvironmentVariable, online); }
+                finally { Down = false; }
             }
 
             private async Task ForwardAsync(HttpContext context)
