@@ -66,7 +66,7 @@ namespace GardeLor.App.Core.Model.Parameter
 
             // The parameter name is inserted into the pattern unescaped, so callers should pass
             // plain names without regex metacharacters.
-            var elementMatch = Regex.Match(uri.Query, @"^?" + paramName + "=([^&#]*)", RegexOptions.IgnoreCase);
+            var elementMatch = Regex.Match(uri.Query, @"(?<=^\?|&)" + paramName + "=([^&#]*)", RegexOptions.IgnoreCase);
 
             // The matched text still contains "name=", so it is stripped to leave only the value;
             // with "?id=42&x=1" and name "id" the result is "42".
