@@ -110,8 +110,10 @@ namespace GardeLor.Tests
         public async Task KeyExchangeHappensOnceAndThePingListsTheRegisteredForm()
         {
             var (transfer, runtime, log) = NewClient();
+            var installedKey = await runtime.GetStaticSecurityKeyAsync();
 
             var first = await transfer.HelloPingAsync(await runtime.GetOrCreateInstanceAsync());
+            Assert.NotEqual(installedKey, await runtime.GetStaticSecurityKeyAsync()); // the exchange registers a new static key
             await transfer.StartRegisterUserAsync("anna@example.com");
             await transfer.RegisterTokenAsync(GardenToken, "");
             var second = await transfer.HelloPingAsync(await runtime.GetOrCreateInstanceAsync());

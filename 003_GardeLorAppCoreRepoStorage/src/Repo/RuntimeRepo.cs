@@ -78,13 +78,13 @@ namespace GardeLor.App.Core.Repo.Storage.Repo
 
         public async Task<string> ResetStaticKeyAsync()
         {
-            // The key is cleared in memory and in settings, so the lookup below goes through the
-            // load path again instead of returning the cached key.
-            runtimeInfo.StaticKey = null;
+            // The runtime info is loaded first, then the old key is cleared in settings and a new
+            // key replaces it in memory and in settings.
+            await EnsureRuntimeInfoLoadedAsync().ConfigureAwait(false);
             settings.SaveStaticSecurityKey(null);
-            runtimeInfo.StaticKey = await GetStaticCommunicationKeyAsync().ConfigureAwait(false);
-            // Persists whatever key the load path settled on, so the file matches the returned
-            // key.
+            runtimeInfo.StaticKey = GenerateNewStaticKey();
+            settings.SaveStaticSecurityKey(runtimeInfo.StaticKey);
+            // Persists the new key, so the file matches the returned key.
             await SaveRuntimeInfoAsync().ConfigureAwait(false);
 
             return runtimeInfo.StaticKey;
