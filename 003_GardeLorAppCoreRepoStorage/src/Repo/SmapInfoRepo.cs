@@ -39,9 +39,11 @@ namespace GardeLor.App.Core.Repo.Storage.Repo
 
         }
 
-        public Task AddAsync(SmapInfo smapInfo)
+        public async Task AddAsync(SmapInfo smapInfo)
         {
             Ensure.IsNotNull(smapInfo, nameof(smapInfo));
+
+            await EnsureInitializedAsync().ConfigureAwait(false);
 
                 lock (smapInfoListLock)
                 {
@@ -53,7 +55,7 @@ namespace GardeLor.App.Core.Repo.Storage.Repo
                     list.Add(smapInfo);
                 }
 
-                return SaveAsync();
+                await SaveAsync().ConfigureAwait(false);
         }
 
         public Task RemoveAsync(SmapInfo smapInfo)
@@ -81,7 +83,7 @@ namespace GardeLor.App.Core.Repo.Storage.Repo
 
                 lock (smapInfoListLock)
                 {
-                    return smapInfos.Concat(testSmapInfos);
+                    return smapInfos.Concat(testSmapInfos).ToList();
                 }
         }
 
