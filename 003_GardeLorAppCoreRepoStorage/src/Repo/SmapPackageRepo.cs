@@ -263,6 +263,11 @@ namespace GardeLor.App.Core.Repo.Storage.Repo
                     logService.Error(exception);
                     return null;
                 }
+                catch (Newtonsoft.Json.JsonReaderException exception)
+                {
+                    logService.Error(exception);
+                    return null;
+                }
             }
         }
 
