@@ -64,12 +64,13 @@ namespace GardeLor.App.Core.Repo.Storage.Migrations
                 await migrationStep.ExecuteAsync().ConfigureAwait(false);
 
                 version = migrationStep.Version;
+                migrationSettings.LastRunnedMigration = version;
 
                 logger.Info($"Finish Migrations to: {version}");
             }
 
-            // The version is saved once, after all steps have finished. If a step throws, none of
-            // this run is recorded, and every step from this run executes again on the next start.
+            // The version is saved after each step finishes. If a step throws, the steps before it
+            // stay recorded, and only the failed step and later ones execute again on the next start.
             migrationSettings.LastRunnedMigration = version;
         }
     }
