@@ -194,8 +194,14 @@ namespace GardeLor.App.Core.Repo.Transfer.Services
 
                 await RenewHttpClientAsync().ConfigureAwait(false);
 
-                // This retry does not pass retryCnt, so the count starts again at 0.
-                return await SendRequestToServerAsync(messageClone).ConfigureAwait(false);
+                // This retry passes retryCnt on, so timeouts count towards the same limit.
+                if (retryCnt < 3)
+                {
+                    return await SendRequestToServerAsync(messageClone, retryCnt: retryCnt + 1)
+                        .ConfigureAwait(false);
+                }
+
+                throw new SmapConnectionException("Bitte Internetverbindung prüfen.", taskCanceledException);
             }
             catch (Exception e)
             {
