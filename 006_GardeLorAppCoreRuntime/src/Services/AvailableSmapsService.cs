@@ -94,8 +94,16 @@ namespace GardeLor.App.Core.Runtime.Services
             // again.
             if (userSmapsCacheIsInvalid)
             {
-                await LoadUserListAsync().ConfigureAwait(false);
                 userSmapsCacheIsInvalid = false;
+                try
+                {
+                    await LoadUserListAsync().ConfigureAwait(false);
+                }
+                catch
+                {
+                    userSmapsCacheIsInvalid = true;
+                    throw;
+                }
             }
             // Before any successful load the list is null, and callers get a new empty list rather
             // than null.
