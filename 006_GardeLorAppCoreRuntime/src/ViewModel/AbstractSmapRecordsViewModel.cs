@@ -164,10 +164,11 @@ namespace GardeLor.App.Core.Runtime.ViewModel
 
             lock (recordsLock)
             {
-                // Removes rows whose entry is no longer in the cache, matching on either id. Two
-                // rows with null local ids count as a match, so these rows are not removed.
+                // Removes rows whose entry is no longer in the cache, matching on either id. Null
+                // or empty ids never count as a match.
                 foreach (var record in Records
-                    .Where(r => !recordEntries.Any(re => re.LocalRecordId == r.LocalRecordId || re.ServerRecordId == r.ServerRecordId)).ToList())
+                    .Where(r => !recordEntries.Any(re => (re.LocalRecordId != null && re.LocalRecordId == r.LocalRecordId) ||
+                                                         (re.ServerRecordId != default && re.ServerRecordId == r.ServerRecordId))).ToList())
                 {
                     if (record != null)
                         Records.Remove(record);
