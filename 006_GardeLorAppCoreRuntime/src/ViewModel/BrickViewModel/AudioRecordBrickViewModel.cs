@@ -47,7 +47,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel
 
             // The information text is refreshed on every duration change; the handler is never
             // detached, so it lives as long as the module keeps this view model.
-            BrickModule.DurationChanged += () => RaisePropertyChanged(() => InformationText);
+            BrickModule.DurationChanged += () => { RaisePropertyChanged(() => InformationText); RaisePropertyChanged(() => HeaderText); };
         }
 
         /// <summary>
