@@ -18,7 +18,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel
 
         private DataSetBrick? currentBrick;
 
-        private readonly List<ComplexObject> complexObjects;
+        private List<ComplexObject> complexObjects;
         private readonly ISmapAssetService smapAssetService;
 
 
@@ -139,14 +139,12 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel
                 return;
             }
 
-            // The cache is cleared before the await, so a search running at the same time on this
-            // singleton can see an empty or partly filled list.
-            complexObjects.Clear();
-            currentBrick = brick;
-
+            // The cache is replaced whole after the await, so a search running at the same time on
+            // this singleton keeps the list it started with and never sees it cleared or refilled.
             CustomAsset asset = EnsureNotNull.ForArgumentMember(() => brick.Asset);
             List<ComplexObject> complexObjectsOfAsset = await smapAssetService.ReadComplexObjectsAsync(smapToken, asset);
-            complexObjects.AddRange(complexObjectsOfAsset);
+            currentBrick = brick;
+            complexObjects = complexObjectsOfAsset;
         }
 
         /// <summary>
