@@ -46,12 +46,16 @@ namespace GardeLor.App.Core.Runtime.ViewModel.Purchase
         public string? AccountEmail
         {
             get => accountEmail;
-            set => SetProperty(ref accountEmail, value);
+            set
+            {
+                if (SetProperty(ref accountEmail, value))
+                    RaisePropertyChanged(nameof(GardeLorGetStartedText));
+            }
         }
         
         /// <summary>
-        /// AccountEmail may be null, and this text does not raise change notifications when
-        /// AccountEmail is set.
+        /// AccountEmail may be null, and a change notification for this text is raised when
+        /// AccountEmail changes.
         /// </summary>
         public string GardeLorGetStartedText =>
             AppResources.PurchaseSummary_GardeLorGetStartedText.FormatWith(AccountEmail);
