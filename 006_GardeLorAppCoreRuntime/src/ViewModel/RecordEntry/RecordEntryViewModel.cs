@@ -123,13 +123,15 @@ namespace GardeLor.App.Core.Runtime.ViewModel.RecordEntry
 
         /// <summary>
         /// Swaps in a newer snapshot of the same record; the subscription made in the constructor
-        /// stays on the first entry and does not follow the new one.
+        /// moves to the new entry.
         /// </summary>
         public void Update(IDataRecordEntry entry)
         {
             if (entry == null) throw new ArgumentNullException(nameof(entry));
 
             RecordEntry = entry;
+            this.entryWeakSubscribe?.Dispose();
+            this.entryWeakSubscribe = RecordEntry.WeakSubscribe((_, __) => RaiseAllPropertiesChanged());
             RaiseAllPropertiesChanged();
         }
 
