@@ -119,8 +119,8 @@ namespace GardeLor.App.Core.Runtime.ViewModel.Smap
                         }
                         else
                         {
-                            // A failed read leaves the logo null; Logo changed is raised whether
-                            // or not the read succeeded.
+                            // A failed read leaves the logo null; Logo changed is raised only
+                            // when the read produced a logo.
                             try
                             {
                                 logo = await smapAssetService.ReadAsByteArrayAsync(smapToken, logoAsset);
@@ -129,7 +129,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.Smap
                             {
                                 logo = null;
                             }
-                            finally
+                            if (logo != null)
                             {
                                 await RaisePropertyChanged(() => Logo);
                             }
