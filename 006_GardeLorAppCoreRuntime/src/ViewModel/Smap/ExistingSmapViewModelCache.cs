@@ -54,9 +54,10 @@ namespace GardeLor.App.Core.Runtime.ViewModel.Smap
                 // one, or nothing is cached.
                 if (CachedSmapViewModel?.Value?.Token?.TokenId != smapTokenId)
                 {
-                    // The old view model is disposed before loading, so if loading throws, the
-                    // disposed one stays cached.
+                    // The old view model is disposed and cleared before loading, so if loading
+                    // throws, nothing stays cached.
                     CachedSmapViewModel?.Dispose();
+                    CachedSmapViewModel = null;
                     
                     CachedSmapViewModel = await CreateSmapViewModelAsync(smapTokenId);
                 }
