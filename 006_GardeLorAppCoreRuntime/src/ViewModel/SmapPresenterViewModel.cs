@@ -362,6 +362,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel
 				{
 					if (Smap != null && Smap.IsPreview)
 					{
+						IsLoading = false;
 						if (isVisibleNow)
 							CloseView();
 						return;
