@@ -437,6 +437,11 @@ namespace GardeLor.App.Core.Services.BrickModules
             }
             catch (Exception ex)
             {
+                if (IsRecording == false)
+                {
+                    DataField = null;
+                }
+
                 HandleRecorderException(ex);
             }
             finally
