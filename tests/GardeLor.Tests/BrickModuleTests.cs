@@ -253,6 +253,28 @@ namespace GardeLor.Tests
         }
 
         [Fact]
+        public async Task CalculatedNumberReadsBackWhateverTheDisplayLanguage()
+        {
+            var uiCulture = CultureInfo.CurrentUICulture;
+            CultureInfo.CurrentUICulture = new CultureInfo("de-DE");
+            try
+            {
+                using var owned = await OpenAsync(await StoreAsync(Compact(
+                    "{\"Type\":\"Number\",\"BrickId\":\"x\",\"NumberType\":1,\"RangeFrom\":0,\"RangeTo\":10,\"ValueSource\":{\"ValueFormula\":" +
+                    "{\"type\":\"numbercalc\",\"Op\":\"Div\",\"V\":[{\"type\":\"number\",\"Value\":7},{\"type\":\"number\",\"Value\":2}]}}}")));
+                var number = Module<NumberBrickModule>(owned.Value, "x");
+
+                Assert.Equal(3.5, number.Number);
+                Assert.Empty(Errors(number));
+                await owned.Value.Data.SaveAsync();
+            }
+            finally
+            {
+                CultureInfo.CurrentUICulture = uiCulture;
+            }
+        }
+
+        [Fact]
         public async Task RepeatGroupAddsIterationsUpToItsLimitAndDeletesThem()
         {
             using var owned = await OpenAsync(await StoreAsync(Compact(

@@ -51,7 +51,7 @@ namespace GardeLor.App.Core.Services.BrickModules.NumberBrick
             Calculation.Init(brick.ValueSource);
         }
 
-        public string CalculatedValueAsString => Calculation.Value?.ToString(System.Globalization.CultureInfo.CurrentUICulture);
+        public string CalculatedValueAsString => Calculation.Value?.ToString(System.Globalization.CultureInfo.CurrentCulture);
 
         public Calculation.Calculation<double?> Calculation { get; }
 
