@@ -48,6 +48,7 @@ namespace GardeLor.App.Core.Services.BrickWorker.Location
 		public IObservable<MvxGeoLocation> Locate(double accuracy, TimeSpan timeout)
 		{
 			return locationWatcherConnection.Locations
+				.Where(location => location != null)
 				.TakeUntil(location => location.Coordinates.Accuracy <= accuracy)
 				.TakeUntil(IsTimeExceeded(timeout))
 				.Amb(ThrowTimeoutException(timeout))
