@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reactive.Threading.Tasks;
 using System.Reflection;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
@@ -20,13 +21,16 @@ using GardeLor.App.Core.Services;
 using GardeLor.App.Core.Services.BrickModules;
 using GardeLor.App.Core.Services.BrickModules.NumberBrick;
 using GardeLor.App.Core.Services.BrickModules.RepeaterGroup;
+using GardeLor.App.Core.Services.BrickWorker.Location;
 using GardeLor.App.Core.Services.Factories;
 using GardeLor.App.Core.Services.ModuleValidationErrors;
 using GardeLor.App.Core.Services.NativeDeviceServices;
 using GardeLor.App.Core.Services.SmapContext;
 using GardeLor.App.Core.Shared;
 using GardeLor.App.Core.Shared.IoC;
+using GardeLor.App.Core.Shared.Reactive;
 using GardeLor.Backend.Stub;
+using MvvmCross.Plugin.Location;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using Fake = GardeLor.Tests.QueueTests.Fake;
@@ -272,6 +276,37 @@ namespace GardeLor.Tests
             {
                 CultureInfo.CurrentUICulture = uiCulture;
             }
+        }
+
+        private sealed class DeviceLocation : ILocationWatcher
+        {
+            public event Action<MvxGeoLocation?>? Location;
+            public event Action<MvxLocationError?>? Error;
+            public Task StartAsync(MvxLocationOptions mvxLocationOptions) => Task.CompletedTask;
+            public void Stop() { }
+
+            public async Task RaiseAsync(MvxGeoLocation? location, MvxLocationError? error = null)
+            {
+                for (var i = 0; Location == null && i < 100; i++) await Task.Delay(10); // until the connection listens
+                if (error != null) Error?.Invoke(error); else Location?.Invoke(location);
+            }
+        }
+
+        [Fact]
+        public async Task LocatingAgainAfterAWatcherErrorWaitsPastAnEmptyReadingForAFix()
+        {
+            var device = new DeviceLocation();
+            var locationService = new LocationService(new LocationWatcherConnection(device), new SchedulerProvider());
+            var fix = new MvxGeoLocation { Coordinates = { Latitude = 48.1, Longitude = 11.6, Accuracy = 5 } };
+
+            var denied = locationService.Locate(10, TimeSpan.FromSeconds(5)).ToTask();
+            await device.RaiseAsync(null, new MvxLocationError(MvxLocationErrorCode.PermissionDenied));
+            await Assert.ThrowsAsync<MvxLocationException>(() => denied);
+
+            var located = locationService.Locate(10, TimeSpan.FromSeconds(5)).ToTask();
+            await device.RaiseAsync(null);
+            await device.RaiseAsync(fix);
+            Assert.Same(fix, await located);
         }
 
         [Fact]

@@ -54,8 +54,8 @@ namespace GardeLor.App.Core.Services.BrickWorker.Location
 					return CloseConnection;
 				})
 				.Switch()
-				.Catch<Unit, Exception>(ExceptionHandler)
 				.SelectMany(_ => watcher.ObserveLocations())
+				.Catch<MvxGeoLocation, Exception>(ex => ExceptionHandler(ex).Select(_ => default(MvxGeoLocation)))
 				.Publish()
 				.RefCount();
 
