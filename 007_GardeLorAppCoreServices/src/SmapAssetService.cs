@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
+using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using GardeLor.App.Core.Model.Data;
@@ -28,6 +29,7 @@ namespace GardeLor.App.Core.Services
         private readonly SmapAssetRepo _smapAssetRepo;
         private readonly ILogService log;
         private readonly List<ComplexObject> complexObjects;
+        private readonly SemaphoreSlim complexObjectsLock = new SemaphoreSlim(1, 1);
 
         public SmapAssetService(SmapAssetRepo smapAssetRepo, ILogService log)
         {
@@ -37,8 +39,8 @@ namespace GardeLor.App.Core.Services
         }
 
         /// <summary>
-        /// Returns the service's own list instance, not a copy; a later read clears and refills the
-        /// same list the caller holds.
+        /// Returns a copy of the service's list, so a later read does not change the list the
+        /// caller holds.
         /// </summary>
         public async Task<List<ComplexObject>> ReadComplexObjectsAsync(TokenDescriptor smapToken,
             CustomAsset asset)
@@ -52,12 +54,20 @@ namespace GardeLor.App.Core.Services
 
             // The repo hands the opened stream to Read; a false result from either the repo or
             // Read ends in the generic asset-reading error.
-            if (!await _smapAssetRepo.ReadAssetAsync(smapToken, fileName, Read).ConfigureAwait(false))
+            await complexObjectsLock.WaitAsync().ConfigureAwait(false);
+            try
             {
-                throw new Exception(AppResources.Error_While_Reading_Assets);
-            }
+                if (!await _smapAssetRepo.ReadAssetAsync(smapToken, fileName, Read).ConfigureAwait(false))
+                {
+                    throw new Exception(AppResources.Error_While_Reading_Assets);
+                }
 
-            return complexObjects;
+                return new List<ComplexObject>(complexObjects);
+            }
+            finally
+            {
+                complexObjectsLock.Release();
+            }
         }
 
         public string GetAssetPath(TokenDescriptor token, JalrefenAsset asset)
