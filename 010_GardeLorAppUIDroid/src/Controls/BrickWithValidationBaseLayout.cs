@@ -76,7 +76,8 @@ namespace GardeLor.App.UI.Droid.Controls
             }
 
             MvxLogExtensions.Trace(Mvx.IoCProvider.Resolve<IMvxLog>(), "DataContext is {0}", DataContext.ToString());
-            content = androidBindingContext.BindingInflate(templateId, this);
+            content = androidBindingContext.BindingInflate(templateId, this, false);
+            AddView(content);
 
             var marginLayoutParams = (MarginLayoutParams)content.LayoutParameters;
             if (marginLayoutParams != null)
