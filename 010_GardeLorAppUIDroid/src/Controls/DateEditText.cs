@@ -9,7 +9,6 @@ using NodaTime.Text;
 using GardeLor.App.Core.Shared;
 using GardeLor.App.Core.Shared.Localization;
 using GardeLor.App.UI.Droid.Services;
-using MvvmCross;
 
 namespace GardeLor.App.UI.Droid.Controls
 {
@@ -78,10 +77,9 @@ namespace GardeLor.App.UI.Droid.Controls
         {
             if (!(p0 is Java.Lang.Long millis)) return;
 
-            var timeZone = Mvx.IoCProvider.Resolve<ILocalClock>().LocalTimezone;
-            // The selection is read back in the app's configured zone; any selection other than a
-            // Java Long is ignored.
-            LocalDate localDate = Instant.FromUnixTimeMilliseconds(millis.LongValue()).InZone(timeZone).LocalDateTime.Date;
+            // The selection is UTC midnight milliseconds, so it is read back in UTC; any selection
+            // other than a Java Long is ignored.
+            LocalDate localDate = Instant.FromUnixTimeMilliseconds(millis.LongValue()).InZone(DateTimeZone.Utc).LocalDateTime.Date;
             Text = localDate.ToString(DatePattern, null);
             NotifyValueSet();
         }
