@@ -300,6 +300,7 @@ namespace GardeLor.App.UI.Droid.Controls
         private void SetInitialScaleAndPosition(int viewPortWidth, int viewPortHeight, int canvasWith, int canvasHeight)
         {
             // Center Image
+            currentMatrix?.Reset();
             int diffX = viewPortWidth - canvasWith;
             int diffY = viewPortHeight - canvasHeight;
             // The translate is applied before the scale, and the scale pivots on the view centre,
