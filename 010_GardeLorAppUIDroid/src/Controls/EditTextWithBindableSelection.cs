@@ -48,9 +48,9 @@ namespace GardeLor.App.UI.Droid.Controls
         protected override void OnSelectionChanged(int selStart, int selEnd)
         {
             base.OnSelectionChanged(selStart, selEnd);
-            // A selection with either end at 0 is never reported, so a cursor at the very start of
-            // the text does not reach subscribers.
-            if (selStart != 0 && selEnd != 0)
+            // Only a missing selection (negative positions) is not reported; a cursor at the very
+            // start of the text reaches subscribers as well.
+            if (selStart >= 0 && selEnd >= 0)
             {
                 SelectionChanged?.Invoke(new Selection(selStart, selEnd));
             }
