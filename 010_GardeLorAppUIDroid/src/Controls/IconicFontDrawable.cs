@@ -191,8 +191,8 @@ namespace GardeLor.App.UI.Droid.Controls
             iconPaint
                 .GetTextPath(icon, 0, icon.Length, 0, viewBounds.Height(), path);
             path.ComputeBounds(pathBounds, true);
-            float widthRatio = (float) paddingBounds.Width() / (float) paddingBounds.Width();
-            float heightRatio = (float) paddingBounds.Height() / (float) paddingBounds.Height();
+            float widthRatio = (float) paddingBounds.Width() / pathBounds.Width();
+            float heightRatio = (float) paddingBounds.Height() / pathBounds.Height();
             float pathShrink = widthRatio < heightRatio ? widthRatio : heightRatio;
 
             textSize *= pathShrink;
