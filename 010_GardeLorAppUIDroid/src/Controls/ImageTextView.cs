@@ -62,6 +62,7 @@ namespace GardeLor.App.UI.Droid.Controls
                 if (string.IsNullOrEmpty(value))
                 {
                     CompoundDrawablePadding = 0;
+                    SetCompoundDrawablesWithIntrinsicBounds(null, null, null, null);
                     return;
                 }
 
