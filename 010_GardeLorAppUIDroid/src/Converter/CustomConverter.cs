@@ -83,8 +83,8 @@ namespace GardeLor.App.UI.Droid.Converter
     }
 
     /// <summary>
-    /// These fields are instance state, so a parameter parsed in one call changes the result of
-    /// later calls without a parameter on the same converter instance.
+    /// These fields hold the default values; a parameter parsed in one call applies to that call
+    /// only and does not change later calls on the same converter instance.
     /// </summary>
     public class BoolToAlphaConverter : MvxValueConverter<bool, double>
     {
@@ -109,12 +109,12 @@ namespace GardeLor.App.UI.Droid.Converter
                 return value ? positiveValue : negativeValue;
             }
 
-            positiveValue = Double.Parse(
+            var parsedPositive = Double.Parse(
                 match.Groups[1].Value, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.InvariantCulture);
-            negativeValue = Double.Parse(
+            var parsedNegative = Double.Parse(
                 match.Groups[2].Value, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.InvariantCulture);
 
-            return value ? positiveValue : negativeValue;
+            return value ? parsedPositive : parsedNegative;
         }
     }
 }
