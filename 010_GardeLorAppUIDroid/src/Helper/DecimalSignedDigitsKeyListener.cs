@@ -89,13 +89,14 @@ namespace GardeLor.App.UI.Droid.Helper
                 for (int i = end - 1; i >= start; --i)
                 {
                     char c = source.CharAt(i);
-                    char? prevCharacter = (i >= 1) ? source.CharAt(i - 1): (char?) null;
+                    char? prevCharacter = (i > start) ? source.CharAt(i - 1)
+                        : (dest != null && dstart >= 1) ? dest.CharAt(dstart - 1) : (char?) null;
                     
                     bool strip = false;
 
                     if (IsSignChar(c) && !IsExpChar(prevCharacter))
                     {
-                        if (i != start || dstart > 1)
+                        if (i != start || dstart > 0)
                         {
                             strip = true;
                         }
@@ -110,8 +111,10 @@ namespace GardeLor.App.UI.Droid.Helper
                     }
                     else if (IsSignChar(c) && IsExpChar(prevCharacter))
                     {
-                        // Stripped if an exponent was already recorded.
-                        if (exponent >= 0)
+                        // Stripped if its exponent is in the inserted text and another exponent was
+                        // already recorded, or if a sign already follows the insertion point.
+                        if ((exponent >= 0 && i > start)
+                            || (i == end - 1 && dest != null && dend < count && IsSignChar(dest.CharAt(dend))))
                         {
                             strip = true;
                         }
