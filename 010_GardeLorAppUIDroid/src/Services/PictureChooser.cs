@@ -84,11 +84,6 @@ namespace GardeLor.App.UI.Droid.Services
         public async Task<Stream> ChoosePictureFromLibraryAsync(int maxPixelDimension, int percentQuality)
         {
             TaskCompletionSource<Stream> task = new TaskCompletionSource<Stream>();
-            if (!await RequestPermissionsAsync())
-            {
-                task.SetResult(null);
-                return await task.Task;
-            }
             Intent imageIntent = new Intent();
             imageIntent.SetType("image/*");
             imageIntent.SetAction(Intent.ActionGetContent);
