@@ -168,7 +168,7 @@ namespace GardeLor.App.UI.Droid.Setup
                 // Adds the "cc" prefix on top of the base abbreviations, so layouts can write
                 // cc.TypeName for types in that namespace.
                 IDictionary<string, string> abbreviations = base.ViewNamespaceAbbreviations;
-                abbreviations["cc"] = "Gardelor.App.Droid.Controls";
+                abbreviations["cc"] = "GardeLor.App.UI.Droid.Controls";
                 return abbreviations;
             }
         }
