@@ -22,6 +22,7 @@ namespace GardeLor.App.UI.Droid.SignalR
         private readonly HubConnection   hubConnection;
         private readonly IHubProxy       hubProxy;
         private readonly ProxyHttpClient httpClient;
+        private IDisposable              designerUpdateSubscription;
 
         /// <summary>
         /// Connecting and Reconnecting also count as connected here; only the Disconnected state
@@ -67,9 +68,10 @@ namespace GardeLor.App.UI.Droid.SignalR
                 try
                 {
                     await hubConnection.Start(httpClient).ConfigureAwait(false);
-                    // The handler is added after every successful start, so a later start after a
-                    // stop adds it again.
-                    hubProxy.On<Guid>("DesignerUpdateAvailable", DesignerUpdateAvailable);
+                    // The handler is added after every successful start; any handler from an
+                    // earlier start is removed first, so only one is ever registered.
+                    designerUpdateSubscription?.Dispose();
+                    designerUpdateSubscription = hubProxy.On<Guid>("DesignerUpdateAvailable", DesignerUpdateAvailable);
                     logService.Info("End Connecting");
                     return true;
                 }
