@@ -212,6 +212,10 @@ namespace GardeLor.App.UI.Droid.Views
                     // Each entry pairs a stroke colour with the points of that stroke, matching
                     // what SavePoints serializes from DrawingView.Points.
                     var loadedPoints = JsonConvert.DeserializeObject<List<Tuple<Android.Graphics.Color, System.Drawing.PointF[]>>>(fileContent);
+                    if (loadedPoints == null)
+                    {
+                        return;
+                    }
 
                     Log.Warn("AbstractDrawingPadActivity", $"Loaded {loadedPoints.Count} points from file");
 
@@ -219,7 +223,7 @@ namespace GardeLor.App.UI.Droid.Views
                     Log.Warn("AbstractDrawingPadActivity", $"Loaded {loadedPoints.Count} points into view");
                 }
             }
-            catch (JsonSerializationException)
+            catch (JsonException)
             {
                 // not possible to load content, falling back to empty screen
             }
