@@ -171,7 +171,7 @@ namespace GardeLor.App.UI.Droid.Views
             
             // Seeking maps the bar value back to ticks. For example, progress 4500 becomes
             // 45,000,000 ticks, which is 4.5 s.
-            ViewModel.CurrentPosition = Duration.FromTicks(progressChangedEventArgs.Progress * TicksToProgressFactor);
+            ViewModel.CurrentPosition = Duration.FromTicks((long)progressChangedEventArgs.Progress * TicksToProgressFactor);
         }
 
         private void UpdateProgressBars(object sender, PropertyChangedEventArgs e)
