@@ -123,6 +123,8 @@ namespace GardeLor.App.UI.Droid.Views
             noNewToasts = true;
             
             Toast?.Cancel();
+
+            autoFocusTokenCancelSrc?.Cancel();
         }
 
         public override bool OnCreateOptionsMenu(IMenu menu)
@@ -284,8 +286,15 @@ namespace GardeLor.App.UI.Droid.Views
 
             // Autofocus first runs after 2000 ms and then repeats every 2000 ms until the token is
             // cancelled.
+            autoFocusTokenCancelSrc?.Cancel();
             autoFocusTokenCancelSrc = new CancellationTokenSource();
-            Task.Delay(2000, autoFocusTokenCancelSrc.Token).ContinueWith(_ => AutoFocus());
+            Task.Delay(2000, autoFocusTokenCancelSrc.Token).ContinueWith(t =>
+            {
+                if (!t.IsCanceled)
+                {
+                    AutoFocus();
+                }
+            });
         }
         
         private void ShowErrorToast()
