@@ -33,6 +33,16 @@ namespace GardeLor.App.UI.Droid.Views
             return builder.Create();
         }
 
+        public override void OnDestroyView()
+        {
+            if (PresenterViewModel != null)
+            {
+                PresenterViewModel.RequestScrollToSection -= VmOnRequestScrollToSection;
+            }
+
+            base.OnDestroyView();
+        }
+
         /// <summary>
         /// Any scroll request closes the dialog; unsubscribing first avoids a second Dismiss from a
         /// later event.
