@@ -345,6 +345,7 @@ namespace GardeLor.App.UI.Droid.Views
 				var recyclerAdapter = (MvxRecyclerAdapter)recyclerView.GetAdapter();
 				
 				var firstVisibleBrickPosition = llm.FindFirstVisibleItemPosition();
+				if (firstVisibleBrickPosition == RecyclerView.NoPosition) return;
 				var (firstVisibleSection, sectionPosition) = GetSectionBrickViewModelForBrickPosition(recyclerAdapter, firstVisibleBrickPosition);
 
 				// Only one active section is marked current, and the loop over ActiveSections runs
