@@ -62,7 +62,7 @@ namespace GardeLor.App.UI.Droid.Views
                 if (args?.PropertyName != nameof(TaskSubmissionViewModel.CanSubmit))
                     return;
 
-                Activity.InvalidateOptionsMenu();
+                Activity?.InvalidateOptionsMenu();
             };
         }
 
