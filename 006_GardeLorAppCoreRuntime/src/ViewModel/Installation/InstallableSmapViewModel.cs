@@ -168,11 +168,12 @@ namespace GardeLor.App.Core.Runtime.ViewModel.Installation
 				}
 				finally
 				{
-					// The change is raised in the finally block, so the view refreshes after a
-					// success, a null stream or a failure.
-					await RaisePropertyChanged(
-						() => Logo
-					);
+					// The change is raised only when a logo was read, so a failed load does not
+					// make the view read Logo again and start the next load.
+					if (logo != null)
+						await RaisePropertyChanged(
+							() => Logo
+						);
 				}
 			}
 		}
