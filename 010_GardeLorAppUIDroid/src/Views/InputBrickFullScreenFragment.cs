@@ -52,7 +52,7 @@ namespace GardeLor.App.UI.Droid.Views
                 return;
             }
 
-            Activity.RunOnUiThread(() =>
+            Activity?.RunOnUiThread(() =>
             {
                 // A null or empty value counts as nothing to remove, so the remove item is
                 // disabled.

@@ -109,7 +109,7 @@ namespace GardeLor.App.UI.Droid.Views
             // in OnCreateOptionsMenu stays current.
             ViewModel.WeakSubscribe(() => this.ViewModel.IterationLimitReached, (_, _) =>
             {
-                ((Android.App.Activity)this.Activity).InvalidateOptionsMenu();
+                this.Activity?.InvalidateOptionsMenu();
             });
         }
 

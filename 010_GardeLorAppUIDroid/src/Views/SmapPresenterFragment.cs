@@ -231,8 +231,8 @@ namespace GardeLor.App.UI.Droid.Views
 		
 		private void SmapContextChanged(object sender, PropertyChangedEventArgs propertyChangedEventArgs)
 		{
-			Activity.InvalidateOptionsMenu();
-			Activity.CurrentFocus?.ClearFocus();
+			Activity?.InvalidateOptionsMenu();
+			Activity?.CurrentFocus?.ClearFocus();
 			smapsList?.Invalidate();
 		}
 		
