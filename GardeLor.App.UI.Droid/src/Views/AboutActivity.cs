@@ -14,9 +14,6 @@ using GardeLor.App.Core.Runtime.ViewModel;
 using GardeLor.App.UI.Droid.Converter;
 using System;
 using Color = Android.Graphics.Color;
-using CharSequence = Java.Lang.ICharSequence;
-using SmapLinkMovementMethod = Android.Text.Method.LinkMovementMethod;
-using StringBuilder = Android.Text.SpannableStringBuilder;
 
 namespace GardeLor.App.UI.Droid.Views
 {
@@ -43,7 +40,7 @@ namespace GardeLor.App.UI.Droid.Views
             toolbar?.SetNavigationOnClickListener(this);
 
             var privacyText = this.ViewModel.PrivacyText;
-            var privacySpannableString = new StringBuilder(privacyText);
+            var privacySpannableString = new SpannableStringBuilder(privacyText);
             // The whole text becomes one link without an underline; inclusive bounds let text
             // typed at either end join the span.
             privacySpannableString.SetSpan(new URLSpanNoUnderline(this.ViewModel.PrivacyUri.AbsoluteUri), 0, privacyText.Length, SpanTypes.InclusiveInclusive);
@@ -52,27 +49,27 @@ namespace GardeLor.App.UI.Droid.Views
             if (linkDataPrivacy == null) throw new Exception("View linkDataPrivacy not found");
             linkDataPrivacy.TextFormatted = privacySpannableString;
             // Links in a TextView respond to taps only with a link movement method set.
-            linkDataPrivacy.MovementMethod = SmapLinkMovementMethod.Instance;
+            linkDataPrivacy.MovementMethod = LinkMovementMethod.Instance;
 
             var termsOfUseText = this.ViewModel.TermsOfUseText;
-            var termsOfUseSpannableString = new StringBuilder(termsOfUseText);
+            var termsOfUseSpannableString = new SpannableStringBuilder(termsOfUseText);
             termsOfUseSpannableString.SetSpan(new URLSpanNoUnderline(this.ViewModel.TermsOfUseUri.AbsoluteUri), 0, termsOfUseText.Length, SpanTypes.InclusiveInclusive);
 
             var linkTermsOfUse = FindViewById<TextView>(Resource.Id.linkTermsOfUse);
             if (linkTermsOfUse == null) throw new Exception("View linkTermsOfUse not found");
             linkTermsOfUse.TextFormatted = termsOfUseSpannableString;
-            linkTermsOfUse.MovementMethod = SmapLinkMovementMethod.Instance;
+            linkTermsOfUse.MovementMethod = LinkMovementMethod.Instance;
 
             var linkGardeLorCom = FindViewById<TextView>(Resource.Id.linkGardeLorCom);
             if (linkGardeLorCom == null) throw new Exception("View linkGardeLorCom not found");
             // The link text comes from the layout itself, and only the target address is taken
             // from resources.
             var mySmapText = linkGardeLorCom.Text;
-            var mySmapSpannableString = new StringBuilder(mySmapText);
+            var mySmapSpannableString = new SpannableStringBuilder(mySmapText);
             // A null text gives an end of 0, so the span is empty.
             mySmapSpannableString.SetSpan(new URLSpanNoUnderline(this.Resources?.GetString(Resource.String.gardelor_url)), 0, mySmapText?.Length??0, SpanTypes.InclusiveInclusive);
             linkGardeLorCom.TextFormatted = mySmapSpannableString;
-            linkGardeLorCom.MovementMethod = SmapLinkMovementMethod.Instance;
+            linkGardeLorCom.MovementMethod = LinkMovementMethod.Instance;
         }
 
         public void OnClick(View v)
