@@ -63,9 +63,9 @@ public static class DataFieldListExtension
             yield return dataField;
             // Only one level is flattened. A repeat group found inside a group is yielded itself,
             // but its values are not.
-            if (dataField is RepeatGroupDataField repeatGrouDataField)
+            if (dataField is RepeatGroupDataField repeatGroupDataField)
             {
-                foreach (var item in repeatGrouDataField.Values?.SelectMany(x => x) ?? Enumerable.Empty<IDataField>())
+                foreach (var item in repeatGroupDataField.Values?.SelectMany(x => x) ?? Enumerable.Empty<IDataField>())
                 {
                     yield return item;
                 }

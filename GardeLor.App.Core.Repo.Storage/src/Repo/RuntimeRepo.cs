@@ -172,9 +172,9 @@ namespace GardeLor.App.Core.Repo.Storage.Repo
                     return (Guid)settingsRuntimeId;
 
                 // Beide Quellen leer, also muss ein neuer Wert berechnet werden
-                var recoveredRuntimeId = CreateNewRuntimeIdForNewInstallation();
-                settings.SaveAppSettingsRuntimeId(recoveredRuntimeId);
-                return recoveredRuntimeId;
+                var newRuntimeId = CreateNewRuntimeIdForNewInstallation();
+                settings.SaveAppSettingsRuntimeId(newRuntimeId);
+                return newRuntimeId;
             }
 
             // The file wins whenever it has an ID. A missing or different settings value is
@@ -227,9 +227,9 @@ namespace GardeLor.App.Core.Repo.Storage.Repo
                     return settingsStaticKey!;
 
                 // Beide Quellen leer, also muss ein neuer Wert berechnet werden
-                var recoveredstaticKey = GenerateNewStaticKey();
-                settings.SaveStaticSecurityKey(recoveredstaticKey);
-                return recoveredstaticKey;
+                var newStaticKey = GenerateNewStaticKey();
+                settings.SaveStaticSecurityKey(newStaticKey);
+                return newStaticKey;
             }
 
             if (!settingsStaticKey.IsNullOrEmpty() && settingsStaticKey == filesystemRuntimeInfo.StaticKey)

@@ -88,15 +88,15 @@ namespace GardeLor.App.Core.Repo.Storage.Repo
             var folderPath = StorageFolders.GetSmapAssetsFolder(smapInfo);
             if (!FileStorage.FolderExists(folderPath)) return;
 
-            var filesToDelete = FileStorage
+            var storedAssetFileNames = FileStorage
                 .GetFilesIn(folderPath)
                 .Select(Path.GetFileName)
                 .ToList();
 
-            var usedAssets = filesToDelete.Except(usedAssetList);
-            foreach (var usedAsset in usedAssets)
+            var unusedAssets = storedAssetFileNames.Except(usedAssetList);
+            foreach (var unusedAsset in unusedAssets)
             {
-                var assetPath = StorageFolders.GetSmapAssetsFile(smapInfo, usedAsset);
+                var assetPath = StorageFolders.GetSmapAssetsFile(smapInfo, unusedAsset);
                 await DeleteFileAsync(assetPath).ConfigureAwait(false);
             }
         }

@@ -73,8 +73,7 @@ namespace GardeLor.App.Core.Repo.Storage.Repo
 
         public async Task<SmapInfo> GetAsync(Guid tokenId)
         {
-            var result = (await GetAllAsync().ConfigureAwait(false)).SingleOrDefault(info => info.TokenId == tokenId);
-            return result;
+            return (await GetAllAsync().ConfigureAwait(false)).SingleOrDefault(info => info.TokenId == tokenId);
         }
 
         public async Task<IEnumerable<SmapInfo>> GetAllAsync()
@@ -138,9 +137,8 @@ namespace GardeLor.App.Core.Repo.Storage.Repo
             {
                 if (initialized) return;
 
-                var tasibux = GetAppIndexAsync(AppTypeFolderEnum.Apps);
-                var infos = await tasibux.ConfigureAwait(false);
-                var testinfos = await GetAppIndexAsync(AppTypeFolderEnum.TestApps).ConfigureAwait(false);
+                var infos = await GetAppIndexAsync(AppTypeFolderEnum.Apps).ConfigureAwait(false);
+                var testInfos = await GetAppIndexAsync(AppTypeFolderEnum.TestApps).ConfigureAwait(false);
 
                     lock (smapInfoListLock)
                     {
@@ -150,13 +148,13 @@ namespace GardeLor.App.Core.Repo.Storage.Repo
                             smapInfos.AddRange(DistinctInfos(infos));
                         }
 
-                        if (testinfos != null)
+                        if (testInfos != null)
                         {
-                            var test = DistinctInfos(testinfos).ToList();
-                            foreach (var info in test) info.IsPreview = true;
+                            var distinctTestInfos = DistinctInfos(testInfos).ToList();
+                            foreach (var info in distinctTestInfos) info.IsPreview = true;
 
                             testSmapInfos.Clear();
-                            testSmapInfos.AddRange(test);
+                            testSmapInfos.AddRange(distinctTestInfos);
                         }
                     }
 

@@ -60,7 +60,7 @@ namespace GardeLor.App.Core.Repo.Storage.Repo
         {
 	        // The lock is keyed by message id, so a delete waits for any save or update of the
 	        // same message to finish.
-	        using var tokenLock = await CriticalSection.CreateAsync(messageId);
+	        using var messageLock = await CriticalSection.CreateAsync(messageId);
 	        
 	        var file = GetFilePath(messageId);
 	        await this.DeleteFileAsync(file);
