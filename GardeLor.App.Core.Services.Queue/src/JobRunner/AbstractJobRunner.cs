@@ -85,9 +85,9 @@ namespace GardeLor.App.Core.Services.Queue.JobRunner
                     await userDialogs.AlertAsync(AppResources.Dialog_SecurityKeyInvalid_Text, AppResources.Dialog_SecurityKeyInvalid_Title, AppResources.Dialog_SecurityKeyInvalid_Button_Ok).ConfigureAwait(false);
 
                     // Only whether a key is present is logged, never the key itself.
-                    var seckey = await Mvx.IoCProvider.Resolve<IRuntimeInitializer>().GetStaticSecurityKeyAsync().ConfigureAwait(false);
+                    var staticSecurityKey = await Mvx.IoCProvider.Resolve<IRuntimeInitializer>().GetStaticSecurityKeyAsync().ConfigureAwait(false);
                     logService.Error("InvalidCommunicationSecurityKeyException", new Dictionary<string, string>() {
-                        { "CurrentSecKey", string.IsNullOrEmpty(seckey) ? "<empty>" : "<set>" },
+                        { "CurrentSecKey", string.IsNullOrEmpty(staticSecurityKey) ? "<empty>" : "<set>" },
                     });
                 }
 

@@ -32,7 +32,7 @@ namespace GardeLor.App.Core.Services.Queue.JobRunner
 			IUserDialogs userDialogs,
 			IRuntimeSyncService runtimeSyncService,
 			Scheduler.Queue queue,
-			ISmapInfoService smapSmapInfoService,
+			ISmapInfoService smapInfoService,
 			ISmapLifecycleManager smapLifecycleManager,
 			ISmapPackageRepo smapPackageRepo,
 			SmapAssetRepo smapAssetRepo,
@@ -42,7 +42,7 @@ namespace GardeLor.App.Core.Services.Queue.JobRunner
 				                               userDialogs,
 				                               runtimeSyncService,
 				                               queue,
-				                               smapSmapInfoService,
+				                               smapInfoService,
 				                               smapLifecycleManager,
                                                smapPackageLoader,
                                                logService)
@@ -51,7 +51,7 @@ namespace GardeLor.App.Core.Services.Queue.JobRunner
 			if (userDialogs == null) throw new ArgumentNullException(nameof(userDialogs));
 			if (runtimeSyncService == null) throw new ArgumentNullException(nameof(runtimeSyncService));
 			if (queue == null) throw new ArgumentNullException(nameof(queue));
-			if (smapSmapInfoService == null) throw new ArgumentNullException(nameof(smapSmapInfoService));
+			if (smapInfoService == null) throw new ArgumentNullException(nameof(smapInfoService));
 			if (smapLifecycleManager == null) throw new ArgumentNullException(nameof(smapLifecycleManager));
 			if (smapPackageRepo == null) throw new ArgumentNullException(nameof(smapPackageRepo));
 			if (smapAssetRepo == null) throw new ArgumentNullException(nameof(smapAssetRepo));
@@ -107,9 +107,9 @@ namespace GardeLor.App.Core.Services.Queue.JobRunner
 			}
 
             var versions = this.smapPackageRepo.GetAllVersionTokensInFolder(smapInfo);
-			// Despite the name, these are the three newest versions and are kept; with versions 1
+			// These are the three newest versions and are kept; with versions 1
 			// to 5 on disk, 3, 4 and 5 stay.
-			var versionsAllowedForDeletion = versions
+			var newestVersions = versions
 				                                .OrderByDescending(token => token.Version)
 				                                .Take(3)
 				                                .ToList();
@@ -120,7 +120,7 @@ namespace GardeLor.App.Core.Services.Queue.JobRunner
 
 			// A version is deleted only if it is neither among the newest three nor holds any data
 			// record; with versions 1 to 5 and records on 1, only 2 is deleted.
-			var versionsForDeletion = versions.Except(versionsAllowedForDeletion).Except(versionsWithRecords);
+			var versionsForDeletion = versions.Except(newestVersions).Except(versionsWithRecords);
 
 			await this.smapPackageRepo.DeleteVersions(smapInfo, versionsForDeletion).ConfigureAwait(false);
 

@@ -73,9 +73,9 @@ namespace GardeLor.App.Core.Services.Queue.JobRunner
 
                 // Fails before any download begins when no local info exists for the token, so no
                 // update download is opened for an unknown form app.
-                var actSmapInfo = await smapInfoService.GetAsync(job.TokenId).ConfigureAwait(false);
+                var smapInfo = await smapInfoService.GetAsync(job.TokenId).ConfigureAwait(false);
 
-                if (actSmapInfo == null)
+                if (smapInfo == null)
                 {
                     throw new Shared.Exception.SmapUpdateException("smap konnte nicht aktualisiert werden.");
                 }
@@ -93,7 +93,7 @@ namespace GardeLor.App.Core.Services.Queue.JobRunner
 
                 // A pending update wins over the active version, so a package equal to an already
                 // downloaded but unapplied update is also treated as current.
-                var activeTokenDescriptor = actSmapInfo.UpdateToken ?? actSmapInfo.ActiveToken;
+                var activeTokenDescriptor = smapInfo.UpdateToken ?? smapInfo.ActiveToken;
 
                 // Both Version and LastUpdate must match; a republished package with the same
                 // version but a newer LastUpdate is still installed.

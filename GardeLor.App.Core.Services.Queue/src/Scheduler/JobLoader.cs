@@ -150,10 +150,10 @@ namespace GardeLor.App.Core.Services.Queue.Scheduler
 
 		private async Task<IEnumerable<DataRecordDescriptor>> GetRecordDescriptorsAsync()
 		{
-			IEnumerable<SmapInfo> packages = await smapInfoService.GetAllAsync().ConfigureAwait(false);
+			IEnumerable<SmapInfo> smapInfos = await smapInfoService.GetAllAsync().ConfigureAwait(false);
 			// Preview and deleted packages contribute no records; each remaining package expands
 			// to all its version tokens.
-			IEnumerable<TokenDescriptor> tokens = packages.Where(s => !s.IsPreview).Where(s => !s.IsDeleted).Select(s => s.TokenId).SelectMany(id => smapPackageRepo.GetAllVersionTokensInFolder(id, false));
+			IEnumerable<TokenDescriptor> tokens = smapInfos.Where(s => !s.IsPreview).Where(s => !s.IsDeleted).Select(s => s.TokenId).SelectMany(id => smapPackageRepo.GetAllVersionTokensInFolder(id, false));
 			// Lazy sequence; the repos are queried only when GetJobsAsync enumerates it.
 			IEnumerable<DataRecordDescriptor> dataRecords = tokens.SelectMany(t => dataRecordService.GetRecordIdsForVersion(t), (t, i) => new DataRecordDescriptor(t, i));
 			return dataRecords;
