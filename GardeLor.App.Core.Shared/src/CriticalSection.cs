@@ -100,7 +100,6 @@ namespace GardeLor.App.Core.Shared
 
             public void Increment()
             {
-                var _ = RegisteredThreads;
                 Interlocked.Increment(ref registeredThreads);
             }
 

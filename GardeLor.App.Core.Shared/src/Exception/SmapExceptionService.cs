@@ -82,7 +82,7 @@ namespace GardeLor.App.Core.Shared.Exception
 
 			switch (customError.Code)
 			{
-				case 10301:
+				case DataValidationException.ServerErrorCode:
 					exception = new DataValidationException(customError);
 					break;
 
@@ -90,19 +90,19 @@ namespace GardeLor.App.Core.Shared.Exception
 					exception = new TokenNotInRuntimeInstanceException(customError.Text);
 					break;
 
-				case 10202:
+				case InvalidTokenException.InvalidTokenErrorCode:
 					exception = new InvalidTokenException(customError.Text);
 					break;
 
-				case 10204:
+				case InvalidSecurityCodeException.InvalidSecurityCodeErrorCode:
 					exception = new InvalidSecurityCodeException(customError.Text);
 					break;
 
-				case 10210:
+				case InvalidCommunicationSecurityKeyException.InvalidCommunicationSecurityKeyErrorCode:
 					exception = new InvalidCommunicationSecurityKeyException(customError.Text);
 					break;
 
-				case 10106:
+				case ClientOutDatedException.ServerErrorCode:
 					exception = new ClientOutDatedException(customError.Text);
 					break;
 
@@ -110,11 +110,11 @@ namespace GardeLor.App.Core.Shared.Exception
 					exception = new ServerDataRecordNotFoundException(customError.Text);
 					break;
 
-				case 10207:
+				case MissingStaticKeyException.MissingStaticKeyErrorCode:
 					exception = new MissingStaticKeyException(customError.Text);
 					break;
 
-				case 10107:
+				case CantUnregisterUserWithInstallationsException.ErrorCode:
 					exception = new CantUnregisterUserWithInstallationsException(customError.Text);
 					break;
 
@@ -126,31 +126,31 @@ namespace GardeLor.App.Core.Shared.Exception
 					exception = new RuntimeInstanceRegistrationException(customError.Text);
 					break;
 
-				case 10324:
+				case DataRecordOperationForbiddenException.ErrorCode:
 					exception = new DataRecordOperationForbiddenException(customError);
 					break;
 
-                case 10308:
+                case ResourceNotFoundException.ResourceNotFoundErrorCode:
                     exception = new ResourceNotFoundException(customError.Text);
                     break;
 
-				case 10209:
+				case InvalidTokenTypeException.InvalidTokenTypeErrorCode:
 					exception = new InvalidTokenTypeException(customError.Text);
 					break;
 
-                case 10302:
+                case InvalidSubscriptionException.ErrorCode:
                     exception = new InvalidSubscriptionException(customError.Text);
                     break;
 				
-				case global::GardeLor.App.Core.Shared.Exception.UserNotFoundException.ServerErrorCode:
-					exception = new global::GardeLor.App.Core.Shared.Exception.UserNotFoundException(customError);
+				case UserNotFoundException.ServerErrorCode:
+					exception = new UserNotFoundException(customError);
 					break;
 				
-				case 10401:
+				case EmailUsedException.ServerErrorCode:
 					exception = new EmailUsedException(customError.Text);
 					break;
 
-				case 10211:
+				case InsufficientPermissionsException.ServerErrorCode:
 					exception = new InsufficientPermissionsException(customError.Text);
 					break;
 				
