@@ -22,12 +22,12 @@ namespace GardeLor.App.Core.Model.Definition
         /// </summary>
         public List<AbstractBrick> Bricks
         {
-            get { return bs; }
+            get { return bricks; }
             set
             {
                 if (value == null) throw new ArgumentNullException(nameof(value));
 
-                bs = value;
+                bricks = value;
             }
         }
 
@@ -66,6 +66,6 @@ namespace GardeLor.App.Core.Model.Definition
             InlineVisualized,
             AsPage
         }
-        List<AbstractBrick> bs = new List<AbstractBrick>();
+        List<AbstractBrick> bricks = new List<AbstractBrick>();
     }
 }

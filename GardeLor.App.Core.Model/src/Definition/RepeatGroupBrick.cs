@@ -57,12 +57,12 @@ namespace GardeLor.App.Core.Model.Definition
         /// </summary>
         public IList<AbstractBrick> Bricks
         {
-            get { return bt; }
+            get { return bricks; }
             set
             {
                 if(value == null) throw new ArgumentNullException(nameof(value));
 
-                bt = value;
+                bricks = value;
             }
         }
 
@@ -77,6 +77,6 @@ namespace GardeLor.App.Core.Model.Definition
         }
 
         #endregion
-        IList<AbstractBrick> bt = new List<AbstractBrick>();
+        IList<AbstractBrick> bricks = new List<AbstractBrick>();
     }
 }

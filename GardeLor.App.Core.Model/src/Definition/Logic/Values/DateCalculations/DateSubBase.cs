@@ -51,13 +51,13 @@ public abstract class DateSubBase : IDateCalculation
   {
     if (subtrahend.ValueType == typeof (OffsetDateTime))
     {
-      (LocalDateTime item1, Offset item2) = minuend;
-      (LocalDateTime t1, Offset o) = (OffsetDateTime) subtrahend.Value;
-      Offset offset = item2 - o;
-      Period period = Period.Between(t1, item1, units);
+      (LocalDateTime minuendLocal, Offset minuendOffset) = minuend;
+      (LocalDateTime subtrahendLocal, Offset subtrahendOffset) = (OffsetDateTime) subtrahend.Value;
+      Offset offset = minuendOffset - subtrahendOffset;
+      Period period = Period.Between(subtrahendLocal, minuendLocal, units);
       // Normalize splits the offset milliseconds into hours and minutes before subtracting.
-      Period num = Period.FromMilliseconds((long) offset.Milliseconds).Normalize();
-      return period - num;
+      Period offsetCorrection = Period.FromMilliseconds(offset.Milliseconds).Normalize();
+      return period - offsetCorrection;
     }
     // Local subtrahends are compared against the minuend's local time and its offset is ignored.
     if (subtrahend.ValueType == typeof (LocalDateTime))
