@@ -49,17 +49,17 @@ namespace GardeLor.App.Core.Repo.Storage.Migrations
 
             // Only steps newer than the recorded version run, in ascending version order, whatever
             // order they were registered in.
-            List<IMigrationStep> steps = this.steps.Where(s => s.Version > version).OrderBy(s => s.Version).ToList();
+            List<IMigrationStep> pendingSteps = this.steps.Where(s => s.Version > version).OrderBy(s => s.Version).ToList();
 
             // When nothing is pending, nothing is logged and the stored version stays untouched.
-            if (!steps.Any())
+            if (!pendingSteps.Any())
             {
                 return;
             }
 
             logger.Info($"Start Migrations from: {version}");
 
-            foreach (IMigrationStep migrationStep in steps)
+            foreach (IMigrationStep migrationStep in pendingSteps)
             {
                 await migrationStep.ExecuteAsync().ConfigureAwait(false);
 

@@ -38,13 +38,13 @@ namespace GardeLor.App.Core.Repo.Storage.Migrations.Steps
 
         protected override async Task<bool> InternalExecuteAsync()
         {
-            MigrateResultEnum[] s = await Task.WhenAll(FileStorage.GetFilesInRecursive(FileStorage.NativePath(string.Empty))
+            MigrateResultEnum[] migrateResults = await Task.WhenAll(FileStorage.GetFilesInRecursive(FileStorage.NativePath(string.Empty))
                 .Where(path => path.EndsWith("smap.json", StringComparison.InvariantCultureIgnoreCase))
                 .Select(MigrateApp))
                 .ConfigureAwait(false);
             // The step fails if any file reports Error. With no matching files, All over an empty
             // array gives true.
-            return s.All(result => result != MigrateResultEnum.Error);
+            return migrateResults.All(result => result != MigrateResultEnum.Error);
         }
 
         private async Task<MigrateResultEnum> MigrateApp(string filePath)

@@ -40,11 +40,11 @@ public interface ITransferManager
 
     Task<Stream> LoadAssetAsync(Guid tokenId, Guid assetId);
 
-    Task<Stream> LoadCustomAssetAsync(Uri assetAssetUri);
+    Task<Stream> LoadCustomAssetAsync(Uri assetUri);
 
     Task<Stream> LoadDemoAssetAsync(Guid tokenId, Guid assetId, string securityId);
 
-    Task<List<ServerDataRecordState>> GetDataRecordsForTokenIdAsync(Guid tokenTokenId);
+    Task<List<ServerDataRecordState>> GetDataRecordsForTokenIdAsync(Guid tokenId);
 
     Task<IEnumerable<TaskRecipient>> GetTaskRecipientsForTokenIdAsync(Guid tokenId);
 

@@ -153,9 +153,9 @@ namespace GardeLor.App.Core.Repo.Transfer.Services
             return response?.Users ?? Enumerable.Empty<TaskRecipient>();
         }
 
-        public async Task<List<ServerDataRecordState>> GetDataRecordsForTokenIdAsync(Guid tokenTokenId)
+        public async Task<List<ServerDataRecordState>> GetDataRecordsForTokenIdAsync(Guid tokenId)
         {
-            using var httpRequestMessage = new HttpRequestMessage(HttpMethod.Get, BackendRoutes.GetDataRoute(tokenTokenId));
+            using var httpRequestMessage = new HttpRequestMessage(HttpMethod.Get, BackendRoutes.GetDataRoute(tokenId));
             var response = await httpsCommunicator.CommunicateWithServerAsync<RecordListResponse>(httpRequestMessage)
                 .ConfigureAwait(false);
 

@@ -11,14 +11,14 @@ internal sealed partial class NullableAttribute : Attribute
     /// <summary>
     /// A single byte applies one nullability flag to the whole type.
     /// </summary>
-    public NullableAttribute(byte @as)
-        => this.NullableFlags = new byte[] { @as };
+    public NullableAttribute(byte flag)
+        => this.NullableFlags = new byte[] { flag };
 
     /// <summary>
     /// One flag per type position when parts of a generic or array type differ in nullability.
     /// </summary>
-    public NullableAttribute(byte[] @as)
-        => this.NullableFlags = @as;
+    public NullableAttribute(byte[] flags)
+        => this.NullableFlags = flags;
 }
 
 
@@ -30,6 +30,6 @@ internal sealed partial class NullableContextAttribute : Attribute
     /// <summary>
     /// Sets the default nullability for members of the annotated type or method.
     /// </summary>
-    public NullableContextAttribute(byte @as)
-        => this.Flag = @as;
+    public NullableContextAttribute(byte flag)
+        => this.Flag = flag;
 }
