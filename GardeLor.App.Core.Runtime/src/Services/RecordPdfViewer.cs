@@ -28,7 +28,7 @@ namespace GardeLor.App.Core.Runtime.Services
         private readonly IUserDialogs userDialogs;
 
         private IProgressDialog? loadingDialog;
-        private readonly INativeFileDisplayService nativeNativeFileDisplay;
+        private readonly INativeFileDisplayService nativeFileDisplayService;
         /// <summary>
         /// Guards loadingDialog, which the cancel callback and the finally block both touch.
         /// </summary>
@@ -38,16 +38,16 @@ namespace GardeLor.App.Core.Runtime.Services
         private readonly ITransferManager transferManager;
         private readonly IDataRecordUploader dataRecordUploader;
 
-        public RecordPdfViewer(IUserDialogs userDialogs, INativeFileDisplayService nativeNativeFileDisplay, IRecordEntryService recordEntryService, ILogService logService, ITransferManager transferManager, IDataRecordUploader dataRecordUploader)
+        public RecordPdfViewer(IUserDialogs userDialogs, INativeFileDisplayService nativeFileDisplayService, IRecordEntryService recordEntryService, ILogService logService, ITransferManager transferManager, IDataRecordUploader dataRecordUploader)
         {
 #pragma warning disable IDE0016 // Verwendung von "throw"-Ausdruck bevorzugen
             if (userDialogs == null)
             {
                 throw new ArgumentNullException(nameof(userDialogs));
             }
-            if (nativeNativeFileDisplay == null)
+            if (nativeFileDisplayService == null)
             {
-                throw new ArgumentNullException(nameof(nativeNativeFileDisplay));
+                throw new ArgumentNullException(nameof(nativeFileDisplayService));
             }
             if (recordEntryService == null)
             {
@@ -69,7 +69,7 @@ namespace GardeLor.App.Core.Runtime.Services
 
             this.lockObject = new object();
             this.userDialogs = userDialogs;
-            this.nativeNativeFileDisplay = nativeNativeFileDisplay;
+            this.nativeFileDisplayService = nativeFileDisplayService;
             this.recordEntryService = recordEntryService;
             this.logService = logService;
             this.transferManager = transferManager;
@@ -94,7 +94,7 @@ namespace GardeLor.App.Core.Runtime.Services
 
                     DataRecordPdf pdf = await DownloadAsync(recordEntry).ConfigureAwait(true);
                     NodaTime.Instant timeStamp = CalculateTimeStamp(recordEntry);
-                    await nativeNativeFileDisplay.ShowPdfOnDeviceAsync(pdf, timeStamp).ConfigureAwait(true);
+                    await nativeFileDisplayService.ShowPdfOnDeviceAsync(pdf, timeStamp).ConfigureAwait(true);
                 }
                 catch(BaseJalrefenException ex)
                 {

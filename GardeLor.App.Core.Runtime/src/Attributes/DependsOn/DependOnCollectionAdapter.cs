@@ -72,7 +72,7 @@ namespace GardeLor.App.Core.Runtime.Attributes.DependsOn
             }
         }
 
-        private void EventHandler(object sender, NotifyCollectionChangedEventArgs notifyCollectionChangedEventArgs)
+        private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs notifyCollectionChangedEventArgs)
         {
             lock (this.collectionLock)
             {
@@ -124,7 +124,7 @@ namespace GardeLor.App.Core.Runtime.Attributes.DependsOn
             this.collectionDic.Add(propertyName, collection);
             // WeakSubscribe keeps the collection from holding this adapter alive. The returned
             // token is stored because disposing it is the only way to unsubscribe.
-            this.collectionWeakEventSubscription.Add(propertyName, collection.WeakSubscribe(this.EventHandler));
+            this.collectionWeakEventSubscription.Add(propertyName, collection.WeakSubscribe(this.OnCollectionChanged));
         }
     }
 }

@@ -23,7 +23,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel
         /// The names do not match the characters: this one holds carriage return and NewLineChar
         /// holds line feed.
         /// </summary>
-        private const char LineFeedChar = '\r';
+        private const char CarriageReturnChar = '\r';
         private const char NewLineChar = '\n';
         private const char WhitespaceChar = ' ';
         private AsyncCommand? scanCodeCommand;
@@ -65,6 +65,6 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel
         /// </summary>
         public string? FormattedSingleLineValue => BrickModule.Value
                 ?.Replace(NewLineChar, WhitespaceChar)
-                .Replace(LineFeedChar.ToString(), string.Empty);
+                .Replace(CarriageReturnChar.ToString(), string.Empty);
     }
 }

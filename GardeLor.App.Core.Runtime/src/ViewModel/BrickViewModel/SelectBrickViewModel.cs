@@ -81,7 +81,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel
         {
             get
             {
-                return openFullScreenCommand ??= new AsyncCommand(OpenMultiSelectBrickFullScreenAsync);
+                return openFullScreenCommand ??= new AsyncCommand(OpenSelectBrickFullScreenAsync);
             }
         }
 
@@ -188,7 +188,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel
 
         #region Private methods
 
-        private async Task OpenMultiSelectBrickFullScreenAsync()
+        private async Task OpenSelectBrickFullScreenAsync()
         {
             // Marks the field as touched only after navigation completes.
             await navigationService.Navigate<SelectBrickFullScreenViewModel, BrickModuleDescriptor>(BrickModule.ModuleDescriptor);

@@ -14,12 +14,12 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel
     [Service(typeof(IIdentifiedBrickViewModel), "StaticAttachment")]
     public class StaticAttachmentBrickViewModel : AbstractBrickViewModel<StaticAttachmentBrickModule, StaticAttachmentBrick>
     {
-        private readonly INativeFileDisplayService nativeNativeFileDisplay;
+        private readonly INativeFileDisplayService nativeFileDisplayService;
         private AsyncCommand openAttachmentCommand;
         
         public StaticAttachmentBrickViewModel(
             StaticAttachmentBrickModule brickModule,
-            INativeFileDisplayService nativeNativeFileDisplay
+            INativeFileDisplayService nativeFileDisplayService
             ) : base(brickModule)
         {
             if (brickModule == null)
@@ -27,12 +27,12 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel
                 throw new ArgumentNullException("brickModule");
             }
 
-            if (nativeNativeFileDisplay == null)
+            if (nativeFileDisplayService == null)
             {
-                throw new ArgumentNullException("nativeNativeFileDisplay");
+                throw new ArgumentNullException(nameof(nativeFileDisplayService));
             }
             
-            this.nativeNativeFileDisplay = nativeNativeFileDisplay;
+            this.nativeFileDisplayService = nativeFileDisplayService;
         }
         
         public string FilePath => BrickModule.FilePath;
@@ -59,7 +59,7 @@ namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel
         /// </summary>
         private Task OpenAttachment()
         {
-            return nativeNativeFileDisplay.ShowFileOnDeviceAsync(FilePath, Brick.Asset);
+            return nativeFileDisplayService.ShowFileOnDeviceAsync(FilePath, Brick.Asset);
         }
     }
 }

@@ -151,10 +151,10 @@ namespace GardeLor.App.Core.Runtime.ViewModel.RecordTransmissionChooser
             bool hasFaultyValues = await dataRecordInspector.HasFaultyValuesAsync(token, smapDataController.DataRecordId).ConfigureAwait(false);
 
             // Uses the token id as the key for fetching task recipients.
-            bool hasTaskForwaderStorageAllocationTransaction = await taskRecipientsService.CanGetAsync(token.TokenId).ConfigureAwait(false);
+            bool hasForwardingTaskPermission = await taskRecipientsService.CanGetAsync(token.TokenId).ConfigureAwait(false);
 
             var forwardRecordChoiceViewModel = new ForwardRecordChoiceViewModel(smapModule, this.navigationService, hasFaultyValues,
-                hasTaskForwaderStorageAllocationTransaction);
+                hasForwardingTaskPermission);
             return forwardRecordChoiceViewModel;
         }
     }
