@@ -161,13 +161,13 @@ namespace GardeLor.App.Core.Services.Accounts
                 return true;
 
             // Lists the blocking form names, e.g. "A, B", below the message.
-            var usageSapNames = string.Join(", ",
+            var usageSmapNames = string.Join(", ",
                 usageSmapInfos.Select(info => info.AppName));
 
             await this.userDialogs.AlertAsync(
                     string.Format(
                         AppResources.AccountManagementService_UserHasInstalledSmaps_Message,
-                        account.Email) + Environment.NewLine + usageSapNames,
+                        account.Email) + Environment.NewLine + usageSmapNames,
                     AppResources.AccountManagementService_UserHasInstalledSmaps_Title)
                 .ConfigureAwait(false);
 

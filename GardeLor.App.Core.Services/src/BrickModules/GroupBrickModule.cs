@@ -82,7 +82,7 @@ namespace GardeLor.App.Core.Services.BrickModules
                 // above it.
                 bricksToShow.Insert(0, new StaticTextBrick
                 {
-                    BrickId = DescriptionBrickBrickId,
+                    BrickId = DescriptionBrickId,
                     TextLayout = TextLayoutEnum.Information,
                     Label = Brick.Description
                 });
@@ -108,14 +108,14 @@ namespace GardeLor.App.Core.Services.BrickModules
         /// </summary>
         private string LabelBrickId => $"{BrickId}{groupLabelSuffix}";
 
-        private string DescriptionBrickBrickId => $"{BrickId}{groupDescriptionSuffix}";
+        private string DescriptionBrickId => $"{BrickId}{groupDescriptionSuffix}";
 
         /// <summary>
         /// Label and description children don't count: a group with only those is neither active
         /// nor visible.
         /// </summary>
-        public override bool IsActive => base.IsActive && ChildModules.Any(module => module.IsActive && module.Brick.BrickId != LabelBrickId && module.Brick.BrickId != DescriptionBrickBrickId);
-        public override bool IsVisible => base.IsVisible && ChildModules.Any(module => module.IsVisible && module.Brick.BrickId != LabelBrickId && module.Brick.BrickId != DescriptionBrickBrickId);
+        public override bool IsActive => base.IsActive && ChildModules.Any(module => module.IsActive && module.Brick.BrickId != LabelBrickId && module.Brick.BrickId != DescriptionBrickId);
+        public override bool IsVisible => base.IsVisible && ChildModules.Any(module => module.IsVisible && module.Brick.BrickId != LabelBrickId && module.Brick.BrickId != DescriptionBrickId);
 
         private void ChildModuleDataFieldChanged()
         {
