@@ -41,16 +41,16 @@ public class NumericTextViewTextTargetBinding : MvxTextViewTextTargetBinding
 
     private void EditTextOnAfterTextChanged(object sender, AfterTextChangedEventArgs e)
     {
-        var navigationPosition = e.Editable?.ToString() ?? string.Empty;
+        var enteredText = e.Editable?.ToString() ?? string.Empty;
 
         var numberFormatInfo = Thread.CurrentThread.CurrentUICulture.NumberFormat;
         // Only text with a group separator or a misplaced minus is rewritten. Returning early here
         // also stops the rewrite from looping when setting Text raises this event again.
         if (
-            !navigationPosition.Contains(numberFormatInfo.NumberGroupSeparator)
-            && !navigationPosition.Contains("--")
-            && !navigationPosition.Contains(",-")
-            && !navigationPosition.Contains(".-")
+            !enteredText.Contains(numberFormatInfo.NumberGroupSeparator)
+            && !enteredText.Contains("--")
+            && !enteredText.Contains(",-")
+            && !enteredText.Contains(".-")
            )
         {
             return;
@@ -60,7 +60,7 @@ public class NumericTextViewTextTargetBinding : MvxTextViewTextTargetBinding
 
         // The group separator becomes the decimal separator. In de-DE, for example, typing "1.5"
         // gives "1,5".
-        var text = navigationPosition.Replace(numberFormatInfo.NumberGroupSeparator, numberFormatInfo.NumberDecimalSeparator);
+        var text = enteredText.Replace(numberFormatInfo.NumberGroupSeparator, numberFormatInfo.NumberDecimalSeparator);
 
         // A minus after a separator, or a double minus, collapses to a single minus. For example,
         // "3,-" becomes "3-" and "--2" becomes "-2".

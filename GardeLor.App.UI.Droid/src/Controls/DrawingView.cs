@@ -297,18 +297,18 @@ namespace GardeLor.App.UI.Droid.Controls
             }
         }
 
-        private void SetInitialScaleAndPosition(int viewPortWidth, int viewPortHeight, int canvasWith, int canvasHeight)
+        private void SetInitialScaleAndPosition(int viewPortWidth, int viewPortHeight, int canvasWidth, int canvasHeight)
         {
             // Center Image
             currentMatrix?.Reset();
-            int diffX = viewPortWidth - canvasWith;
+            int diffX = viewPortWidth - canvasWidth;
             int diffY = viewPortHeight - canvasHeight;
             // The translate is applied before the scale, and the scale pivots on the view centre,
             // so the canvas stays centred after shrinking.
             currentMatrix?.PostTranslate(diffX / 2f, diffY / 2f);
 
             // Calculate min scale
-            float widthRatio = (float)viewPortWidth / canvasWith;
+            float widthRatio = (float)viewPortWidth / canvasWidth;
             float heightRatio = (float)viewPortHeight / canvasHeight;
             // Capped at 1 so a canvas smaller than the view is never enlarged initially; this
             // value is also the lower zoom limit in EnforceScale.

@@ -54,7 +54,7 @@ namespace GardeLor.App.UI.Droid.Controls
 
             // Inflated with bindings, so the panel binds to the same data context as the card.
             var dialog = this.BindingInflate(clickMenuRes, null);
-            AddClipBoaardClickHandlerToCopyButton(dialog);
+            AddClipboardClickHandlerToCopyButton(dialog);
 
             // Width is the screen width minus 80 dp, capped at 480 dp, or 360 px when there are no
             // metrics. At density 2 with a 1080 px screen: 1080 - 160 = 920, under the 960 cap.
@@ -78,7 +78,7 @@ namespace GardeLor.App.UI.Droid.Controls
             popupWindow.ShowAtLocation(this, GravityFlags.Center, 0, 0);
         }
 
-        private void AddClipBoaardClickHandlerToCopyButton(View dialog)
+        private void AddClipboardClickHandlerToCopyButton(View dialog)
         {
             if (dialog.FindViewById<Button>(Resource.Id.PopupText_CopyButton) is { } button)
             {
@@ -109,11 +109,11 @@ namespace GardeLor.App.UI.Droid.Controls
         {
             if (((IMvxDataConsumer)BindingContext)?.DataContext is not Core.Runtime.ViewModel.BrickViewModel.ScanCodeBrickViewModel vm) return;
 
-            var password = vm.Value;
+            var scannedValue = vm.Value;
 
             if (Context?.GetSystemService(Context.ClipboardService) is ClipboardManager manager)
             {
-                manager.PrimaryClip = Android.Content.ClipData.NewPlainText(password, password);
+                manager.PrimaryClip = Android.Content.ClipData.NewPlainText(scannedValue, scannedValue);
             }
         }
 

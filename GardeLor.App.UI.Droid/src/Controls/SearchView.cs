@@ -116,12 +116,12 @@ namespace GardeLor.App.UI.Droid.Controls
         {
             // True when the query has at least one non-whitespace character; the clear button is
             // shown only then.
-            bool isEmpty = !string.IsNullOrWhiteSpace(queryTextView.Text);
+            bool hasText = !string.IsNullOrWhiteSpace(queryTextView.Text);
             
             AfterQueryChanged?.Invoke(this, EventArgs.Empty);
             
             // Update IconicFontDrawable state
-            if (isEmpty)
+            if (hasText)
             {
                 clearButton.Visibility = ViewStates.Visible;
                 clearButton.Drawable?.SetState(EnabledStateSet.ToArray());

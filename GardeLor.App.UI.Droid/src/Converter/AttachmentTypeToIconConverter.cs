@@ -18,15 +18,15 @@ namespace GardeLor.App.UI.Droid.Converter
             switch (value)
             {
                 case ContentTypeIconEnum.DOC:
-                    return 2131165352;
+                    return Resource.Drawable.ic_attachment_document;
                 case ContentTypeIconEnum.Image:
-                    return 2131165354;
+                    return Resource.Drawable.ic_attachment_image;
                 case ContentTypeIconEnum.Video:
-                    return 2131165355;
+                    return Resource.Drawable.ic_attachment_video;
                 case ContentTypeIconEnum.Audio:
-                    return 2131165353;
+                    return Resource.Drawable.ic_attachment_audio;
                 case ContentTypeIconEnum.Web:
-                    return 2131165355;
+                    return Resource.Drawable.ic_attachment_video;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(value), value, null);
             }

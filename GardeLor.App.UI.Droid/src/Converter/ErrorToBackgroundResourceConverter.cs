@@ -13,7 +13,7 @@ namespace GardeLor.App.UI.Droid.Converter
         /// </summary>
         protected override int Convert(bool hasError, Type targetType, object parameter, CultureInfo culture)
         {
-            return hasError ? 2131165480 : 2131165479;
+            return hasError ? Resource.Drawable.brick_background_error : Resource.Drawable.brick_background;
         }
     }
 }

@@ -25,31 +25,31 @@ namespace GardeLor.App.UI.Droid.Converter
                 {
                     {
                         InlineNotificationViewModel.NotificationTypeEnum.FailedData,
-                        globals.ApplicationContext.GetString(2131689474)
+                        globals.ApplicationContext.GetString(Resource.String.NotificationTypeFailedData)
                     },
                     {
                         InlineNotificationViewModel.NotificationTypeEnum.SendingData,
-                        globals.ApplicationContext.GetString(2131689477)
+                        globals.ApplicationContext.GetString(Resource.String.NotificationTypeSendingData)
                     },
                     {
                         InlineNotificationViewModel.NotificationTypeEnum.PendingData,
-                        globals.ApplicationContext.GetString(2131689476)
+                        globals.ApplicationContext.GetString(Resource.String.NotificationTypePendingData)
                     },
                     {
                         InlineNotificationViewModel.NotificationTypeEnum.DeliverySuccessful,
-                        globals.ApplicationContext.GetString(2131689473)
+                        globals.ApplicationContext.GetString(Resource.String.NotificationTypeDeliverySuccessful)
                     },
                     {
                         InlineNotificationViewModel.NotificationTypeEnum.LoadingUpdate,
-                        globals.ApplicationContext.GetString(2131689475)
+                        globals.ApplicationContext.GetString(Resource.String.NotificationTypeLoadingUpdate)
                     },
                     {
                         InlineNotificationViewModel.NotificationTypeEnum.UpdateSuccessful,
-                        globals.ApplicationContext.GetString(2131689479)
+                        globals.ApplicationContext.GetString(Resource.String.NotificationTypeUpdateSuccessful)
                     },
                     {
                         InlineNotificationViewModel.NotificationTypeEnum.TaskAvailable,
-                        globals.ApplicationContext.GetString(2131689478)
+                        globals.ApplicationContext.GetString(Resource.String.NotificationTypeTaskAvailable)
                     }
                 };
             }

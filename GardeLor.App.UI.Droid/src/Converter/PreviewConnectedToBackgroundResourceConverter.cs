@@ -12,7 +12,7 @@ namespace GardeLor.App.UI.Droid.Converter
         /// </summary>
         protected override int Convert(bool isConnected, Type targetType, object parameter, CultureInfo culture)
         {
-            return isConnected ? 2131165283 : 2131165282;
+            return isConnected ? Resource.Drawable.preview_connected_background : Resource.Drawable.preview_disconnected_background;
         }
     }
 }

@@ -17,9 +17,9 @@ namespace GardeLor.App.UI.Droid.Converter
             switch (value)
             {
                 case DataRecord.RecordTypeEnum.Task:
-                    return 2131165396;
+                    return Resource.Drawable.ic_record_custom_entry;
                 case DataRecord.RecordTypeEnum.Record:
-                    return 2131165412;
+                    return Resource.Drawable.ic_record_data_record;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(value), value, null);
             }

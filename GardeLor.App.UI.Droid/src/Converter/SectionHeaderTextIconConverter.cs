@@ -37,8 +37,8 @@ namespace GardeLor.App.UI.Droid.Converter
             var builder = new Android.Text.SpannableStringBuilder(value + "\u00A0\u00A0");
 
 
-            var err = Mvx.IoCProvider.Resolve<IMvxAndroidGlobals>().ApplicationContext;
-            var icon = AppCompatResources.GetDrawable(err, 2131165403);
+            var context = Mvx.IoCProvider.Resolve<IMvxAndroidGlobals>().ApplicationContext;
+            var icon = AppCompatResources.GetDrawable(context, Resource.Drawable.ic_section_pin);
             if (icon == null)
                 throw new Exception("Could not load drawable");
 

@@ -19,13 +19,13 @@ namespace GardeLor.App.UI.Droid.Converter
             switch (value)
             {
                 case ContentTypeIconEnum.DOC:
-                    return 2131165356;
+                    return Resource.Drawable.ic_static_attachment_document;
                 case ContentTypeIconEnum.Image:
-                    return 2131165351;
+                    return Resource.Drawable.ic_static_attachment_image;
                 case ContentTypeIconEnum.Video:
-                    return 2131165357;
+                    return Resource.Drawable.ic_static_attachment_video;
                 case ContentTypeIconEnum.Web:
-                    return 2131165356;
+                    return Resource.Drawable.ic_static_attachment_document;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(value), value, null);
             }

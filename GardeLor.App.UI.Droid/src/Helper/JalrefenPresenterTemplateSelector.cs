@@ -16,7 +16,7 @@ namespace GardeLor.App.UI.Droid.Helper
     public class JalrefenPresenterTemplateSelector : IMvxTemplateSelector
     {
         private const string BrickResourcePrefix = "Brick_";
-        private const int DefaultErrorLayoutId = 2131427390;
+        private const int DefaultErrorLayoutId = Resource.Layout.BrickNotImplemented;
         private readonly List<string> availableViews;
         private readonly string resourcePackageName;
         private readonly Resources resources;

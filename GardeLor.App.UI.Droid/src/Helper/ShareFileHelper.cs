@@ -17,13 +17,13 @@ namespace GardeLor.App.UI.Droid.Helper
         {
             // The authority is the package name plus ".share" and must match the FileProvider
             // declared for the app.
-            var apkURI = FileProvider.GetUriForFile(
+            var fileUri = FileProvider.GetUriForFile(
                 Application.Context,
                 Application.Context.PackageName + ".share",
                 shareableFile);
 
             var intent = new Intent(Intent.ActionView);
-            intent.SetDataAndType(apkURI, contentType);
+            intent.SetDataAndType(fileUri, contentType);
 
             // NewTask is needed because the application context starts the activity; the grant
             // lets the receiving app read the content URI.
@@ -33,7 +33,7 @@ namespace GardeLor.App.UI.Droid.Helper
 
         public static void ShareFile(File shareableFile, string contentType)
         {
-            var apkURI = FileProvider.GetUriForFile(
+            var fileUri = FileProvider.GetUriForFile(
                 Application.Context,
                 Application.Context.PackageName + ".share",
                 shareableFile);
@@ -41,16 +41,16 @@ namespace GardeLor.App.UI.Droid.Helper
             var intent = new Intent(Intent.ActionSend);
             intent.SetType(contentType);
 
-            intent.PutExtra(Intent.ExtraStream, apkURI);
+            intent.PutExtra(Intent.ExtraStream, fileUri);
             intent.SetFlags(ActivityFlags.NewTask | ActivityFlags.GrantReadUriPermission);
             Android.App.Application.Context.StartActivity(intent);
         }
 
         /// <summary>
-        /// Copies a stream into a cache subfolder named by präfix; the file name is the base name
+        /// Copies a stream into a cache subfolder named by prefix; the file name is the base name
         /// cut to 60 characters, plus the local creation time and the original extension.
         /// </summary>
-        public static File StoreFile(Stream stream, string name, Instant creationDate, string präfix)
+        public static File StoreFile(Stream stream, string name, Instant creationDate, string prefix)
         {
             var extension = System.IO.Path.GetExtension(name);
 
@@ -59,7 +59,7 @@ namespace GardeLor.App.UI.Droid.Helper
             if (trimmedName?.Length > 60)
                 trimmedName = trimmedName.Remove(60);
 
-            var checkDir = new File(Application.Context.CacheDir, präfix);
+            var checkDir = new File(Application.Context.CacheDir, prefix);
             if (!checkDir.Exists()) checkDir.Mkdirs();
 
             //create local cached file

@@ -33,7 +33,7 @@ namespace GardeLor.App.UI.Droid.Helper
         /// These three are assigned together in LayoutDependsOn and stay null until then.
         /// TranslateButtonAfterEvent relies on that to do nothing before the first layout.
         /// </summary>
-        private CoordinatorLayout patent;
+        private CoordinatorLayout parent;
         private SmapListRecyclerView smapListRecyclerView;
         private View impressumButtonView;
         private MvxSubscriptionToken messengerSubscriptionToken;
@@ -85,16 +85,16 @@ namespace GardeLor.App.UI.Droid.Helper
         {
             // Reads each field once, so the null check and the call use the same set of views even
             // if the fields change in between.
-            CoordinatorLayout tempPatent = patent;
+            CoordinatorLayout tempParent = parent;
             SmapListRecyclerView tempSmapsRecyclerView = smapListRecyclerView;
             View tempImpressumButtonView = impressumButtonView;
 
-            if (tempPatent == null || tempSmapsRecyclerView == null || tempImpressumButtonView == null)
+            if (tempParent == null || tempSmapsRecyclerView == null || tempImpressumButtonView == null)
             {
                 return;
             }
             
-            TranslateImpressumButton(tempPatent, tempSmapsRecyclerView, tempImpressumButtonView);
+            TranslateImpressumButton(tempParent, tempSmapsRecyclerView, tempImpressumButtonView);
         }
 
         /// <summary>
@@ -122,7 +122,7 @@ namespace GardeLor.App.UI.Droid.Helper
             // The button is translated before the listener is attached. The flag above makes sure
             // the LayoutChange handler is added only once.
             TranslateImpressumButton(parent, smapListRecyclerView, childview);
-            patent = parent;
+            this.parent = parent;
             this.smapListRecyclerView = smapListRecyclerView;
             impressumButtonView = childview;
             childIsInitialTranslated = true;
@@ -133,7 +133,7 @@ namespace GardeLor.App.UI.Droid.Helper
         private void TranslateImpressumButton(CoordinatorLayout parent, SmapListRecyclerView recyclerView, View childview)
         {
             //Height of Impressumfooter
-            int totalFooterHeight = GetTotalHeighOfView(childview);
+            int totalFooterHeight = GetTotalHeightOfView(childview);
             
             //Available Space between ListView and Parent
             //Space is equal translated Space to next List entry with Impressum
@@ -185,7 +185,7 @@ namespace GardeLor.App.UI.Droid.Helper
         /// <summary>
         /// Height is the laid-out height, so this is 0 before the first layout.
         /// </summary>
-        private static int GetTotalHeighOfView(View childview)
+        private static int GetTotalHeightOfView(View childview)
         {
             ViewGroup.MarginLayoutParams marginLayoutParams = childview.LayoutParameters as ViewGroup.MarginLayoutParams;
             
@@ -230,7 +230,7 @@ namespace GardeLor.App.UI.Droid.Helper
             // The behavior must be attached to a View, or this cast throws.
             View childview = (View)child;
             //Height of the footer button
-            int totalFooterHeight = GetTotalHeighOfView(childview);
+            int totalFooterHeight = GetTotalHeightOfView(childview);
 
             int scrollRangeLeft = smapListRecyclerView.GetScrollRangeLeft();
 

@@ -54,7 +54,7 @@ namespace GardeLor.App.UI.Droid.Views
 		private View overlayView;
 		private SmapPresenterFragment.SmapListScrollListener smapListScrollListener;
 		private SectionHeadingsDialogFragment sectionDialog;
-		protected override int FragmentId => 2131427566;
+		protected override int FragmentId => Resource.Layout.View_SmapPresenter;
 
 		private void RecordTransmissionChooserInteractionOnRequested(object sender, MvxValueEventArgs<RecordTransmissionChooserViewModel> e)
 		{
