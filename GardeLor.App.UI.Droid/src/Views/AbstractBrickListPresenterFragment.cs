@@ -149,10 +149,10 @@ namespace GardeLor.App.UI.Droid.Views
 
                 switch (unhandledResult.requestCode)
                 {
-                    case 9507:
+                    case BarcodeScannerService.ActivityResultRequestCode:
                         HandleBarcodeResult(unhandledResult.data);
                         break;
-                    case 401:
+                    case MailChooserTask.IntentRequestCode:
                         HandleMailBrickResult(unhandledResult.data);
                         break;
                     case 30001:
@@ -236,7 +236,7 @@ namespace GardeLor.App.UI.Droid.Views
                 return;
             }
 
-            restoredBrickResult = data.Extras?.GetString("qrResult");
+            restoredBrickResult = data.Extras?.GetString(BarcodeScannerService.ActivityResultTextId);
             RegisterForHandlingResultWhenViewModelLoaded();
         }
 

@@ -53,7 +53,7 @@ namespace GardeLor.App.UI.Droid.Views
         private async void ActivityOnActivityResultCalled(object sender, MvvmCross.Base.MvxValueEventArgs<MvvmCross.Platforms.Android.Views.Base.MvxActivityResultParameters> mvxValueEventArgs)
         {
             // if the scanning has been aborted early, do nothing
-            if (mvxValueEventArgs.Value.RequestCode != 9507
+            if (mvxValueEventArgs.Value.RequestCode != BarcodeScannerService.ActivityResultRequestCode
                 || mvxValueEventArgs.Value.ResultCode == Result.Canceled)
             {
                 // Only results for request code 9507 are handled; any other code, or a cancelled

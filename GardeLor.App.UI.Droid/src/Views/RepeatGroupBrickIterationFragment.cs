@@ -135,7 +135,7 @@ namespace GardeLor.App.UI.Droid.Views
         public override bool OnBackPressed()
         {
             // AndroidX.Fragment.App.FragmentActivity is always passed into views
-            if (((AndroidX.Fragment.App.FragmentActivity)this.SmapActivity)?.SupportFragmentManager is not { } fragmentManager)
+            if (this.SmapActivity?.SupportFragmentManager is not { } fragmentManager)
             {
                 return false;
             }

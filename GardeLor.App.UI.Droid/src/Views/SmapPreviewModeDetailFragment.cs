@@ -36,8 +36,8 @@ namespace GardeLor.App.UI.Droid.Views
         {
             var view = base.OnCreateView(inflater, container, savedInstanceState);
 
-            ((AppCompatActivity?)CompatActivity)?.SupportActionBar.SetDisplayHomeAsUpEnabled(true);
-            ((AppCompatActivity?)CompatActivity)?.SupportActionBar.SetDisplayShowHomeEnabled(true);
+            CompatActivity?.SupportActionBar.SetDisplayHomeAsUpEnabled(true);
+            CompatActivity?.SupportActionBar.SetDisplayShowHomeEnabled(true);
             // The fragment itself handles the navigation click and pops the back stack in OnClick.
             Toolbar?.SetNavigationOnClickListener(this);
             SetText(view);

@@ -37,7 +37,7 @@ namespace GardeLor.App.UI.Droid.Views
             {
                 if (args?.PropertyName == nameof(SmapSuccessfulRecordsViewModel.IsRecordsEmpty))
                 {
-                    ((Android.App.Activity)this.Activity)?.InvalidateOptionsMenu();
+                    Activity?.InvalidateOptionsMenu();
                 }
             };
         }
