@@ -1,4 +1,4 @@
-// Backend stand-in (issue 11): every route the GardeLor client calls (backend.md §1.2), relative to
+// Backend stand-in: every route the GardeLor client calls, relative to
 // "/backend/v1/", plus custom asset URIs, a store-link page and two helper routes under "/_stub".
 // State lives in the Store; each handler takes its lock, so the stand-in does the real work.
 using System.Security.Cryptography;

@@ -1,4 +1,4 @@
-// Backend stand-in (issue 11): builds the web application. Listens on loopback only, on the URL
+// Backend stand-in: builds the web application. Listens on loopback only, on the URL
 // from "--urls http://127.0.0.1:PORT" or "--port PORT" (default 5080). "--data DIR" seeds from a
 // directory instead of the data files embedded in the assembly. Tests start it in-process with
 // StartAsync (port 0 picks a free port).

@@ -1,4 +1,4 @@
-// Backend stand-in (issue 11): the error codes the client maps (SmapExceptionService) and the
+// Backend stand-in: the error codes the client maps (SmapExceptionService) and the
 // exception that carries one to the error-writing middleware as {Code, Text, Data}.
 using Newtonsoft.Json.Linq;
 

@@ -1,4 +1,4 @@
-// Backend stand-in (issue 11): JSON conventions shared with the GardeLor client.
+// Backend stand-in: JSON conventions shared with the GardeLor client.
 // Newtonsoft with NodaTime (Instants end in "Z"), PascalCase names, nulls included, Guids in "D" format.
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

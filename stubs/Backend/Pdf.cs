@@ -1,4 +1,4 @@
-// Backend stand-in (issue 11): a minimal PDF 1.4 writer (Helvetica, WinAnsi text lines, A4 pages),
+// Backend stand-in: a minimal PDF 1.4 writer (Helvetica, WinAnsi text lines, A4 pages),
 // used for the record report. Written by hand so no PDF package is needed.
 using System.Globalization;
 using System.Text;

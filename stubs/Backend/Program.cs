@@ -1,4 +1,4 @@
-// Backend stand-in (issue 11): entry point. Example:
+// Backend stand-in: entry point. Example:
 //   dotnet run --project stubs/Backend -- --urls http://127.0.0.1:5080
 // The client then uses GARDELOR_BACKEND_URL=http://127.0.0.1:5080/backend/v1/
 using GardeLor.Backend.Stub;

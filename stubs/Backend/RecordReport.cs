@@ -1,4 +1,4 @@
-// Backend stand-in (issue 11): turns a stored record into report lines for the PDF (route 19),
+// Backend stand-in: turns a stored record into report lines for the PDF (route 19),
 // labelling each field with its brick's Label from the definition of the record's version.
 using System.Text;
 using Newtonsoft.Json.Linq;

@@ -1,4 +1,4 @@
-// Backend stand-in (issue 11): loads the seed data (data/accounts.json, data/smaps/*.json and
+// Backend stand-in: loads the seed data (data/accounts.json, data/smaps/*.json and
 // data/assets/*) into the Store. The files come from a directory or, by default, from the copies
 // embedded in this assembly. Asset references in definitions ({"AssetId": …} without a CheckSum)
 // are completed here with Size, MD5 CheckSum, ContentType and LastModified of the stored bytes.

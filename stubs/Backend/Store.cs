@@ -1,4 +1,4 @@
-// Backend stand-in (issue 11): the in-memory state (runtimes, users, tokens with versions and
+// Backend stand-in: the in-memory state (runtimes, users, tokens with versions and
 // assets, records with files and history). Every access goes through one lock (Store.Sync).
 using Newtonsoft.Json.Linq;
 using NodaTime;

@@ -1,4 +1,4 @@
-// Console host (issue 12): the one reader of the console (standard input), shared by the command
+// Console host: the one reader of the console (standard input), shared by the command
 // loop and the dialogs, which stand in for the touch screen. A line is read only when someone asks
 // for one, and a waiting dialog gets it before the command loop does, so a file of commands piped
 // in is consumed in order: the answers to a dialog follow the command that raised it.

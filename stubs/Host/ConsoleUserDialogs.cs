@@ -1,4 +1,4 @@
-// Console host (issue 12): stands in for 010 SoUserDialogs (Acr.UserDialogs on the Android
+// Console host: stands in for 010 SoUserDialogs (Acr.UserDialogs on the Android
 // activity). Alerts, toasts and progress print a line; confirm and prompt print the question and
 // read the answer from the console (ConsoleInput). The host sets UserDialogs.Instance to the
 // container's instance of this class, so 006 MvxApp's late IUserDialogs registration is the same

@@ -1,4 +1,4 @@
-// Console host (issue 12): the host's settings (data folder, backend address, typed location) and
+// Console host: the host's settings (data folder, backend address, typed location) and
 // its console output. Stands in for what Android gives the app: the app's private files folder
 // and the endpoints baked into a build (here from the command line or environment).
 #nullable enable annotations

@@ -1,4 +1,4 @@
-// Console host (issue 12): what 006 MvxApp registers after the container is built
+// Console host: what 006 MvxApp registers after the container is built
 // (IConnectivity, IClock, IDateTimeZoneProvider; IUserDialogs is ConsoleUserDialogs). Those late
 // registrations reach only Mvx.IoCProvider callers, while view models and services get these by
 // constructor injection, so the host registers them with [Service] too; the host sets

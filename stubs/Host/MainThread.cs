@@ -1,4 +1,4 @@
-// Console host (issue 12): stands in for Android's main (UI) thread. The host's command loop runs
+// Console host: stands in for Android's main (UI) thread. The host's command loop runs
 // on one thread that pumps posted callbacks, so continuations that capture the context come back
 // to it, and an exception rethrown by an async void method (009 Async.Run) is reported here
 // instead of ending the process.

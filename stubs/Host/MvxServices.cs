@@ -1,4 +1,4 @@
-// Console host (issue 12): the MvvmCross services that MvvmCross's Android setup registers
+// Console host: the MvvmCross services that MvvmCross's Android setup registers
 // (navigation, messenger, file store, main-thread dispatcher, log, the application). The Autofac
 // container cannot take registrations after it is built, and view models and services get these
 // by constructor injection, so they are [Service] classes of the host's assembly, which

@@ -1,4 +1,4 @@
-// Console host (issue 12): stands in for the Android application and 010 Setup (MvvmCross's
+// Console host: stands in for the Android application and 010 Setup (MvvmCross's
 // Android setup), which on a device start the app. It makes the same calls on the project's real
 // classes: IocBootstrapper.InitializeIoC with this assembly (whose [Service] classes are the device
 // stand-ins), Mvx.IoCProvider, the app (MvxApp), the storage migrations (a failure goes to

@@ -1,4 +1,4 @@
-// Console host (issue 12): stands in for the user's hands on the Android views. Reads typed
+// Console host: stands in for the user's hands on the Android views. Reads typed
 // commands (from the keyboard or a pipe), acts on the current view model as a tap, a text entry,
 // a list tap or the back button would, waits until the app has settled, and prints the current
 // view model again.

@@ -1,4 +1,4 @@
-// Console host (issue 12): stands in for 010's view presenter (SoMvxAppCompatViewPresenter) and
+// Console host: stands in for 010's view presenter (SoMvxAppCompatViewPresenter) and
 // for the views' handling of MvxInteraction. The navigation stand-in hands each view model to it;
 // it notes what is shown and closed, handles the app's presentation hints as the Android
 // presenter does, and shows a view model raised through an IMvxInteraction<T> property as the

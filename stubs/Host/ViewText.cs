@@ -1,4 +1,4 @@
-// Console host (issue 12): stands in for the Android views' data binding. Reads a view model (or
+// Console host: stands in for the Android views' data binding. Reads a view model (or
 // any item inside it) by reflection and writes it as text: its name, its public property values,
 // its lists with numbered items and its commands (ICommand properties) with whether each can run.
 // Also turns typed text into property values and command arguments.

@@ -13,7 +13,7 @@ using Xunit;
 namespace GardeLor.Tests
 {
     /// <summary>
-    /// Issue 17 through the console host against the backend stand-in: accounts, subscription, about and backup,
+    /// Through the console host against the backend stand-in: accounts, subscription, about and backup,
     /// preview mode. A script item that is an Action runs when the host asks for the next line (between commands),
     /// for what happens outside the app: the server's device limit, the store, the preview hub dropping.
     /// </summary>

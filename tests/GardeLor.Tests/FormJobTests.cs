@@ -10,7 +10,7 @@ using Xunit;
 namespace GardeLor.Tests
 {
     /// <summary>
-    /// Issue 14: filling a form page of the installed Garden Inspection (every brick type), its visibility rules and
+    /// Filling a form page of the installed Garden Inspection (every brick type), its visibility rules and
     /// calculations, and the drafts (continue, rename, delete), run in the console host against the backend stand-in.
     /// </summary>
     public class FormJobTests

@@ -9,7 +9,7 @@ using Xunit;
 namespace GardeLor.Tests
 {
     /// <summary>
-    /// Issue 13 through the console host against the backend stand-in: the installed smaps, installing (account, demo,
+    /// Through the console host against the backend stand-in: the installed smaps, installing (account, demo,
     /// QR code, link), opening a smap, and updating, reinstalling and losing one. A script item that is an Action runs
     /// when the host asks for the next line, for what happens on the server meanwhile.
     /// </summary>

@@ -16,7 +16,7 @@ using Xunit;
 namespace GardeLor.Tests
 {
     /// <summary>
-    /// Issue 15: sending a record, the pending/failed/successful lists, the PDF report and the report-mail summary,
+    /// Sending a record, the pending/failed/successful lists, the PDF report and the report-mail summary,
     /// run in the console host against the backend stand-in.
     /// </summary>
     public class SendJobTests

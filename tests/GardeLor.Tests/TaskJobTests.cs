@@ -9,7 +9,7 @@ using Xunit;
 namespace GardeLor.Tests
 {
     /// <summary>
-    /// Issue 16: the tasks of Garden Inspection (J9, J10) as a user works them in the console host: the seeded task
+    /// The tasks of Garden Inspection as a user works them in the console host: the seeded task
     /// "Check plot B-12" is assigned to anna@example.com and held by no device.
     /// </summary>
     public class TaskJobTests

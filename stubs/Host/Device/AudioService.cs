@@ -1,4 +1,4 @@
-// Console host (issue 12): stands in for 010 AudioService (Android MediaRecorder / MediaPlayer).
+// Console host: stands in for 010 AudioService (Android MediaRecorder / MediaPlayer).
 // Audio is WAV files. Recording asks for a WAV file to "speak" (its bytes become the recording,
 // cut to the maximum duration) or, with an empty answer, records silence for as long as the
 // recording runs. Playing is silent: the position advances in real time to the file's length.

@@ -1,4 +1,4 @@
-// Console host (issue 12): stands in for 010 BackgroundQueueStarter + QueueRunnerService (an
+// Console host: stands in for 010 BackgroundQueueStarter + QueueRunnerService (an
 // Android service that, on each start, runs IQueueRunner.RunJobsAsync on its own thread and stops
 // itself when the jobs are done). The console is always "in the foreground", so every Start runs
 // the jobs on a new background thread.

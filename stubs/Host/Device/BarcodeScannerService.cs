@@ -1,4 +1,4 @@
-// Console host (issue 12): stands in for 010 BarcodeScannerService + QrScanActivity (the camera
+// Console host: stands in for 010 BarcodeScannerService + QrScanActivity (the camera
 // scanner, ZXing). The "scanned" code is the text the user types. As the scan screen does, a
 // text that does not match the validation pattern is refused (an error notice) and scanning goes
 // on; an empty line, "!cancel" or the end of input cancels (null, as a cancelled scan).

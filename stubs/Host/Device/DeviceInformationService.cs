@@ -1,4 +1,4 @@
-// Console host (issue 12): stands in for 010 DeviceInformationService (Android display metrics,
+// Console host: stands in for 010 DeviceInformationService (Android display metrics,
 // Build.Model/Release, system locale, Firebase push token). Reports the host as an Android
 // device (the host plays Android's part) with a fixed phone-sized screen and no push token.
 #nullable enable annotations

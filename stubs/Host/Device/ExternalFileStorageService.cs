@@ -1,4 +1,4 @@
-// Console host (issue 12): stands in for 010 ExternalFileStorageService (stores a backup zip under
+// Console host: stands in for 010 ExternalFileStorageService (stores a backup zip under
 // the app's files folder "backups" and offers it to a share target). Writes the file to
 // <data>/backups/ and prints its path; reading back is not supported, as on Android.
 #nullable enable annotations

@@ -1,4 +1,4 @@
-// Console host (issue 12): stands in for the device file picker (007 FilePickerWrapper calls
+// Console host: stands in for the device file picker (007 FilePickerWrapper calls
 // Xamarin.Essentials' FilePicker, which has no platform here). The picked file is a path the
 // user types; an empty line, "!cancel" or the end of input dismisses the picker (null). Being
 // registered from the host's assembly, after the core, it replaces 007's registration.

@@ -1,4 +1,4 @@
-// Console host (issue 12): stands in for 010 HttpHandlerFactory (Xamarin's AndroidClientHandler):
+// Console host: stands in for 010 HttpHandlerFactory (Xamarin's AndroidClientHandler):
 // a plain HttpClientHandler with gzip/deflate decompression.
 #nullable enable annotations
 using System.Net;

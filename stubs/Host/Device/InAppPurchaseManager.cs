@@ -1,4 +1,4 @@
-// Console host (issue 12): stands in for the platform store (IInAppPurchaseManager; Android has
+// Console host: stands in for the platform store (IInAppPurchaseManager; Android has
 // none, iOS uses StoreKit). This store always answers unpaid: no payments can be made, buying and
 // restoring give no purchase, and there is no incomplete transaction. As StoreKit does when payments
 // are not allowed, a buy fails with a transaction error (SKErrorPaymentNotAllowed) rather than

@@ -1,4 +1,4 @@
-// Console host (issue 12): stands in for 010 DroidLocationWatcherMediator (fused / Android
+// Console host: stands in for 010 DroidLocationWatcherMediator (fused / Android
 // location provider). The position is one the user types ("lat,lon[,altitude[,accuracy]]"), or the
 // one given with --location. It is delivered once, shortly after StartAsync (the caller subscribes
 // to Location when StartAsync has completed). An empty answer gives no position (as a device

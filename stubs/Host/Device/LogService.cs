@@ -1,4 +1,4 @@
-// Console host (issue 12): stands in for 010 AppCenterLoggingService (errors to App Center
+// Console host: stands in for 010 AppCenterLoggingService (errors to App Center
 // Crashes). 009 AbstractLogService passes on errors only; they go to the host's log file
 // (<data>/host.log) with their extra data, and a one-line notice goes to the console.
 #nullable enable annotations

@@ -1,4 +1,4 @@
-// Console host (issue 12): stands in for 010 NativeFileDisplayService (copies the file under the
+// Console host: stands in for 010 NativeFileDisplayService (copies the file under the
 // app's "pdfs" folder and opens it in the device's viewer app). Writes the file out under
 // <data>/pdfs/ and prints its path; the "viewer" is whoever reads that path.
 #nullable enable annotations

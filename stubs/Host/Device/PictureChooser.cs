@@ -1,4 +1,4 @@
-// Console host (issue 12): stands in for 010 PictureChooser (the Android picture library and the
+// Console host: stands in for 010 PictureChooser (the Android picture library and the
 // camera app). The picture is an image file the user names; its bytes are handed over as they
 // are (no scaling or recompression here). An empty line, "!cancel" or the end of input cancels
 // (null, as when the user backs out of the picker or camera).

@@ -1,4 +1,4 @@
-// Console host (issue 12): stands in for 010 SignalRClient (the legacy ASP.NET SignalR hub
+// Console host: stands in for 010 SignalRClient (the legacy ASP.NET SignalR hub
 // "LivePreview" that tells a preview smap's designer updates). The backend stand-in has no hub,
 // so this client is in-process: registering for a token "connects" and remembers the token, and
 // NotifyPreviewUpdate (called by a test or the host) raises PreviewUpdateAvailable for a

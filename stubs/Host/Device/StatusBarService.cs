@@ -1,4 +1,4 @@
-// Console host (issue 12): stands in for 010 StatusBarService (Android shows no status bar
+// Console host: stands in for 010 StatusBarService (Android shows no status bar
 // progress). Prints a notice when background progress starts and stops.
 #nullable enable annotations
 using System.Threading.Tasks;
