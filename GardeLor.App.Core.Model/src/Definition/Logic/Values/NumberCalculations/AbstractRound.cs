@@ -16,24 +16,21 @@ public abstract class AbstractRound : INumberCalculation
     Func<double, double> mathOp)
   {
     // First throws on an empty array, so callers must pass at least one value.
-    double? nullable1 = values.First<double?>();
-    if (!nullable1.HasValue)
-      return new double?();
-    double? nullable2 = ((IEnumerable<double?>) values).Skip<double?>(1).FirstOrDefault<double?>();
-    if (!((IEnumerable<double?>) values).Skip<double?>(1).Any<double?>())
-      nullable2 = new double?(1.0);
+    double? value = values.First();
+    if (!value.HasValue)
+      return null;
+    double? multiple = values.Skip(1).FirstOrDefault();
+    if (!values.Skip(1).Any())
+      multiple = 1.0;
     // A second value present but null yields null, unlike an absent one.
-    if (!nullable2.HasValue)
-      return new double?();
+    if (!multiple.HasValue)
+      return null;
     // An infinite or near-zero multiple would make the division meaningless, so both give 0.
-    if (double.IsInfinity(nullable2.Value))
-      return new double?(0.0);
-    if (nullable2.Value.IsAlmostZero())
-      return new double?(0.0);
-    Func<double, double> func = mathOp;
-    double? nullable4 = nullable1;
-    double? nullable5 = nullable2;
-    return new double?(func(nullable4.GetValueOrDefault() / nullable5.GetValueOrDefault()) * nullable2.Value);
+    if (double.IsInfinity(multiple.Value))
+      return 0.0;
+    if (multiple.Value.IsAlmostZero())
+      return 0.0;
+    return mathOp(value.Value / multiple.Value) * multiple.Value;
   }
 
   /// <summary>
@@ -43,27 +40,22 @@ public abstract class AbstractRound : INumberCalculation
   /// </summary>
   protected static double? RoundWithPrecision(double?[] values, Func<double, double> mathOp)
   {
-    double? nullable1 = values.First<double?>();
-    if (!nullable1.HasValue)
-      return new double?();
-    double? nullable2 = ((IEnumerable<double?>) values).Skip<double?>(1).FirstOrDefault<double?>();
+    double? value = values.First();
+    if (!value.HasValue)
+      return null;
+    double? decimals = values.Skip(1).FirstOrDefault();
     // Without a second value, rounding is to whole numbers.
-    if (!((IEnumerable<double?>) values).Skip<double?>(1).Any<double?>())
-      nullable2 = new double?(0.0);
-    if (!nullable2.HasValue)
-      return new double?();
+    if (!values.Skip(1).Any())
+      decimals = 0.0;
+    if (!decimals.HasValue)
+      return null;
     // Infinite decimal places leave the value unchanged; negative infinity collapses it to 0.
-    if (nullable2.Value == double.PositiveInfinity)
-      return nullable1;
-    double? nullable3 = nullable2;
-    double num = double.NegativeInfinity;
-    if (nullable3.GetValueOrDefault() == num & nullable3.HasValue)
-      return new double?(0.0);
-    double num1 = Math.Pow(10.0, Math.Floor(nullable2.Value));
-    Func<double, double> func = mathOp;
-    double? nullable4 = nullable1;
-    double num2 = num1;
-    return new double?(func(nullable4.GetValueOrDefault() * num2) / num1);
+    if (decimals.Value == double.PositiveInfinity)
+      return value;
+    if (decimals.Value == double.NegativeInfinity)
+      return 0.0;
+    double factor = Math.Pow(10.0, Math.Floor(decimals.Value));
+    return mathOp(value.Value * factor) / factor;
   }
 
   public abstract double? Calculate(double?[] values);

@@ -5,7 +5,7 @@ using GardeLor.App.Core.Shared.IoC;
 
 namespace GardeLor.App.Core.Model.Definition.Logic.Values.NumberCalculations;
 
-[Service(typeof (INumberCalculation), (object) NumberCalculation.OperationEnum.Add, ServiceBehaviour.NewInstance)]
+[Service(typeof(INumberCalculation), NumberCalculation.OperationEnum.Add, ServiceBehaviour.NewInstance)]
 public class Add : INumberCalculation
 {
   /// <summary>
@@ -13,6 +13,6 @@ public class Add : INumberCalculation
   /// </summary>
   public double? Calculate(double?[] values)
   {
-    return !((IEnumerable<double?>) values).Any<double?>((Func<double?, bool>) (v => !v.HasValue)) ? ((IEnumerable<double?>) values).Sum() : new double?();
+    return !values.Any(v => !v.HasValue) ? values.Sum() : null;
   }
 }

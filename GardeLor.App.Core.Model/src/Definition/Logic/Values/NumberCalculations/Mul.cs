@@ -5,17 +5,12 @@ using GardeLor.App.Core.Shared.IoC;
 
 namespace GardeLor.App.Core.Model.Definition.Logic.Values.NumberCalculations;
 
-[Service(typeof (INumberCalculation), (object) NumberCalculation.OperationEnum.Mul, ServiceBehaviour.NewInstance)]
+[Service(typeof(INumberCalculation), NumberCalculation.OperationEnum.Mul, ServiceBehaviour.NewInstance)]
 public class Mul : INumberCalculation
 {
   public double? Calculate(double?[] values)
   {
     // Strict product: any null input gives null. An empty array makes Aggregate throw.
-    return ((IEnumerable<double?>) values).Any<double?>((Func<double?, bool>) (v => !v.HasValue)) ? new double?() : ((IEnumerable<double?>) values).Aggregate<double?>((Func<double?, double?, double?>) ((a, b) =>
-    {
-      double? nullable1 = a;
-      double? nullable2 = b;
-      return !(nullable1.HasValue & nullable2.HasValue) ? new double?() : new double?(nullable1.GetValueOrDefault() * nullable2.GetValueOrDefault());
-    }));
+    return values.Any(v => !v.HasValue) ? null : values.Aggregate((a, b) => a * b);
   }
 }

@@ -2,14 +2,14 @@ using GardeLor.App.Core.Shared.IoC;
 
 namespace GardeLor.App.Core.Model.Definition.Logic.Values.Period2NumberCalculations;
 
-[Service(typeof (IPeriod2NumberCalculation), (object) Period2NumberCalculation.OperationEnum.TotalMinutes, ServiceBehaviour.NewInstance)]
+[Service(typeof(IPeriod2NumberCalculation), Period2NumberCalculation.OperationEnum.TotalMinutes, ServiceBehaviour.NewInstance)]
 public class TotalMinutes : TotalCalculationBase
 {
   public override double? Calculate(IValueWatcher<NodaTime.Period> watcher)
   {
     if (watcher.Value == null)
-      return new double?();
+      return null;
     // Uses the same 365-day year and 30-day month; 1 day 30 minutes gives 1470 minutes.
-    return new double?(TotalCalculationBase.ToDurationWithDefaultYearAndMonth(watcher.Value).TotalMinutes);
+    return ToDurationWithDefaultYearAndMonth(watcher.Value).TotalMinutes;
   }
 }
