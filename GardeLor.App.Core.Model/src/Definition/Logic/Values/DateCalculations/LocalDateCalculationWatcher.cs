@@ -22,8 +22,8 @@ public class LocalDateCalculationWatcher : IValueWatcher<Period>, IValueWatcher
     ILogicFactory logicFactory,
     IReadOnlyDictionary<LocalDateCalculation.OperationEnum, IDateCalculation> calculations)
   {
-    this.logicFactory = logicFactory.EnsureArgumentNotNullAndReturn<ILogicFactory>();
-    this.calculations = calculations.EnsureArgumentNotNullAndReturn<IReadOnlyDictionary<LocalDateCalculation.OperationEnum, IDateCalculation>>();
+    this.logicFactory = logicFactory.EnsureArgumentNotNullAndReturn();
+    this.calculations = calculations.EnsureArgumentNotNullAndReturn();
   }
 
   public event Action ValueChanged;
@@ -34,13 +34,10 @@ public class LocalDateCalculationWatcher : IValueWatcher<Period>, IValueWatcher
     private set
     {
       // Raises ValueChanged only on an actual change, so equal results do not trigger dependents.
-      if (object.Equals((object) this.value, (object) value))
+      if (Equals(this.value, value))
         return;
       this.value = value;
-      Action valueChanged = this.ValueChanged;
-      if (valueChanged == null)
-        return;
-      valueChanged();
+      ValueChanged?.Invoke();
     }
   }
 
@@ -49,9 +46,7 @@ public class LocalDateCalculationWatcher : IValueWatcher<Period>, IValueWatcher
   /// </summary>
   private Period CalcValue()
   {
-    IDateCalculation dateCalculation = EnsureNotNull.For<IDateCalculation>(() => this.calculation);
-    List<IValueWatcher<AnyDateTime>> source = EnsureNotNull.For<List<IValueWatcher<AnyDateTime>>>(() => this.watchers);
-    return dateCalculation.Calculate((IEnumerable<IValueWatcher>) source);
+    return EnsureNotNull.For(() => this.calculation).Calculate(EnsureNotNull.For(() => this.watchers));
   }
 
   private void ChildChanged() => this.Value = this.CalcValue();
@@ -67,12 +62,12 @@ public class LocalDateCalculationWatcher : IValueWatcher<Period>, IValueWatcher
     this.calculation = this.calculations[dateCalculation.Op];
     // Every child watcher is subscribed to ChildChanged, so a change in any input recalculates the
     // whole result.
-    this.watchers = ((IEnumerable<ValueTypeBase>) EnsureNotNull.ForArgumentMember<IList<ValueTypeBase>>(() => dateCalculation.V, "valueType")).Select<ValueTypeBase, IValueWatcher<AnyDateTime>>((Func<ValueTypeBase, IValueWatcher<AnyDateTime>>) (v =>
+    this.watchers = EnsureNotNull.ForArgumentMember(() => dateCalculation.V, nameof(valueType)).Select(v =>
     {
       IValueWatcher<AnyDateTime> watcher = this.logicFactory.CreateValueWatcher<AnyDateTime>(v, targetModule);
-      watcher.ValueChanged += new Action(this.ChildChanged);
+      watcher.ValueChanged += this.ChildChanged;
       return watcher;
-    })).ToList<IValueWatcher<AnyDateTime>>();
+    }).ToList();
     // The first value is computed only after all children are wired, because CalcValue reads the
     // complete watcher list.
     this.Value = this.CalcValue();

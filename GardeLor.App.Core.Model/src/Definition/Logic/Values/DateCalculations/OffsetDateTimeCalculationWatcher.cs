@@ -14,7 +14,7 @@ namespace GardeLor.App.Core.Model.Definition.Logic.Values.DateCalculations
     {
         private readonly ILogicFactory logicFactory;
 
-        readonly IReadOnlyDictionary<global::GardeLor.App.Core.Model.Definition.Logic.Values.DateCalculations.OffsetDateTimeCalculation.OperationEnum, IDateCalculation> calculations;
+        readonly IReadOnlyDictionary<OffsetDateTimeCalculation.OperationEnum, IDateCalculation> calculations;
 
         private NodaTime.Period value = default!;
         public NodaTime.Period Value
@@ -37,7 +37,7 @@ namespace GardeLor.App.Core.Model.Definition.Logic.Values.DateCalculations
 
         public OffsetDateTimeCalculationWatcher(
             ILogicFactory logicFactory,
-            IReadOnlyDictionary<global::GardeLor.App.Core.Model.Definition.Logic.Values.DateCalculations.OffsetDateTimeCalculation.OperationEnum, IDateCalculation> calculations)
+            IReadOnlyDictionary<OffsetDateTimeCalculation.OperationEnum, IDateCalculation> calculations)
         {
             if (logicFactory == null)
             {
@@ -78,7 +78,7 @@ namespace GardeLor.App.Core.Model.Definition.Logic.Values.DateCalculations
             
             // Throws InvalidCastException for other value types; the operation must have a
             // registered calculation.
-            var dateCalculation = (global::GardeLor.App.Core.Model.Definition.Logic.Values.DateCalculations.OffsetDateTimeCalculation)valueType;
+            var dateCalculation = (OffsetDateTimeCalculation)valueType;
             if (!calculations.ContainsKey(dateCalculation.Op))
             {
                 throw new InvalidOperationException($"unknown date calculation {dateCalculation.Op}");
