@@ -39,7 +39,7 @@ namespace GardeLor.App.Core.Shared.Converter
 			// Resolved on every call, so a change of the system zone takes effect at once; the
 			// container must already be built.
 			var dateTimeZone = IocContainer.Current.Container.Resolve<IDateTimeZoneProvider>().GetSystemDefault();
-			return (Nullable<LocalDateTime>)instant?.InZone(dateTimeZone).LocalDateTime;
+			return instant?.InZone(dateTimeZone).LocalDateTime;
 		}
 
 		public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)

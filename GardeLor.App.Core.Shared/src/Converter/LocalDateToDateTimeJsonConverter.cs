@@ -42,7 +42,7 @@ namespace GardeLor.App.Core.Shared.Converter
 					InstantConverter.ReadJson(reader, typeof(Instant), existingValue, serializer) as Instant?;
 
 				// For example, 2020-01-01T23:30:00Z gives 2020-01-01 even on a device east of UTC.
-				return (Nullable<LocalDate>)instant?.InUtc().LocalDateTime.Date;
+				return instant?.InUtc().LocalDateTime.Date;
 			}	
 		}
 

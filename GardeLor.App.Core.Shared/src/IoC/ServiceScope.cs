@@ -13,6 +13,6 @@ namespace GardeLor.App.Core.Shared.IoC
         /// <summary>
         /// Every has the value 3, the union of Runtime (1) and Designer (2).
         /// </summary>
-        Every = (int)Designer | (int)Runtime // Runtime + Designer
+        Every = Designer | Runtime // Runtime + Designer
     }
 }

@@ -21,8 +21,8 @@ namespace GardeLor.App.Core.Shared.Logging
             this.EventName = eventName;
             this.userExtraData = userExtraData ?? new Dictionary<string, string>();
             // Timestamp in the "u" format, for example "2000-01-31 13:05:00Z".
-            this.defaultExtraData.Add("CreationDate_UTC", DateTime.UtcNow.ToString("u"));
-            this.defaultExtraData.Add("DeveloperMessage", developerMessage ?? string.Empty);
+            this.defaultExtraData.Add(LogExtraDataNames.CreationDate_UTC, DateTime.UtcNow.ToString("u"));
+            this.defaultExtraData.Add(LogExtraDataNames.DeveloperMessage, developerMessage ?? string.Empty);
         }
 
         public string EventName
@@ -67,8 +67,8 @@ namespace GardeLor.App.Core.Shared.Logging
         protected virtual string InternalToString()
         {
             return "EventName: " + this.EventName + Environment.NewLine +
-                "    CreationDate_UTC: " + this.defaultExtraData["CreationDate_UTC"] + Environment.NewLine +
-                "    DeveloperMessage: " + this.defaultExtraData["DeveloperMessage"];
+                "    CreationDate_UTC: " + this.defaultExtraData[LogExtraDataNames.CreationDate_UTC] + Environment.NewLine +
+                "    DeveloperMessage: " + this.defaultExtraData[LogExtraDataNames.DeveloperMessage];
         }
 
         private string userExtraDataToString()

@@ -14,15 +14,15 @@ namespace GardeLor.App.Core.Shared.Logging
 
             // Adds caller details after the base constructor, so these keys exist in every warning
             // and error entry.
-            this.defaultExtraData.Add("CallerMemberName", callerMemberName);
-            this.defaultExtraData.Add("CallerFilePath", callerFilePath);
-            this.defaultExtraData.Add("CallerLineNumber", callerLineNumber.ToString());
+            this.defaultExtraData.Add(LogExtraDataNames.CallerMemberName, callerMemberName);
+            this.defaultExtraData.Add(LogExtraDataNames.CallerFilePath, callerFilePath);
+            this.defaultExtraData.Add(LogExtraDataNames.CallerLineNumber, callerLineNumber.ToString());
 
             if (includeCurrentStackTrace)
             {
                 // The stack trace is stored in chunks of 125 characters, at most 10, so anything
                 // past 1250 characters is dropped.
-                this.logStackTraceChunkCount = this.TextToExtraDataChunks("LogStacktrace", Environment.StackTrace);
+                this.logStackTraceChunkCount = this.TextToExtraDataChunks(LogExtraDataNames.LogStackTrace, Environment.StackTrace);
             }
         }
 
@@ -30,13 +30,13 @@ namespace GardeLor.App.Core.Shared.Logging
         {
             var s = base.InternalToString();
             s = s + Environment.NewLine +
-                "    CallerMemberName: " + this.defaultExtraData["CallerMemberName"];
+                "    CallerMemberName: " + this.defaultExtraData[LogExtraDataNames.CallerMemberName];
 
             s = s + Environment.NewLine +
-                "    CallerFilePath: " + this.defaultExtraData["CallerFilePath"];
+                "    CallerFilePath: " + this.defaultExtraData[LogExtraDataNames.CallerFilePath];
 
             s = s + Environment.NewLine +
-                "    CallerLineNumber: " + this.defaultExtraData["CallerLineNumber"];
+                "    CallerLineNumber: " + this.defaultExtraData[LogExtraDataNames.CallerLineNumber];
 
             s = s + Environment.NewLine +
                 "    LogStacktrace: ";
@@ -44,7 +44,7 @@ namespace GardeLor.App.Core.Shared.Logging
             // Joins the chunks back together with no separator, rebuilding the text that was kept.
             for (int i = 0; i < this.logStackTraceChunkCount; i++)
             {
-                var key = $"{"LogStacktrace"}_{i:00}";
+                var key = $"{LogExtraDataNames.LogStackTrace}_{i:00}";
 
                 s += this.defaultExtraData[key];
             }
