@@ -234,15 +234,15 @@ namespace GardeLor.App.Core.Services
             // instead of a form.
             if (appStartParam.TokenId != null)
             {
-                var appModel = await smapInfoService.GetAsync(appStartParam.TokenId.Value).ConfigureAwait(false);
+                var smapInfo = await smapInfoService.GetAsync(appStartParam.TokenId.Value).ConfigureAwait(false);
                 // A token with no locally known form shows a dialog and stays on the current page.
-                if (null == appModel)
+                if (null == smapInfo)
                 {
                     userDialogs.Alert(AppResources.Dialog_DirectStart_UnknownApp_Text, AppResources.Dialog_DirectStart_UnknownApp_Title);
                     return;
                 }
 
-                await pageNavigator.ToSmapAsync(appModel.TokenId).ConfigureAwait(false);
+                await pageNavigator.ToSmapAsync(smapInfo.TokenId).ConfigureAwait(false);
             }
             else
             {
@@ -255,8 +255,8 @@ namespace GardeLor.App.Core.Services
         {
             // A non-null result means the form is already installed; it is reported instead of
             // installed again.
-            var isAppInstalled = await smapInfoService.GetAlreadyInstalledAsync(installResult.TokenId).ConfigureAwait(false);
-            if (isAppInstalled != null)
+            var installedSmapInfo = await smapInfoService.GetAlreadyInstalledAsync(installResult.TokenId).ConfigureAwait(false);
+            if (installedSmapInfo != null)
             {
                 var message = string.Format(AppResources.Dialog_SmapAlreadyRegistered_Text, installResult.SmapName, installResult.Publisher);
                 var alertConfig = new AlertConfig {Message = message, Title = AppResources.Dialog_SmapAlreadyRegistered_Title, OkText = AppResources.Dialog_SmapAlreadyRegistered_Button_Ok};

@@ -84,7 +84,7 @@ namespace GardeLor.App.Core.Services.DataRecords
                 // or sent.
                 var smapVersionDescriptor = SmapVersionDescriptor.Create(token);
                 DataRecord? dataRecord = default;
-                var (tokenId, smapVersion, token2) = smapVersionDescriptor;
+                var (tokenId, smapVersion, versionToken) = smapVersionDescriptor;
                 // The record being sent is shown as the active upload until it ends either way.
                 ActiveUpload = new DataRecordUpload(tokenId, localRecordId);
                 try
@@ -92,7 +92,7 @@ namespace GardeLor.App.Core.Services.DataRecords
                     // As the other server jobs do: the hello ping makes this runtime known first
                     // (it may be the first call of the session), at most every 12 hours.
                     await runtimeSyncService.SynchronizeAsync().ConfigureAwait(false);
-                    dataRecord = await dataRecordService.GetEditableDataRecordAsync(token2, localRecordId, true).ConfigureAwait(false);
+                    dataRecord = await dataRecordService.GetEditableDataRecordAsync(versionToken, localRecordId, true).ConfigureAwait(false);
                     if (dataRecord == null)
                     {
                         return null;

@@ -17,7 +17,7 @@ namespace GardeLor.App.Core.Runtime.Attributes.DependsOn
     {
         private static readonly object propDepLock = new object();
         private static readonly object methodDepLock = new object();
-        private static readonly object comDepLock = new object();
+        private static readonly object commandDependenciesLock = new object();
 
         /// <summary>
         /// These caches are filled on first use for each runtime type and are never cleared. Each
@@ -100,17 +100,17 @@ namespace GardeLor.App.Core.Runtime.Attributes.DependsOn
 
         private static IList<PropertyInfo> GetDependentCommands(Type type, string dependencyName)
         {
-            lock (comDepLock)
+            lock (commandDependenciesLock)
             {
-                if (!CommandDependencies.TryGetValue(type, out var commList))
+                if (!CommandDependencies.TryGetValue(type, out var dependenciesByName))
                 {
                     var flags = BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy;
-                    var coms = type.GetProperties(flags).Where(p => typeof(IMvxCommand).IsAssignableFrom(p.PropertyType));
-                    commList = CreateDependencyDictionary(coms);
-                    CommandDependencies.Add(type, commList);
+                    var commandProperties = type.GetProperties(flags).Where(p => typeof(IMvxCommand).IsAssignableFrom(p.PropertyType));
+                    dependenciesByName = CreateDependencyDictionary(commandProperties);
+                    CommandDependencies.Add(type, dependenciesByName);
                 }
 
-                commList.TryGetValue(dependencyName, out var propInfoList);
+                dependenciesByName.TryGetValue(dependencyName, out var propInfoList);
                 // The list returned is the one held in the cache, not a copy. An unknown name
                 // yields a fresh empty list.
                 return propInfoList ?? new List<PropertyInfo>();

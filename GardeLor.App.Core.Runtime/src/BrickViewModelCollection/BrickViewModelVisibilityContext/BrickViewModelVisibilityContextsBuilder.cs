@@ -40,16 +40,16 @@ namespace GardeLor.App.Core.Runtime.BrickViewModelCollection.BrickViewModelVisib
         private IEnumerable<IBrickViewModelVisibilityContext> CreateBrickVisibilityContexts(IBrickModule module, Int32 index) {
             switch (module) {
                 case ISectionBrickModule sectionModule: {
-                        foreach (var cxt in this.CreateBrickVisibilityContextsForSection(sectionModule)) {
-                            yield return cxt;
+                        foreach (var context in this.CreateBrickVisibilityContextsForSection(sectionModule)) {
+                            yield return context;
                         }
                         yield break;
                     }
                 // Groups shown on their own page fall through to the default case and appear as a
                 // single brick.
                 case IGroupBrickModule groupBrickModule when !groupBrickModule.DisplayOnOwnPage: {
-                        foreach (var cxt in this.CreateBrickVisibilityContextsForInlineGroup(groupBrickModule)) {
-                            yield return cxt;
+                        foreach (var context in this.CreateBrickVisibilityContextsForInlineGroup(groupBrickModule)) {
+                            yield return context;
                         }
                         yield break;
                     }
@@ -75,8 +75,8 @@ namespace GardeLor.App.Core.Runtime.BrickViewModelCollection.BrickViewModelVisib
                 yield return new SpacerBrickViewModelVisibilityContext(true);
             }
 
-            foreach (var cxt in groupBrickModule.ChildModules.SelectMany(this.CreateBrickVisibilityContexts)) {
-                yield return cxt;
+            foreach (var context in groupBrickModule.ChildModules.SelectMany(this.CreateBrickVisibilityContexts)) {
+                yield return context;
             }
 
             if (groupBrickModule.IsEmphasized) {
@@ -92,8 +92,8 @@ namespace GardeLor.App.Core.Runtime.BrickViewModelCollection.BrickViewModelVisib
             yield return new BrickViewModelVisibilityContext(sectionModule, this.brickViewModelFactory.Create(sectionModule));
             yield return new SpacerBrickViewModelVisibilityContext(false);
 
-            foreach (var cxt in sectionModule.ChildModules.SelectMany(this.CreateBrickVisibilityContexts)) {
-                yield return cxt;
+            foreach (var context in sectionModule.ChildModules.SelectMany(this.CreateBrickVisibilityContexts)) {
+                yield return context;
             }
         }
 
