@@ -747,18 +747,18 @@ namespace GardeLor.App.UI.Droid.Controls
             int width = image.Width;
             int height = image.Height;
 
-            double fImagePpc = (double)width / (double)height;
-            double fMaxPpc = (double)maxWidth / (double)maxHeight;
+            double imageAspectRatio = (double)width / (double)height;
+            double maxAspectRatio = (double)maxWidth / (double)maxHeight;
 
             int newWidth = maxWidth;
             int newHeight = maxHeight;
 
             // For a landscape canvas the height is kept and the width follows the image ratio;
             // otherwise the width is kept; e.g. 4000x3000 into 1920x1080 gives 1440x1080.
-            if (fMaxPpc > 1)
-                newWidth = (int)(maxHeight * fImagePpc);
+            if (maxAspectRatio > 1)
+                newWidth = (int)(maxHeight * imageAspectRatio);
             else
-                newHeight = (int)(maxWidth / fImagePpc);
+                newHeight = (int)(maxWidth / imageAspectRatio);
 
             return Bitmap.CreateScaledBitmap(image, newWidth, newHeight, true);
         }

@@ -38,7 +38,7 @@ namespace GardeLor.App.UI.Droid.Services
         private Result scanResult;
         private ManualResetEvent waitScanResetEvent;
 
-        public async Task<string> ScanTextAsync(string header, string validationPattern, bool limitToQRFormate = false, bool showGardeLorErrorToast = false)
+        public async Task<string> ScanTextAsync(string header, string validationPattern, bool limitToQRFormats = false, bool showGardeLorErrorToast = false)
         {
             // Check permissions
             if (!await RequestPermissionsAsync())
@@ -58,15 +58,15 @@ namespace GardeLor.App.UI.Droid.Services
                 TryHarder = false,
 
                 // Es koennen bestimmte formate von barcodes eingestellt werden.
-                PossibleFormats = ChoosePossibleFormats(limitToQRFormate),
+                PossibleFormats = ChoosePossibleFormats(limitToQRFormats),
 
                 //Gibt die Zeit zwischen zwei successful scans an
                 DelayBetweenContinuousScans = 500
             };
 
             // The header goes on top of the scan screen and there is no bottom text.
-            var barcodes = await this.Scan(scanOptions, header, null, validationPattern, showGardeLorErrorToast);
-            return barcodes?.Text;
+            var scannedResult = await this.Scan(scanOptions, header, null, validationPattern, showGardeLorErrorToast);
+            return scannedResult?.Text;
         }
 
         /// <summary>
@@ -100,10 +100,10 @@ namespace GardeLor.App.UI.Droid.Services
         /// If only qr barcode is allowed, which is the case during pairing, only that is allowed.
         /// Else all most common types are listed below
         /// </returns>
-        private static List<BarcodeFormat> ChoosePossibleFormats(bool limitToQrFormate)
+        private static List<BarcodeFormat> ChoosePossibleFormats(bool limitToQrFormats)
         {
             // Pairing accepts QR codes only; every other caller gets the wider list.
-            if (limitToQrFormate == true)
+            if (limitToQrFormats == true)
             {
                 var qrFormat = new List<BarcodeFormat>
                 {
@@ -126,7 +126,7 @@ namespace GardeLor.App.UI.Droid.Services
             return possibleFormats;
         }
 
-        private Task<Result> Scan(MobileBarcodeScanningOptions options, string topText = null, string bottomText = null, string validationPattern = null, bool showgardeLorErrorToast = false)
+        private Task<Result> Scan(MobileBarcodeScanningOptions options, string topText = null, string bottomText = null, string validationPattern = null, bool showGardeLorErrorToast = false)
         {
             // Cleared first so that a cancel, which only sets the event, makes the task return
             // null.
@@ -143,7 +143,7 @@ namespace GardeLor.App.UI.Droid.Services
                 // Options reach the activity through static fields, so they must be set before the
                 // activity starts and are shared by every scan.
                 QrScanActivity.ValidationPattern = validationPattern;
-                QrScanActivity.ShowGardeLorErrorToast = showgardeLorErrorToast;
+                QrScanActivity.ShowGardeLorErrorToast = showGardeLorErrorToast;
                 QrScanActivity.ScanningOptions = options;
                 QrScanActivity.TopText = topText;
                 QrScanActivity.BottomText = bottomText;
@@ -174,10 +174,10 @@ namespace GardeLor.App.UI.Droid.Services
 
             // False after the user has said "don't ask again" (or before the first request), so
             // the toast points to the settings instead.
-            var should = ActivityCompat.ShouldShowRequestPermissionRationale(activity, Android.Manifest.Permission.Camera);
+            var showRationale = ActivityCompat.ShouldShowRequestPermissionRationale(activity, Android.Manifest.Permission.Camera);
 
             var resourceId = activity.Resources?.GetString(Resource.String.permission_camera_scan_rational) ?? "";
-            if (!should)
+            if (!showRationale)
             {
                 resourceId = activity.Resources?.GetString(Resource.String.permission_camera_scan_rational_go_to_settings) ?? "";
             }

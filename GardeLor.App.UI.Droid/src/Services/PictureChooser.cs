@@ -233,13 +233,13 @@ namespace GardeLor.App.UI.Droid.Services
 
         private Android.Net.Uri GetNewImageUri()
         {
-            File file0 = new File(Android.App.Application.Context.CacheDir, "images");
-            if (!file0.Exists())
-                file0.Mkdirs();
+            File imagesDir = new File(Android.App.Application.Context.CacheDir, "images");
+            if (!imagesDir.Exists())
+                imagesDir.Mkdirs();
 
             // A fresh GUID name keeps each capture from overwriting an earlier one in the cache
             // "images" folder.
-            string sFile = System.IO.Path.Combine(file0.Path, $"{Guid.NewGuid()}.image");
+            string sFile = System.IO.Path.Combine(imagesDir.Path, $"{Guid.NewGuid()}.image");
             // The authority must match the FileProvider declared as <package>.share.
             var fileProviderUri = FileProvider.GetUriForFile(Android.App.Application.Context, Android.App.Application.Context.PackageName + ".share", new File(sFile));
 
@@ -361,8 +361,8 @@ namespace GardeLor.App.UI.Droid.Services
                 {
                     // The alert is delayed by 500 ms, presumably so it appears after the picker
                     // activity has closed.
-                    Handler looper = new Handler();
-                    looper.PostDelayed(() =>
+                    Handler handler = new Handler();
+                    handler.PostDelayed(() =>
                     {
                         UserDialogs.Instance.Alert(Messages.ImageLoadFailed);
                     },500);

@@ -27,7 +27,7 @@ namespace GardeLor.App.UI.Droid.Views
     [Activity(Label = "gardeLor AccountManagement", Theme = "@style/Theme.AppTheme", ScreenOrientation = ScreenOrientation.UserPortrait, Name = "gardelor.app.ui.droid.views.AccountManagementActivity")]
     public class AccountManagementActivity : MvxActivity<AccountManagementViewModel>, View.IOnClickListener
     {
-        private IMenuItem addIterationMenuItem;
+        private IMenuItem addAccountMenuItem;
         private MvxNamedNotifyPropertyChangedEventSubscription<bool> isOfflinePropertyChangedEventSubscription;
         internal const string PreferencesFileName = "Global";
 
@@ -86,7 +86,7 @@ namespace GardeLor.App.UI.Droid.Views
         protected override void OnDestroy()
         {
             base.OnDestroy();
-            addIterationMenuItem = null;
+            addAccountMenuItem = null;
         }
         public override bool OnPrepareOptionsMenu(IMenu menu)
         {
@@ -94,7 +94,7 @@ namespace GardeLor.App.UI.Droid.Views
             // the whole menu.
             IMenuItem menuItem = menu?.FindItem(Resource.Id.addBrick) ?? null;
             menuItem?.SetEnabled(!ViewModel.IsOffline);
-            addIterationMenuItem = menuItem;
+            addAccountMenuItem = menuItem;
             return base.OnPrepareOptionsMenu(menu);
         }
 
@@ -122,11 +122,11 @@ namespace GardeLor.App.UI.Droid.Views
                 bool enabled = !ViewModel.IsOffline;
                 // The item is null until the menu has been prepared. The early return also skips a
                 // redundant SetEnabled call when the state has not changed.
-                if (addIterationMenuItem == null || addIterationMenuItem.IsEnabled == enabled)
+                if (addAccountMenuItem == null || addAccountMenuItem.IsEnabled == enabled)
                 {
                     return;
                 }
-                addIterationMenuItem.SetEnabled(enabled);
+                addAccountMenuItem.SetEnabled(enabled);
             });
         }
 

@@ -238,9 +238,9 @@ namespace GardeLor.App.UI.Droid.Views
 		
 		private void ViewModelOnRequestScrollToSection(object sender, SmapPresenterViewModel.RequestScrollToSectionEventArgs requestScrollToSectionEventArgs)
 		{
-			var sma = smapsList?.GetAdapter() as JalrefenPresenterAdapter;
-			if (sma == null) return;
-			var index = sma.GetIndexOfSection(requestScrollToSectionEventArgs.SectionIndex);
+			var adapter = smapsList?.GetAdapter() as JalrefenPresenterAdapter;
+			if (adapter == null) return;
+			var index = adapter.GetIndexOfSection(requestScrollToSectionEventArgs.SectionIndex);
 			if (smapsList.GetLayoutManager() is LinearLayoutManager llm)
 				llm.ScrollToPositionWithOffset(index, 0);
 			else 
