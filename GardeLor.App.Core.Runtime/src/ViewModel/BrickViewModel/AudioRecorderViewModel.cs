@@ -13,7 +13,6 @@ using GardeLor.App.Core.Services.SmapContext;
 using GardeLor.App.Core.Shared;
 using GardeLor.App.Core.Shared.Command;
 using GardeLor.App.Core.Shared.IoC;
-using GardeLor.App.Core.Shared.Localization;
 using GardeLor.App.Core.Shared.Logging;
 
 namespace GardeLor.App.Core.Runtime.ViewModel.BrickViewModel

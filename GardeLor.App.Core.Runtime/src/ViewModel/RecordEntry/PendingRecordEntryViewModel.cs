@@ -11,7 +11,6 @@ namespace GardeLor.App.Core.Runtime.ViewModel.RecordEntry
     using Core.Services.Factories;
     using Shared;
     using Core.Platform.Contract;
-    using Shared;
     using Shared.IoC;
     using Shared.Localization;
     using Shared.Logging;

@@ -16,7 +16,6 @@ namespace GardeLor.App.Core.Runtime.ViewModel.RecordEntry
     using Shared;
     using Shared.Command;
     using Core.Platform.Contract;
-    using Shared;
     using Shared.Localization;
     using Shared.Logging;
     using Model.Data.DataRecord;
