@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
-using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using GardeLor.App.Core.Model.Data;
@@ -20,27 +19,23 @@ using GardeLor.App.Core.Shared.Logging;
 namespace GardeLor.App.Core.Services
 {
     /// <summary>
-    /// Registered as an application-wide singleton, so the complexObjects list below is shared by
-    /// every caller of ReadComplexObjectsAsync.
+    /// Registered as an application-wide singleton; it keeps no read results of its own.
     /// </summary>
     [Service(typeof(ISmapAssetService), ServiceBehaviour.Singleton, ServiceScope.Runtime)]
     public class SmapAssetService : ISmapAssetService
     {
         private readonly SmapAssetRepo _smapAssetRepo;
         private readonly ILogService log;
-        private readonly List<ComplexObject> complexObjects;
-        private readonly SemaphoreSlim complexObjectsLock = new SemaphoreSlim(1, 1);
 
         public SmapAssetService(SmapAssetRepo smapAssetRepo, ILogService log)
         {
             _smapAssetRepo = smapAssetRepo ?? throw new ArgumentNullException(nameof(smapAssetRepo));
             this.log = log ?? throw new ArgumentNullException(nameof(log));
-            complexObjects = new List<ComplexObject>();
         }
 
         /// <summary>
-        /// Returns a copy of the service's list, so a later read does not change the list the
-        /// caller holds.
+        /// Each call reads into its own new list, so concurrent reads never share or change the
+        /// list a caller holds.
         /// </summary>
         public async Task<List<ComplexObject>> ReadComplexObjectsAsync(TokenDescriptor smapToken,
             CustomAsset asset)
@@ -54,20 +49,13 @@ namespace GardeLor.App.Core.Services
 
             // The repo hands the opened stream to Read; a false result from either the repo or
             // Read ends in the generic asset-reading error.
-            await complexObjectsLock.WaitAsync().ConfigureAwait(false);
-            try
+            var complexObjects = new List<ComplexObject>();
+            if (!await _smapAssetRepo.ReadAssetAsync(smapToken, fileName, stream => Read(stream, complexObjects)).ConfigureAwait(false))
             {
-                if (!await _smapAssetRepo.ReadAssetAsync(smapToken, fileName, Read).ConfigureAwait(false))
-                {
-                    throw new Exception(AppResources.Error_While_Reading_Assets);
-                }
+                throw new Exception(AppResources.Error_While_Reading_Assets);
+            }
 
-                return new List<ComplexObject>(complexObjects);
-            }
-            finally
-            {
-                complexObjectsLock.Release();
-            }
+            return complexObjects;
         }
 
         public string GetAssetPath(TokenDescriptor token, JalrefenAsset asset)
@@ -124,10 +112,10 @@ namespace GardeLor.App.Core.Services
         }
 
         /// <summary>
-        /// Replaces the contents of complexObjects only after deserialization succeeds; on a parse
-        /// error the previous contents stay and the error is logged instead of thrown.
+        /// Fills complexObjects only after deserialization succeeds; a parse error is logged instead
+        /// of thrown and reported as false.
         /// </summary>
-        private async Task<bool> Read(System.IO.Stream stream)
+        private async Task<bool> Read(System.IO.Stream stream, List<ComplexObject> complexObjects)
         {
             try
             {
