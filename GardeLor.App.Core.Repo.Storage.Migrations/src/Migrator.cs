@@ -64,14 +64,12 @@ namespace GardeLor.App.Core.Repo.Storage.Migrations
                 await migrationStep.ExecuteAsync().ConfigureAwait(false);
 
                 version = migrationStep.Version;
+                // The version is saved after each step finishes. If a step throws, the steps before it
+                // stay recorded, and only the failed step and later ones execute again on the next start.
                 migrationSettings.LastRunnedMigration = version;
 
                 logger.Info($"Finish Migrations to: {version}");
             }
-
-            // The version is saved after each step finishes. If a step throws, the steps before it
-            // stay recorded, and only the failed step and later ones execute again on the next start.
-            migrationSettings.LastRunnedMigration = version;
         }
     }
 }
