@@ -140,6 +140,20 @@ namespace GardeLor.Tests
             Assert.Contains("[alert] Task changed on the server: This task has changed on the server since the list was loaded", transcript);
         }
 
+        [Fact]
+        public async Task A_task_released_on_the_server_keeps_its_local_copy_when_taking_it_over_is_cancelled()
+        {
+            await using var session = await StartWithAnnaAsync();
+            session.Run(Script("run InteractWithRecordEntry #1", "wait 3"));
+            lock (session.Store.Sync) Task(session).RuntimeInstanceId = null;
+
+            var transcript = session.Run(Script("step Records 1", "run OpenTaskSubmission", "wait 3",
+                "step TaskRecipient", "run OpenRecipientSelection", "run SelectRecipient #2", "run Submit", "y", "wait 10", "run ShowTaskPage", "wait 3", "run InteractWithRecordEntry #1", "n", "wait 3", "show"));
+
+            Assert.Contains("[confirm] Task changed elsewhere:", transcript);
+            Assert.True(File.Exists(LocalRecordFile(session)));
+        }
+
         [Theory]
         [InlineData(true, false)]   // the token lacks the forwarding feature: the recipients cache is cleared
         [InlineData(false, true)]   // the backend refuses the recipients with 10211: the cache is deleted

@@ -333,15 +333,15 @@ namespace GardeLor.App.Core.Runtime.ViewModel.RecordEntry
                             AppResources.Confirm_DataRecord_LocalObsoleteButReassignable_Button_OK,
                             AppResources.Confirm_DataRecord_LocalObsoleteButReassignable_Button_Cancel);
 
-                        // Both answers delete the local copy. OK returns false, so InteractAsync
-                        // carries on past error handling in the same tap. Cancel ends the tap.
+                        // Taking over deletes the local copy and returns false, so InteractAsync
+                        // carries on past error handling in the same tap. Cancel keeps the local
+                        // copy and ends the tap.
                         if (continueEditingLocalState)
                         {
                             await dataRecordService.DeleteAsync(SmapToken, LocalRecordId ?? throw new InvalidOperationException());
                             return false;
                         }
 
-                        await dataRecordService.DeleteAsync(SmapToken, LocalRecordId ?? throw new InvalidOperationException());
                         return true;
                     }
                 case DataRecordEntryErrorEnum.AssignedToOtherDevice:
