@@ -59,13 +59,13 @@ namespace GardeLor.Tests
         }
 
         // A store as version 0 left it: the runtime id in its own file, a form definition with pages
-        // lacking ids and labels, an unzoned asset date and an input default value, one sent record
-        // in the flat Data folder and its upload job.
+        // and sections lacking ids and pages lacking labels, an unzoned asset date and an input
+        // default value, one sent record in the flat Data folder and its upload job.
         private void WriteOldStore()
         {
             Write("runtimeInstance.json", $"\"{RuntimeId}\"");
             Write("App/s1/smap.json", @"{""definition"":{""pages"":[
-                {""sections"":[{""bricks"":[{""type"":""Input"",""defaultValue"":""abc""}]}]}, {}]},
+                {""sections"":[{""bricks"":[{""type"":""Input"",""defaultValue"":""abc""}]}, {""bricks"":[]}]}, {}]},
                 ""logo"":{""asset"":{""assetUri"":""https://x/logo"",""lastModified"":""0001-01-01T00:00:00""}}}");
             Write("App/s1/Data/rec1.json", @"{""SendDate"":""2019-05-01T10:00:00Z"",""Values"":[]}");
             Write("Jobs/job1.json", $@"{{""DataRecordId"":""rec1"",""ServerRecordId"":""{ServerRecordId}"",
@@ -106,6 +106,7 @@ namespace GardeLor.Tests
             var pages = (JArray)smap["definition"]["pages"];
             Assert.Equal("Formular", (string)pages[0]["label"]);
             Assert.Equal("AboutPage", (string)pages[1]["type"]);
+            Assert.All(pages[0]["sections"], section => Assert.NotNull((string)section["brickId"]));
             Assert.Equal("0001-01-01T00:00:00Z", (string)smap["logo"]["asset"]["lastModified"]);
             var input = (JObject)pages[0]["sections"][0]["bricks"][0];
             Assert.Null(input["defaultValue"]);

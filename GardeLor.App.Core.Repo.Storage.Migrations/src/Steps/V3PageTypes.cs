@@ -135,8 +135,7 @@ namespace GardeLor.App.Core.Repo.Storage.Migrations.Steps
                     return false;
                 }
 
-                // Only the first section lacking an id is filled before returning. Later sections
-                // without ids stay unchanged in this run.
+                // Every section lacking an id gets the same fixed id.
                 foreach (JObject section in jSections.OfType<JObject>())
                 {
                     if (section.HasProperty("brickId") && !string.IsNullOrWhiteSpace(section["brickId"]?.Value<string>()))
@@ -146,7 +145,6 @@ namespace GardeLor.App.Core.Repo.Storage.Migrations.Steps
 
                     section["brickId"] = "Section3789D679A6EB4054AC2714D3134D736E";
                     section["type"] = "Section";
-                    return true;
                 }
 
                 // Reports a change even when every section already had an id, which causes an
