@@ -30,8 +30,6 @@ namespace GardeLor.App.Core.Shared.IoC
 
             this.scope = scope;
             this.assemblies = assemblies;
-            // ModifyContainerAfterInitialization cannot be set before this call runs, so the hook
-            // is always null for containers built by this constructor.
             container = InitializeBy();
         }
 
@@ -77,7 +75,22 @@ namespace GardeLor.App.Core.Shared.IoC
 
         public AutofacMvxIocProvider? IoCProvider { get; set; }
 
-        internal Action<ContainerBuilder> ModifyContainerAfterInitialization { private get; set; }
+        private Action<ContainerBuilder> modifyContainerAfterInitialization;
+
+        /// <summary>
+        /// The constructor has built the container already, so setting the hook releases it and
+        /// builds it again with the hook.
+        /// </summary>
+        internal Action<ContainerBuilder> ModifyContainerAfterInitialization
+        {
+            private get => modifyContainerAfterInitialization;
+            set
+            {
+                modifyContainerAfterInitialization = value;
+                Dispose(true);
+                container = InitializeBy();
+            }
+        }
 
         public void Dispose()
         {
