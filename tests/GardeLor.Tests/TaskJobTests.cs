@@ -147,8 +147,11 @@ namespace GardeLor.Tests
             session.Run(Script("run InteractWithRecordEntry #1", "wait 3"));
             lock (session.Store.Sync) Task(session).RuntimeInstanceId = null;
 
+            // The hand-over's upload reads the server state first, finds the task held by no device and is cancelled;
+            // the next tap on the task asks whether to take it over.
             var transcript = session.Run(Script("step Records 1", "run OpenTaskSubmission", "wait 3",
-                "step TaskRecipient", "run OpenRecipientSelection", "run SelectRecipient #2", "run Submit", "y", "wait 10", "run ShowTaskPage", "wait 3", "run InteractWithRecordEntry #1", "n", "wait 3", "show"));
+                "step TaskRecipient", "run OpenRecipientSelection", "run SelectRecipient #2", "run Submit", "y", "wait 10",
+                "run ShowTaskPage", "wait 3", "run InteractWithRecordEntry #1", "n", "wait 3"));
 
             Assert.Contains("[confirm] Task changed elsewhere:", transcript);
             Assert.True(File.Exists(LocalRecordFile(session)));
